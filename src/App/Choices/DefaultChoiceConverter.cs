@@ -1,0 +1,38 @@
+using org.gartenix.asndt.renravex.conv;
+using org.gartenix.asndt.renravex.value;
+namespace App.Choices
+{
+    internal class DefaultChoiceConverter:ChoiceConverter
+    {
+        public DefaultChoiceConverter()
+        {
+        }
+
+        public DefaultChoiceConverter(AsnConverter[] alternativeConverters) : base(alternativeConverters)
+        {
+        }
+
+
+        /// <summary>
+        /// The index and alternative object are both ignored, so the returned value has whatever
+        /// index and value a fresh ChoiceValue holds.
+        /// </summary>
+        public override object createAlternative(int index, object alternativeObject)
+        {
+            return new ChoiceValue();
+        }
+
+
+        public override int getAlternativeIndex(object value)
+        {
+            // Throws InvalidCastException if the value is not a ChoiceValue.
+            return ((ChoiceValue) value).index;
+        }
+
+
+        public override object getAlternativeObject(object value)
+        {
+            return ((ChoiceValue) value).value;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using org.gartenix.asndt.renravex;
+using org.gartenix.asndt.renravex.type;
+using org.gartenix.asndt.renravex.conv;
+using CompositeConversion;
+
+/// <summary>
+/// Converter for SetType; createObject gives an empty SetType whose components are filled in
+/// afterwards.
+/// </summary>
+class SetTypeConverter : CompositeTypeConverter
+{
+	public SetTypeConverter(AsnConverter[] componentConverters) : base(componentConverters) { }
+
+	public override object createObject()
+	{
+		return new global::org.gartenix.asndt.renravex.type.SetType();
+	}
+}

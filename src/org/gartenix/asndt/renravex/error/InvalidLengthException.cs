@@ -1,0 +1,18 @@
+using System;
+using org.gartenix.asndt.renravex.error;
+namespace org.gartenix.asndt.renravex.error
+{
+    /// <summary>
+    /// Reports a length that is outside what the type allows.
+    /// </summary>
+    public class InvalidLengthException : AsnRuntimeException
+    {
+        public InvalidLengthException()
+        {
+        }
+        
+        public InvalidLengthException(String message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,53 @@
+namespace org.gartenix.asndt.renravex.type
+{
+	using AsnConverter = org.gartenix.asndt.renravex.conv.AsnConverter;
+	using OpenValueConverter = org.gartenix.asndt.renravex.conv.OpenValueConverter;
+
+	public class ExplicitType : TaggedType
+	{
+		internal ExplicitType() : base()
+		{
+		}
+
+		public ExplicitType(int tag, AsnType underlyingType) : base(tag, underlyingType)
+		{
+		}
+
+		internal override int GetTag()
+		{
+			return 30;
+		}
+
+		/// <summary>
+		/// Returns the tag value as the length contribution.
+		/// </summary>
+		internal override int GetEncodedLength(object value, AsnConverter converter)
+		{
+			return tagValue;
+		}
+
+		/// <summary>
+		/// An explicit tag matches only the identical full tag value.
+		/// </summary>
+		internal override bool MatchesTag(int tag)
+		{
+			return this.tagValue == tag;
+		}
+
+		internal override void EncodeValue(object value, Codec codec, AsnConverter converter)
+		{
+			codec.Encode(value, this, converter);
+		}
+
+		internal override object DecodeValue(Codec codec, AsnConverter converter)
+		{
+			return codec.Decode(this, converter);
+		}
+
+		public override string ToString()
+		{
+			return SecureResources.ResourceStrings.GetResourceString(1464451657 ^ 1464456071);
+		}
+	}
+
+}
