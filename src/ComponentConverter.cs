@@ -3,6 +3,8 @@ using org.gartenix.asndt.renravex;
 using org.gartenix.asndt.renravex.type;
 using org.gartenix.asndt.renravex.conv;
 
+namespace ComponentConversion;
+
 /// <summary>
 /// Maps a Component to and from indexed fields: 0 name, 1 type, 2 optional flag, 3 encoded default
 /// bytes.

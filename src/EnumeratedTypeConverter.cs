@@ -4,6 +4,8 @@ using org.gartenix.asndt.renravex;
 using org.gartenix.asndt.renravex.type;
 using org.gartenix.asndt.renravex.conv;
 
+namespace EnumeratedTypeConversion;
+
 /// <summary>
 /// Fields: 0 root names, 1 extensible flag, 2 extension names.
 /// </summary>

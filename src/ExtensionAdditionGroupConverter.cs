@@ -3,6 +3,8 @@ using org.gartenix.asndt.renravex;
 using org.gartenix.asndt.renravex.type;
 using org.gartenix.asndt.renravex.conv;
 
+namespace ExtensionAdditionGroupConversion;
+
 /// <summary>
 /// Exposes the group's additions as component 0, a List built from the array.
 /// </summary>

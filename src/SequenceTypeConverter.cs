@@ -3,6 +3,8 @@ using org.gartenix.asndt.renravex.type;
 using org.gartenix.asndt.renravex.conv;
 using CompositeConversion;
 
+namespace SequenceTypeConversion;
+
 /// <summary>
 /// Converter for SequenceType; createObject gives an empty SequenceType whose components are filled
 /// in afterwards.

@@ -3,6 +3,8 @@ using org.gartenix.asndt.renravex.type;
 using org.gartenix.asndt.renravex.conv;
 using CompositeConversion;
 
+namespace SetTypeConversion;
+
 /// <summary>
 /// Converter for SetType; createObject gives an empty SetType whose components are filled in
 /// afterwards.

@@ -452,7 +452,7 @@ namespace org.gartenix.asndt.renravex.type
             return hex.ToString();
         }
 
-        internal void LogMessage(string message, params object[] args)
+        internal static void LogMessage(string message, params object[] args)
         {
         }
     }

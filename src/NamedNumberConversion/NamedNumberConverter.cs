@@ -15,6 +15,10 @@ namespace NamedNumberConversion
 
         public static readonly AsnConverter ListInstance = new ListConverter<NamedNumber>(Instance);
 
+        public NamedNumberConverter() : base(StringConverter.INSTANCE, IntegerConverter.INSTANCE)
+        {
+        }
+
         protected NamedNumberConverter(AsnConverter[] componentConverters) : base(componentConverters)
         {
         }

@@ -8,7 +8,7 @@ namespace SequenceOfConverters
 	/// <summary>
 	/// Builds an empty SequenceOfType whose fields are then filled by ListTypeConverter.
 	/// </summary>
-	internal class SequenceOfConverter : ListTypeConverter
+	internal class SequenceOfConverter : ListConverters.ListTypeConverter
 	{
 		public SequenceOfConverter(AsnConverter[] components) : base(components)
 		{

@@ -8,7 +8,7 @@ namespace SetOfConverters
 	/// <summary>
 	/// Builds an empty SetOfType whose fields are then filled by ListTypeConverter.
 	/// </summary>
-	internal class SetOfConverter : ListTypeConverter
+	internal class SetOfConverter : ListConverters.ListTypeConverter
 	{
 		public SetOfConverter(AsnConverter[] components) : base(components)
 		{

@@ -21,7 +21,7 @@ namespace org.gartenix.asndt.renravex.conv
         /// <summary>
         /// Stores the array as given, without copying it.
         /// </summary>
-        public CompositeConverter(AsnConverter[] componentConverters)
+        public CompositeConverter(params AsnConverter[] componentConverters)
         {
             ComponentConverters = componentConverters;
         }

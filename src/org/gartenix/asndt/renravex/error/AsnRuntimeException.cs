@@ -16,6 +16,24 @@ namespace org.gartenix.asndt.renravex.error
         {
         }
         
+        /// <summary>
+        /// Keeps the cause inside as the inner exception.
+        /// </summary>
+        public AsnRuntimeException(String message, Exception cause) : base(message, cause)
+        {
+        }
+        
+        public AsnRuntimeException(Exception cause) : base(cause.Message, cause)
+        {
+        }
+        
+        /// <summary>
+        /// Throws FormatException if the format string and arguments do not match.
+        /// </summary>
+        public AsnRuntimeException(String format, params Object[] args) : base(String.Format(format, args))
+        {
+        }
+        
         public String ComponentsPath
         {
             set

@@ -14,5 +14,9 @@ namespace org.gartenix.asndt.renravex.error
         public InvalidLengthException(String message) : base(message)
         {
         }
+        
+        public InvalidLengthException(long length) : base("Invalid length " + length)
+        {
+        }
     }
 }

@@ -14,5 +14,9 @@ namespace org.gartenix.asndt.renravex.error
         public InvalidTagException(String message) : base(message)
         {
         }
+        
+        public InvalidTagException(int tag) : base("Invalid tag " + tag)
+        {
+        }
     }
 }

@@ -8,6 +8,7 @@ using org.gartenix.asndt.renravex.conv;
 using org.gartenix.asndt.renravex.error;
 using org.gartenix.asndt.renravex.type;
 using org.gartenix.asndt.renravex.value;
+using ChoiceAlternatives;
 
 namespace org.gartenix.asndt.renravex.type {
 
@@ -127,9 +128,9 @@ public class AsnProject {
 			SequenceType signedV2Type = new SequenceType(new Component[] {
 				new Component(null, payloadV2Type),
 				new Component(null, new ImplicitType(0x81, octetStringType)) });
-			ChoiceType payloadChoiceType = new ChoiceType(new Alternative[] {
-				new Alternative("v2", new ImplicitType(0x80, signedV2Type)) });
-			payloadChoiceType.Extensible = true;
+			ChoiceType payloadChoiceType = new ChoiceType(new ChoiceAlternative[] {
+				new ChoiceAlternative("v2", new ImplicitType(0x80, signedV2Type)) });
+			payloadChoiceType.SetHasExtensions(true);
 			SequenceType envelopeType = new SequenceType(new Component[] {
 				new Component(null, new ImplicitType(0x80, integerType)),
 				new Component(null, new ImplicitType(0x81, integerType)),
@@ -493,29 +494,29 @@ public class AsnProject {
 			return rt2;
 		} else if (type is TaggedType) {
 			TaggedType tt = (TaggedType)type;
-			AsnType underlying = tt.underlyingType;
-			tt.underlyingType = this.linkTypeHierarchy(underlying, dejavu, fullLinkage);
+			AsnType underlying = tt.UnderlyingType;
+			tt.UnderlyingType = this.linkTypeHierarchy(underlying, dejavu, fullLinkage);
 			return tt;
 		} else if (type is CompositeType) {
 			CompositeType ct = (CompositeType)type;
-			foreach (Component c in ct.RootComponents) {
-				c.Type = this.linkTypeHierarchy(c.Type, dejavu, fullLinkage);
+			foreach (Component c in ct.GetComponents()) {
+				c.SetAsnType(this.linkTypeHierarchy(c.GetAsnType(), dejavu, fullLinkage));
 			}
-			ExtensionAdditionType[] exts = ct.ExtensionComponents;
+			ExtensionAdditionType[] exts = ct.GetExtensionAdditionTypes();
 			for (int i = 0; exts != null && i < exts.Length; i++) {
 				ExtensionAdditionType n = exts[i];
-				n.Type = this.linkTypeHierarchy(n.Type, dejavu, fullLinkage);
+				n.SetAsnType(this.linkTypeHierarchy(n.GetAsnType(), dejavu, fullLinkage));
 			}
 			return ct;
 		} else if (type is ChoiceType) {
 			ChoiceType ct = (ChoiceType)type;
-			foreach (Alternative a in ct.RootAlternatives) {
-				a.type = this.linkTypeHierarchy(a.type, dejavu, fullLinkage);
+			foreach (ChoiceAlternative a in ct.GetRootAlternatives()) {
+				a.Type = this.linkTypeHierarchy(a.Type, dejavu, fullLinkage);
 			}
-			Alternative[] exts = ct.ExtensionAlternatives;
+			ChoiceAlternative[] exts = ct.GetExtensionAlternatives();
 			for (int i = 0; exts != null && i < exts.Length; i++) {
-				Alternative n = exts[i];
-				n.type = this.linkTypeHierarchy(n.type, dejavu, fullLinkage);
+				ChoiceAlternative n = exts[i];
+				n.Type = this.linkTypeHierarchy(n.Type, dejavu, fullLinkage);
 			}
 			return ct;
 		} else if (type is SequenceOfType) {
@@ -530,11 +531,7 @@ public class AsnProject {
 			return st;
 		} else if (type is TableConstraintOpenType) {
 			TableConstraintOpenType tct = (TableConstraintOpenType)type;
-			if (tct.Rows != null) {
-				foreach (TableConstraintRow row in tct.Rows) {
-					row.ActualType = this.linkTypeHierarchy(row.ActualType, dejavu, fullLinkage);
-				}
-			}
+			tct.ObjectType = this.linkTypeHierarchy(tct.ObjectType, dejavu, fullLinkage);
 			return tct;
 		} else if (type is TypeConstraintOpenType) {
 			TypeConstraintOpenType oct = (TypeConstraintOpenType)type;
@@ -678,7 +675,7 @@ public class AsnProject {
 		}
 		while (type is TaggedType || type is ReferencedType) {
 			if (type is TaggedType) {
-				type = ((TaggedType)type).underlyingType;
+				type = ((TaggedType)type).UnderlyingType;
 			} else {
 				type = ((ReferencedType)type).underlyingType;
 			}
@@ -692,9 +689,9 @@ public class AsnProject {
 	}
 
 	private object linkTypeHierarchy(object o, CompositeType type, CompositeConverter converter, Dictionary<object, object> dejavu) {
-		Component[] components = type.RootComponents;
+		Component[] components = type.GetComponents();
 		for (int i = 0; i < components.Length; i++) {
-			AsnType t = components[i].Type;
+			AsnType t = components[i].GetAsnType();
 			AsnConverter convert = converter.getComponentConverter(i);
 			object c = converter.getComponentObject(o, i);
 			converter.setComponentObject(o, i, this.linkTypeHierarchy(c, t, convert, dejavu));

@@ -181,17 +181,17 @@ namespace org.gartenix.asndt.renravex.type
                         this.buffer.PutByte(bytes[--index1]);
                     while (index1 % 1000 != 0);
                     this.encodeLength(index2 - index1);
-                    this.encodeTag(type.get_Tag());
+                    this.encodeTag(type.Tag);
                 }
                 this.encodeLength(-1);
-                this.tag = this.encodeConstructTag(type.get_Tag());
+                this.tag = this.encodeConstructTag(type.Tag);
             }
             else
             {
                 for (int index = bytes.Length - 1; index >= 0; --index)
                     this.buffer.PutByte(bytes[index]);
                 this.encodeLength(bytes.Length);
-                this.tag = type.get_Tag();
+                this.tag = type.Tag;
             }
         }
 

@@ -177,5 +177,13 @@ namespace org.gartenix.asndt.renravex.type
         public const int LEN_EOC = 0;
 
         public const int IndentStep = 3;
+
+        /// <summary>
+        /// PER length limits: lengths of 16K and more are sent in fragments of 16K, 32K, 48K or
+        /// 64K items.
+        /// </summary>
+        public const int TWO_POW_14 = 16384;
+        public const int TWO_POW_15 = 32768;
+        public const int TWO_POW_16 = 65536;
     }
 }

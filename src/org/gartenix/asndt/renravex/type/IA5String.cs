@@ -20,7 +20,7 @@ namespace org.gartenix.asndt.renravex.type
 		{
 			// Every instance points at the same static array, so changing it through one instance
 			// changes all of them.
-			set_Values(characterValues);
+			Values = characterValues;
 		}
 
 		internal override int GetTag()

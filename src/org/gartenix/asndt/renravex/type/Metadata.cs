@@ -299,8 +299,8 @@ internal class ValueEntryConverter : CompositeConverter {
 						// An entry with neither octets nor value yields a null component.
 						return null;
 					}
-					AsnConverter c = valueEntry.type.computeConverter();
-					valueEntry.octets = valueEntry.type.Encode<Object>(valueEntry.value, c);
+					AsnConverter c = valueEntry.type.GetDefaultConverter();
+					valueEntry.octets = valueEntry.type.Encode(valueEntry.value, c);
 				}
 				return valueEntry.octets;
 			default:
@@ -537,7 +537,7 @@ internal class AsnTypeConverter : ChoiceConverter {
 	public override int getAlternativeIndex(object value) {
 		// The alternative index is the type id, so ids must keep matching the case numbers in
 		// createAlternative.
-		return ((AsnType) value).getTypeId();
+		return ((AsnType) value).GetTag();
 	}
 
 	public override object getAlternativeObject(object value) {

@@ -17,7 +17,7 @@ namespace org.gartenix.asndt.renravex.type
 		public NumericString():base(18, 57L)
 		{
 			// All instances share the static array, so it must not be changed in place.
-			set_Values(characterValues);
+			Values = characterValues;
 		}
 
 		internal override int GetTag()

@@ -103,7 +103,7 @@ namespace org.gartenix.asndt.renravex.type
 			}
 			else
 			{
-				EncodeConstrainedLength(remain, type.LowerBound, type.ValueOrder, type.ValueBits, type.ValueOctets);
+				EncodeConstrainedLength(remain, type.LowerBound, type.ValueOrder, type.numOfBits, type.numOfOcts);
 				WriteBitStringBytes(bytes, unusedBits, bitBuffer.Align);
 			}
 		}
@@ -194,7 +194,7 @@ namespace org.gartenix.asndt.renravex.type
 			}
 			else
 			{
-				bitStringLength = (int) DecodeConstrainedLength(type.LowerBound, type.ValueOrder, type.ValueBits, type.ValueOctets);
+				bitStringLength = (int) DecodeConstrainedLength(type.LowerBound, type.ValueOrder, type.numOfBits, type.numOfOcts);
 				int byteSize2 = bitStringLength >> 3;
 				remainder = bitStringLength & 7;
 				unusedBits = remainder == 0 ? (byte) 0 : (byte)(8 - remainder);
@@ -350,7 +350,7 @@ namespace org.gartenix.asndt.renravex.type
 			{
 				if (length >= type.LowerBound && length <= type.UpperBound.Value)
 				{
-					if (type.GetExtensible())
+					if (type.IsExtensible)
 					{
 						EncodeExtensionBit(false); // not extended
 					}
@@ -365,7 +365,7 @@ namespace org.gartenix.asndt.renravex.type
 				}
 				else
 				{
-					if (type.GetExtensible())
+					if (type.IsExtensible)
 					{
 						EncodeExtensionBit(true); // extended
 					}
@@ -487,7 +487,7 @@ namespace org.gartenix.asndt.renravex.type
 		{
 			if (type.UpperBound.HasValue)
 			{
-				if (type.GetExtensible())
+				if (type.IsExtensible)
 				{
 					if (DecodeExtensionBit())
 					{
@@ -505,7 +505,7 @@ namespace org.gartenix.asndt.renravex.type
 				}
 				return DecodeFragmentedKnownMultiplierString(type, converter);
 			}
-			if (type.GetExtensible())
+			if (type.IsExtensible)
 			{
 				DecodeExtensionBit(); // skip
 			}
@@ -1069,7 +1069,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override void Decode(object composite, ExtensionAdditionGroup extensionAddition, CompositeType type, CompositeConverter converter)
 		{
-			bool[] bitmap = new bool[extensionAddition.OptionalCount];
+			bool[] bitmap = new bool[extensionAddition.optionalCount];
 			ReadGroupBitmap(extensionAddition, ref bitmap);
 
 			int optionalIndex = 0;
@@ -1209,7 +1209,7 @@ namespace org.gartenix.asndt.renravex.type
 
 			for (int index = 0; index < length; index++)
 			{
-				int j = (int) bitBuffer.ReadInt(numOfBits, bitBuffer.Align);
+				int j = (int) bitBuffer.ReadLongBits(numOfBits, bitBuffer.Align);
 				chars[index] = j;
 			}
 			string asn1TimeString = IntegerUtils.CodePointsToString(chars);
@@ -1264,7 +1264,7 @@ namespace org.gartenix.asndt.renravex.type
 						{
 							EncodeExtensionBit(false); // not extended
 						}
-						EncodeConstrainedWholeNumber(number, type.minimumLong, type.rangeCategory, type.rangeOctets, type.rangeLength);
+						EncodeConstrainedWholeNumber(number, type.minimumLong, type.rangeCategory, type.rangeOctets, type.n);
 					}
 					else
 					{
@@ -1324,12 +1324,12 @@ namespace org.gartenix.asndt.renravex.type
 						}
 						else
 						{
-							value = DecodeConstrainedWholeNumber(type.minimumLong, type.rangeCategory, type.rangeOctets, type.rangeLength);
+							value = DecodeConstrainedWholeNumber(type.minimumLong, type.rangeCategory, type.rangeOctets, type.n);
 						}
 					}
 					else
 					{
-						value = DecodeConstrainedWholeNumber(type.minimumLong, type.rangeCategory, type.rangeOctets, type.rangeLength);
+						value = DecodeConstrainedWholeNumber(type.minimumLong, type.rangeCategory, type.rangeOctets, type.n);
 					}
 				}
 				else
@@ -1373,7 +1373,7 @@ namespace org.gartenix.asndt.renravex.type
 						{
 							EncodeExtensionBit(false); // not extended
 						}
-						EncodeConstrainedBigInteger(number, type.Bmin.Value, type.rangeCategory, type.rangeOctets, type.rangeLength);
+						EncodeConstrainedBigInteger(number, type.Bmin.Value, type.rangeCategory, type.rangeOctets, type.n);
 					}
 					else
 					{
@@ -1437,12 +1437,12 @@ namespace org.gartenix.asndt.renravex.type
 						}
 						else
 						{
-							number = DecodeConstrainedBigInteger(type.Bmin.Value, type.rangeCategory, type.rangeOctets, type.rangeLength);
+							number = DecodeConstrainedBigInteger(type.Bmin.Value, type.rangeCategory, type.rangeOctets, type.n);
 						}
 					}
 					else
 					{
-						number = DecodeConstrainedBigInteger(type.Bmin.Value, type.rangeCategory, type.rangeOctets, type.rangeLength);
+						number = DecodeConstrainedBigInteger(type.Bmin.Value, type.rangeCategory, type.rangeOctets, type.n);
 					}
 				}
 				else
@@ -2296,7 +2296,7 @@ namespace org.gartenix.asndt.renravex.type
 
 			for (int index = 0; index < length; index++)
 			{
-				int j = (int) bitBuffer.ReadInt(numOfBits, bitBuffer.Align);
+				int j = (int) bitBuffer.ReadLongBits(numOfBits, bitBuffer.Align);
 				chars[index] = j;
 			}
 			string asn1TimeString = IntegerUtils.CodePointsToString(chars);

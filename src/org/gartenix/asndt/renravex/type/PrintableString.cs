@@ -20,7 +20,7 @@ namespace org.gartenix.asndt.renravex.type
 		{
 			// Installs the shared array rather than a copy, so any change to it reaches every
 			// instance.
-			set_Values(characterValues);
+			Values = characterValues;
 		}
 
 		internal override int GetTag()

@@ -62,7 +62,7 @@ namespace org.gartenix.asndt.renravex.type
 			byte[] ret = new byte[6], t;
 			int len = 0;
 
-			int f = IntegerUtils.floatToIntBits(value);
+			int f = IntegerUtils.FloatToIntBits(value);
 			int sign = ((long)((ulong)f >> 31) == 0) ? 1 : -1;
 			int e = (f >> 23) & 0xff;
 			// Normal numbers restore the hidden leading bit; subnormals are shifted left one place

@@ -47,7 +47,7 @@ namespace org.gartenix.asndt.renravex.type
 		{
 		}
 
-		public SequenceType(Component[] rootComponents)
+		public SequenceType(params Component[] rootComponents)
 		{
 			SetComponents(rootComponents);
 		}

@@ -109,7 +109,7 @@ namespace org.gartenix.asndt.renravex.type
 				{
 					FieldMatcher fieldMatcher = indexerOfLevel.fieldMatchers[i];
 					object comValue = c.getComponentObject(value, fieldMatcher.fieldIndex);
-					AsnType comType = t.GetComponents()[fieldMatcher.fieldIndex].GetActualType();
+					AsnType comType = t.GetComponents()[fieldMatcher.fieldIndex].GetAsnType();
 					AsnConverter comConv = c.getComponentConverter(fieldMatcher.fieldIndex);
 					AsnTriplet prevTriplet = errStack.PeekTriplet(fieldMatcher.compomentLevel);
 					CompositeConverter prevConv = (CompositeConverter) prevTriplet.converter;
@@ -122,7 +122,7 @@ namespace org.gartenix.asndt.renravex.type
 				}
 			}
 			object comValue0 = c.getComponentObject(value, indexerOfLevel.fieldIndex);
-			AsnType comType0 = t.GetComponents()[indexerOfLevel.fieldIndex].GetActualType();
+			AsnType comType0 = t.GetComponents()[indexerOfLevel.fieldIndex].GetAsnType();
 			AsnConverter comConv0 = c.getComponentConverter(indexerOfLevel.fieldIndex);
 			// At the last level the selected field must itself hold a type; its converter comes
 			// from containerValue if that is a converter, otherwise the type's default.

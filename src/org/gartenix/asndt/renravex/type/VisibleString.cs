@@ -16,7 +16,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// </summary>
 		public VisibleString():base(26, 126L)
 		{
-			set_Values(characterValues);
+			Values = characterValues;
 		}
 
 		internal override int GetTag()
