@@ -13,13 +13,9 @@ namespace App.Choices
         }
 
 
-        /// <summary>
-        /// The index and alternative object are both ignored, so the returned value has whatever
-        /// index and value a fresh ChoiceValue holds.
-        /// </summary>
         public override object createAlternative(int index, object alternativeObject)
         {
-            return new ChoiceValue();
+            return new ChoiceValue(index, alternativeObject);
         }
 
 

@@ -5,7 +5,7 @@ using System.Text;
 namespace org.gartenix.asndt.renravex.type
 {
     /// <summary>
-    /// BMPString uses UTF-16 text and characters up to 65535.
+    /// BMPString uses big-endian UTF-16 text and characters up to 65535.
     /// </summary>
     public class BMPString : KnownMultiplierString
     {
@@ -46,7 +46,7 @@ namespace org.gartenix.asndt.renravex.type
         {
             try {
             	// Falls back to UTF-8 if the UTF-16 lookup throws, which changes the byte layout.
-            	return Encoding.GetEncoding("utf-16").GetBytes(value);
+            	return Encoding.GetEncoding("utf-16BE").GetBytes(value);
             } catch (Exception e) {
             	return Encoding.UTF8.GetBytes(value);
             }
@@ -55,7 +55,7 @@ namespace org.gartenix.asndt.renravex.type
         internal override string DecodeText(byte[] content, int offset, int length)
         {
             try {
-                return Encoding.GetEncoding("utf-16").GetString( content, offset, length );
+                return Encoding.GetEncoding("utf-16BE").GetString( content, offset, length );
             } catch (Exception e) {
                 return Encoding.UTF8.GetString(content, offset, length);
             }

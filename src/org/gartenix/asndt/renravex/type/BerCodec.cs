@@ -44,7 +44,7 @@ namespace org.gartenix.asndt.renravex.type
         {
             byte[] bytes = converter.getBytes(type, value);
             byte unusedBits = converter.getUnusedBits(type, value);
-            if ((this.buffer.encodingRules() == 1) && (bytes.Length >= 999))
+            if ((this.buffer.encodingRules() == 1) && (bytes.Length > 999))
             {
                 encodeLength(0);
                 encodeTag(0);
@@ -170,7 +170,7 @@ namespace org.gartenix.asndt.renravex.type
         {
             string str = converter.toValue(value);
             byte[] bytes = type.EncodeText(str);
-            if (this.buffer.encodingRules() == 1 && bytes.Length >= 1000)
+            if (this.buffer.encodingRules() == 1 && bytes.Length > 1000)
             {
                 this.encodeLength(0);
                 this.encodeTag(0);
@@ -551,8 +551,10 @@ namespace org.gartenix.asndt.renravex.type
                     this.Encode(value, ext, type, converter);
                 }
             }
-            for (int index = type.GetComponents().Length - 1; index >= 0; --index)
+            int[] order = this.componentOrder(value, type, converter);
+            for (int position1 = order.Length - 1; position1 >= 0; --position1)
             {
+                int index = order[position1];
                 Component component = type.GetComponents()[index];
                 object obj = converter.getComponentObject(value, index);
                 if (obj != null)
@@ -583,6 +585,31 @@ namespace org.gartenix.asndt.renravex.type
             }
 
             this.stack.PopTriplet();
+        }
+
+        /// <summary>
+        /// The root components in the order they are written: their own order, except that CER and
+        /// DER put the components of a SET in the canonical order of their tags (X.690 9.3, 10.3).
+        /// </summary>
+        private int[] componentOrder(object value, CompositeType type, CompositeConverter converter)
+        {
+            int[] order = new int[type.GetComponents().Length];
+            long[] tags = new long[order.Length];
+            for (int index = 0; index < order.Length; ++index)
+            {
+                order[index] = index;
+                object obj = converter.getComponentObject(value, index);
+                if (obj != null)
+                {
+                    int[] tag = AsnType.DecodeTag(type.GetComponents()[index].GetAsnType().GetEncodedLength(obj, converter.getComponentConverter(index)));
+                    tags[index] = ((long)tag[0] << 32) | (long)tag[2];
+                }
+            }
+            if (type is SetType && this.buffer.encodingRules() != 0)
+            {
+                Array.Sort(tags, order);
+            }
+            return order;
         }
 
         internal override void Encode(
@@ -636,7 +663,7 @@ namespace org.gartenix.asndt.renravex.type
                 object componentObject = converter.getComponentObject(composite, component.GetIndex());
                 if (componentObject == null)
                 {
-                    if (componentObject == null)
+                    if (component.IsAbsent())
                     {
                         throw new MissingComponentException(component.GetName());
                     }
@@ -970,16 +997,42 @@ namespace org.gartenix.asndt.renravex.type
                 this.encodeTag(0);
             }
             int position = this.buffer.Position;
-            for (int index = size - 1; index >= 0; --index)
+            if (type is SetOfType && this.buffer.encodingRules() != 0)
             {
-                object componentObject = converter.getComponentObject(value, index);
-                if (componentObject != null)
+                // CER and DER put the elements of a SET OF in ascending order of their encodings
+                // (X.690 9.3, 11.6), so each element is encoded on its own first.
+                List<byte[]> encodings = new List<byte[]>(size);
+                for (int index = 0; index < size; ++index)
                 {
-                    this.stack.PushIndex(index);
-                    type.ComponentType.EncodeValue(componentObject, (Codec)this, componentConverter);
-                    int tag = this.tag;
-                    this.encodeTag(tag);
-                    this.stack.PopComponent();
+                    object componentObject = converter.getComponentObject(value, index);
+                    if (componentObject != null)
+                    {
+                        this.stack.PushIndex(index);
+                        BerCodec codec = new BerCodec(AsnBuffer.Allocate(BufferOptions.BUF_SIZE, this.buffer.encodingRules()).AutoExpand(BufferOptions.BUF_INC), this.stack);
+                        codec.Encode(componentObject, type.ComponentType, componentConverter);
+                        encodings.Add(codec.buffer.Flip().Array());
+                        this.stack.PopComponent();
+                    }
+                }
+                encodings.Sort(compareOctets);
+                for (int index = encodings.Count - 1; index >= 0; --index)
+                {
+                    this.buffer.PutBytesReversed(encodings[index], encodings[index].Length);
+                }
+            }
+            else
+            {
+                for (int index = size - 1; index >= 0; --index)
+                {
+                    object componentObject = converter.getComponentObject(value, index);
+                    if (componentObject != null)
+                    {
+                        this.stack.PushIndex(index);
+                        type.ComponentType.EncodeValue(componentObject, (Codec)this, componentConverter);
+                        int tag = this.tag;
+                        this.encodeTag(tag);
+                        this.stack.PopComponent();
+                    }
                 }
             }
             if (this.buffer.encodingRules() == 1)
@@ -991,6 +1044,22 @@ namespace org.gartenix.asndt.renravex.type
                 this.encodeLength(this.buffer.Position - position);
             }
 
+        }
+
+        /// <summary>
+        /// Compares two encodings as octet strings, the shorter padded with zero octets at its end.
+        /// </summary>
+        private static int compareOctets(byte[] a, byte[] b)
+        {
+            for (int index = 0; index < Math.Max(a.Length, b.Length); ++index)
+            {
+                int difference = (index < a.Length ? a[index] : 0) - (index < b.Length ? b[index] : 0);
+                if (difference != 0)
+                {
+                    return difference;
+                }
+            }
+            return 0;
         }
 
         internal override object Decode(ListType type, ListConverter converter)
@@ -1149,7 +1218,7 @@ namespace org.gartenix.asndt.renravex.type
               OctetStringConverter converter)
         {
             byte[] numArray = converter.toValue(value);
-            if (this.buffer.encodingRules() == 1 && numArray.Length >= 1000)
+            if (this.buffer.encodingRules() == 1 && numArray.Length > 1000)
             {
                 this.encodeLength(0);
                 this.encodeTag(0);
@@ -1265,6 +1334,7 @@ namespace org.gartenix.asndt.renravex.type
             }
 
             this.encodeLength(bytes.Length);
+            this.tag = 9;
         }
 
         internal override object Decode(RealType type, FloatConverter converter)
@@ -1284,6 +1354,7 @@ namespace org.gartenix.asndt.renravex.type
             }
 
             this.encodeLength(bytes.Length);
+            this.tag = 9;
         }
 
         internal override object Decode(RealType type, DoubleConverter converter)
