@@ -36,6 +36,7 @@ public class BerTests
             Assert.Equal(new byte[] { 1, 2, 3 }, Bytes.RoundTrip(OctetStringType.OCTETSTRING, OctetStringConverter.INSTANCE, new byte[] { 1, 2, 3 }, r, "04 03 01 02 03"));
             BitArray bits = (BitArray)Bytes.RoundTrip(new BitStringType(), BitStringConverter.INSTANCE, new BitArray(new[] { true, false, true }), r, "03 02 05 A0");
             Assert.Equal(new[] { true, false, true }, new[] { bits[0], bits[1], bits[2] });
+            Assert.Empty((BitArray)Bytes.RoundTrip(new BitStringType(), BitStringConverter.INSTANCE, new BitArray(0), r, "03 01 00"));
             Assert.Equal(new ObjectIdentifier("1.2.840.113549"), Bytes.RoundTrip(ObjectIdentifierType.OBJECT_IDENTIFIER, OIDConverter.INSTANCE, new ObjectIdentifier("1.2.840.113549"), r, "06 06 2A 86 48 86 F7 0D"));
             Assert.Equal(new ObjectIdentifier("8571.3.2"), Bytes.RoundTrip(RelativeOidType.RELATIVE_OID, OIDConverter.INSTANCE, new ObjectIdentifier("8571.3.2"), r, "0D 04 C2 7B 03 02"));
             Assert.Equal(Colour.blue, Bytes.RoundTrip(Enumerated(), new ReflectEnumeratedConverter(typeof(Colour)), Colour.blue, r, "0A 01 05"));

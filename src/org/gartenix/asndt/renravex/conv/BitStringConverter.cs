@@ -30,8 +30,8 @@ namespace org.gartenix.asndt.renravex.conv
         public byte[] getBytes(BitStringType type, Object value)
         {
             BitArray bitArray = ((BitArray)value);
-            // Rounds up to whole bytes, so 13 bits take 2 bytes.
-            byte[] bytes = new byte[((bitArray.Length - 1) / 8) + 1];
+            // Rounds up to whole bytes, so 13 bits take 2 bytes and no bits take none.
+            byte[] bytes = new byte[(bitArray.Length + 7) / 8];
             for (int i = 0; i < bitArray.Length; i++)
             {
                 int idx1 = i >> 3;

@@ -106,7 +106,8 @@ namespace org.gartenix.asndt.renravex.type {
                     if (this.bmin.HasValue) {
                         BigInteger range = this.bmax.Value - this.bmin.Value;
                         this.rangeCategory = getLenLen(range);
-                        this.rangeOctets = IntegerUtils.BigIntBitLength(range);
+                        // A single permitted value takes no bits.
+                        this.rangeOctets = range.IsZero ? 0 : IntegerUtils.BigIntBitLength(range);
                         this.n = IntegerUtils.BitsToBytes(this.rangeOctets);
                         // Extensible types keep tagIndex -1, so the fixed width is chosen only for
                         // non-extensible ranges.

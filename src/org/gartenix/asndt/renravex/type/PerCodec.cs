@@ -141,7 +141,7 @@ namespace org.gartenix.asndt.renravex.type
 				return;
 			}
 			bitBuffer.WriteBytesRange(bytes, 0, bytes.Length - 1, align);
-			bitBuffer.WriteIntBits(bytes[bytes.Length - 1] >> unusedBits, 8 - unusedBits);
+			bitBuffer.WriteInt(bytes[bytes.Length - 1] >> unusedBits, 8 - unusedBits, align);
 		}
 
 		internal override object Decode(BitStringType type, BitStringConverter converter)
@@ -248,7 +248,7 @@ namespace org.gartenix.asndt.renravex.type
 				byte byte_j = (byte)(8 - remainder);
 				data = new byte[byteSize + 1];
 				bitBuffer.ReadBytesRange(data, 0, byteSize, align);
-				data[byteSize] = (byte)(bitBuffer.ReadLongBits(remainder) << byte_j);
+				data[byteSize] = (byte)(bitBuffer.ReadLongBits(remainder, align) << byte_j);
 			}
 			return data;
 		}
@@ -378,6 +378,10 @@ namespace org.gartenix.asndt.renravex.type
 			}
 			else
 			{
+				if (type.IsExtensible)
+				{
+					EncodeExtensionBit(false); // not extended
+				}
 				EncodeFragmentedKnownMultiplierString(type, ints);
 			}
 		}
@@ -1794,6 +1798,12 @@ namespace org.gartenix.asndt.renravex.type
 		}
 		private void EncodeUnconstrainedOctetString(byte[] bytes)
 		{
+			// An empty string is a zero length; only an open type turns empty into one zero octet.
+			if (bytes.Length == 0)
+			{
+				EncodeLengthDeterminant(0);
+				return;
+			}
 			EncodeOpenBytes(bytes);
 		}
 
@@ -2455,7 +2465,7 @@ namespace org.gartenix.asndt.renravex.type
 				return 0;
 			}
 
-			int result = bitBuffer.ReadByte(align);
+			int result = (sbyte) bitBuffer.ReadByte(align);
 			for (int i = 1; i < length; i++)
 			{
 				result = ((result << 8) + (bitBuffer.ReadByte(align) & 0xFF));
@@ -2500,7 +2510,7 @@ namespace org.gartenix.asndt.renravex.type
 			}
 			else
 			{ // unaligned
-				bitBuffer.WriteIntBits((int)s, bits);
+				bitBuffer.WriteLongBits((long)s, bits);
 			}
 		}
 		private long DecodeConstrainedWholeNumber(long lowerBound, int order, int bits, int octets)
@@ -2593,7 +2603,7 @@ namespace org.gartenix.asndt.renravex.type
 			{
 				return 0L;
 			}
-			long v = bitBuffer.ReadByte(bitBuffer.Align);
+			long v = (sbyte) bitBuffer.ReadByte(bitBuffer.Align);
 			for (int i = 1; i < length; i++)
 			{
 				v = (v << 8) + (bitBuffer.ReadByte(bitBuffer.Align) & 0xFF);
@@ -2703,15 +2713,15 @@ namespace org.gartenix.asndt.renravex.type
 						int numOfBytes = (int) DecodeConstrainedWholeNumber(1L, theOrderOfDist, theNumOfBits, theNumOfOcts);
 						byte[] bytes = new byte[numOfBytes];
 						bitBuffer.ReadBytes(bytes, bitBuffer.Align);
-						if (BitConverter.IsLittleEndian)
-						{
-							Array.Reverse(bytes);
-						}
-						if (bytes[0] < 0)
+						if ((sbyte) bytes[0] < 0)
 						{
 							IntegerUtils.LogMessage("", new object[] {bytes[0]});
 							Array.Copy(bytes, 0, bytes = new byte[numOfBytes + 1], 1, numOfBytes);
 							bytes[0] = 0;
+						}
+						if (BitConverter.IsLittleEndian)
+						{
+							Array.Reverse(bytes);
 						}
 						bigInteger = new BigInteger(bytes);
 						break;
@@ -2729,7 +2739,7 @@ namespace org.gartenix.asndt.renravex.type
 					i2++;
 				}
 
-				if (bytes[0] < 0) {
+				if ((sbyte) bytes[0] < 0) {
 					IntegerUtils.LogMessage("", new object[] {bytes[0]});
 					Array.Copy(bytes, 0, bytes = new byte[checkSize + 1], 1, checkSize);
 					bytes[0] = 0;
@@ -2762,7 +2772,7 @@ namespace org.gartenix.asndt.renravex.type
 			}
 			byte[] bytes = new byte[length];
 			bitBuffer.ReadBytes(bytes, bitBuffer.Align);
-			if (bytes[0] < 0)
+			if ((sbyte) bytes[0] < 0)
 			{
 				Array.Copy(bytes, 0, bytes = new byte[length + 1], 1, length);
 				bytes[0] = 0;
