@@ -1440,13 +1440,15 @@ namespace org.gartenix.asndt.renravex.type
             }
             else
             {
+                // The raw bytes are a whole encoding: its identifier becomes the tag the caller
+                // writes, and the rest goes out as it is.
                 byte[] bytes = (byte[])value;
-                for (int index = bytes.Length - 1; index >= 0; --index)
+                BerCodec raw = new BerCodec(AsnBuffer.Wrap(bytes, this.buffer.encodingRules()), this.stack);
+                this.tag = raw.decodeTag();
+                for (int index = bytes.Length - 1; index >= raw.buffer.Position; --index)
                 {
                     this.buffer.PutByte(bytes[index]);
                 }
-
-                this.tag = 4;
             }
         }
 
@@ -1471,8 +1473,12 @@ namespace org.gartenix.asndt.renravex.type
                 byteBuffer.PutByte(content[index]);
             }
 
+            // Length and tag go into the copy, not back into the input.
+            AsnBuffer input = this.buffer;
+            this.buffer = byteBuffer;
             this.encodeLength(num1);
             this.encodeTag(tag);
+            this.buffer = input;
             byteBuffer.Reverse();
             byte[] result = new byte[byteBuffer.Position];
             Array.Copy((Array)numArray, 0, (Array)result, 0, byteBuffer.Position);
@@ -1578,7 +1584,7 @@ namespace org.gartenix.asndt.renravex.type
         {
             if ((AsnConverter)converter.actualConverters != null)
             {
-                return type.ActualType.DecodeValue(this, converter);
+                return type.ActualType.DecodeValue(this, (AsnConverter)converter.actualConverters);
             }
             throw new AsnRuntimeException("Unkonwn open type");
         }
