@@ -23,7 +23,7 @@ namespace ReferencedTypeConverters
 				case 0:
 					return referencedType.refId;
 				case 1:
-					return referencedType.name;
+					return referencedType.refName;
 			}
 			return null;
 		}
@@ -43,7 +43,7 @@ namespace ReferencedTypeConverters
 					}
 					break;
 				case 1:
-					referencedType.name = (string) obj;
+					referencedType.refName = (string) obj;
 					break;
 			}
 		}

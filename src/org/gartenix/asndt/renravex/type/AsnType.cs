@@ -630,6 +630,20 @@ namespace org.gartenix.asndt.renravex.type
 					ValueConverter            
 			};			
 
+			// The entries match the components of OctetStringInfo, and of StringInfo with the
+			// permitted alphabet last.
+			AsnConverter[] OctetStringInfoConverters = new AsnConverter[]{
+					IntegerConverter.INSTANCE,
+					IntegerConverter.INSTANCE,
+					BooleanConverter.INSTANCE
+			};
+			AsnConverter[] StringInfoConverters = new AsnConverter[]{
+					IntegerConverter.INSTANCE,
+					IntegerConverter.INSTANCE,
+					BooleanConverter.INSTANCE,
+					new ListConverter<int>(IntegerConverter.INSTANCE)
+			};
+
 			SequenceTypeConversion.SequenceTypeConverter ParsedType = new SequenceTypeConversion.SequenceTypeConverter(
 			        ParsedTypeConverters);
 
@@ -644,23 +658,26 @@ namespace org.gartenix.asndt.renravex.type
 			new AsnConverter[]{ 				
 				NullConverter.INSTANCE ,
 				NullConverter.INSTANCE ,
-				new ComponentConverters.IntegerTypeComponentConverter(),	
-				new EnumeratedTypeConversion.EnumeratedTypeConverter(),
+				new ComponentConverters.IntegerTypeComponentConverter { ComponentConverters = new AsnConverter[]{
+					BigIntegerConverter.INSTANCE, BigIntegerConverter.INSTANCE, BooleanConverter.INSTANCE } },
+				new EnumeratedTypeConversion.EnumeratedTypeConverter { ComponentConverters = new AsnConverter[]{
+					NamedNumberConversion.NamedNumberConverter.ListInstance, BooleanConverter.INSTANCE, NamedNumberConversion.NamedNumberConverter.ListInstance } },
 				NullConverter.INSTANCE ,
-				new BitStringConversion.BitStringCompositeConverter(),
-				new OctetStringConverters.OctetStringCompositeConverter(),
-				NullConverter.INSTANCE ,
-				NullConverter.INSTANCE ,
-				new NumericStringFactories.NumericStringFactory(),
-				new PrintableStringFactories.PrintableStringFactory(),
-				new VisibleStringFactories.VisibleStringFactory(),
-				new IA5StringFactories.IA5StringFactory(),
+				new BitStringConversion.BitStringCompositeConverter { ComponentConverters = new AsnConverter[]{
+					IntegerConverter.INSTANCE, IntegerConverter.INSTANCE, BooleanConverter.INSTANCE, NamedNumberConversion.NamedNumberConverter.ListInstance } },
+				new OctetStringConverters.OctetStringCompositeConverter { ComponentConverters = OctetStringInfoConverters },
 				NullConverter.INSTANCE ,
 				NullConverter.INSTANCE ,
+				new NumericStringFactories.NumericStringFactory { ComponentConverters = StringInfoConverters },
+				new PrintableStringFactories.PrintableStringFactory { ComponentConverters = StringInfoConverters },
+				new VisibleStringFactories.VisibleStringFactory { ComponentConverters = StringInfoConverters },
+				new IA5StringFactories.IA5StringFactory { ComponentConverters = StringInfoConverters },
 				NullConverter.INSTANCE ,
 				NullConverter.INSTANCE ,
-				new UniversalStringFactories.UniversalStringFactory(),
-				new BmpStringConversion.BmpStringConverter(),
+				NullConverter.INSTANCE ,
+				NullConverter.INSTANCE ,
+				new UniversalStringFactories.UniversalStringFactory { ComponentConverters = StringInfoConverters },
+				new BmpStringConversion.BmpStringConverter { ComponentConverters = StringInfoConverters },
 				NullConverter.INSTANCE ,
 				NullConverter.INSTANCE,
 				NullConverter.INSTANCE ,
@@ -677,7 +694,8 @@ namespace org.gartenix.asndt.renravex.type
 			 }),
 				new ImplicitTypeConverters.ImplicitTypeConverter(DecodeCfgConverters),
 				new ExplicitTypeConverters.ExplicitTypeConverter(DecodeCfgConverters),
-				new ReferencedTypeConverters.ReferencedTypeConverter(),
+				new ReferencedTypeConverters.ReferencedTypeConverter { ComponentConverters = new AsnConverter[]{
+					IntegerConverter.INSTANCE, StringConverter.INSTANCE } },
 				new TableConstraintOpenTypeConverters.TableConstraintOpenTypeConverter(new AsnConverter[]{
 				ValueConverter,
 				new ListConverter<FieldIndexer>(ClassMatcher)}),
