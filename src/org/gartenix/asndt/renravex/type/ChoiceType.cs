@@ -99,10 +99,10 @@ namespace org.gartenix.asndt.renravex.type {
 		
 		internal override org.gartenix.asndt.renravex.conv.AsnConverter CreateConverter(System.Collections.Generic.Dictionary<object, object> dejavu)
 		{
-			// The dictionary indexer throws KeyNotFoundException when the key is absent, so the
-			// caller must have added this type as a key beforehand. Only a null stored value leads
-			// on to building a new converter.
-			org.gartenix.asndt.renravex.conv.AsnConverter converter = (org.gartenix.asndt.renravex.conv.AsnConverter) dejavu[this];
+			// A converter already built in this pass is reused; otherwise a new one is built.
+			object found;
+			dejavu.TryGetValue(this, out found);
+			org.gartenix.asndt.renravex.conv.AsnConverter converter = (org.gartenix.asndt.renravex.conv.AsnConverter) found;
 			if (converter != null)
 			{
 				return converter;
