@@ -605,12 +605,14 @@ public class AsnProject {
 	}
 
 	public object getValue(int valueId, AsnConverter converter) {
-		ValueEntry ve = this.values[valueId];
+		ValueEntry ve;
+		this.values.TryGetValue(valueId, out ve);
 		if (ve == null) {
 			return null;
 		}
 		int typeId = ve.tid;
-		TypeEntry te = this.types[typeId];
+		TypeEntry te;
+		this.types.TryGetValue(typeId, out te);
 		if (te == null) {
 			return null;
 		}
@@ -618,12 +620,14 @@ public class AsnProject {
 	}
 
 	public List<object> getValueSet(int valueSetId, AsnConverter converter) {
-		ValueEntry ve = this.values[valueSetId];
+		ValueEntry ve;
+		this.values.TryGetValue(valueSetId, out ve);
 		if (ve == null) {
 			return null;
 		}
 		int typeId = ve.tid;
-		TypeEntry te = this.types[typeId];
+		TypeEntry te;
+		this.types.TryGetValue(typeId, out te);
 		if (te == null) {
 			return null;
 		}
@@ -633,12 +637,14 @@ public class AsnProject {
 	}
 
 	public object getObject(int objectId, AsnConverter converter) {
-		ValueEntry ve = this.values[objectId];
+		ValueEntry ve;
+		this.values.TryGetValue(objectId, out ve);
 		if (ve == null) {
 			return null;
 		}
 		int typeId = ve.tid;
-		TypeEntry te = this.types[typeId];
+		TypeEntry te;
+		this.types.TryGetValue(typeId, out te);
 		if (te == null) {
 			return null;
 		}
@@ -649,12 +655,14 @@ public class AsnProject {
 	}
 
 	public List<object> getObjectSet(int objectSetId, AsnConverter converter) {
-		ValueEntry ve = this.values[objectSetId];
+		ValueEntry ve;
+		this.values.TryGetValue(objectSetId, out ve);
 		if (ve == null) {
 			return null;
 		}
 		int typeId = ve.tid;
-		TypeEntry te = this.types[typeId];
+		TypeEntry te;
+		this.types.TryGetValue(typeId, out te);
 		if (te == null) {
 			return null;
 		}

@@ -197,8 +197,9 @@ namespace org.gartenix.asndt.renravex.type
 		internal AsnConverter GetDefaultConverter()
 		{
 			// Every call gets a fresh dejavu map, so shared or recursive types are tracked only
-			// within a single converter build.
-			return CreateConverter(new Dictionary<object,object>());
+			// within a single converter build. Values of the schema TYPE, such as the type fields
+			// of information objects, convert with CONVERTER.
+			return CreateConverter(new Dictionary<object,object> { { TYPE, CONVERTER } });
 		}
 
 		/// <summary> Clones one value.</summary>
