@@ -103,6 +103,10 @@ public class BerTests
         // A value other than the default is sent; an optional member of the group may be absent.
         CompositeValue other = new CompositeValue(new object[] { 1, true, 6, "x", 8, null });
         Bytes.RoundTrip(Sequence(), SequenceConverter(), other, DER, "30 0F 02 01 01 01 01 FF 02 01 06 0C 01 78 02 01 08");
+        // A mandatory NULL decodes to the NULL marker, so the SEQUENCE is complete.
+        SequenceType withNull = new SequenceType(new Component("z", NullType.NULL));
+        CompositeValue z = (CompositeValue)Bytes.RoundTrip(withNull, withNull.GetDefaultConverter(), new CompositeValue(new object[] { NullConverter.NULL }), DER, "30 02 05 00");
+        Assert.Same(NullConverter.NULL, z.values[0]);
     }
 
     [Fact]

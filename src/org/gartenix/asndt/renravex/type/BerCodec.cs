@@ -1148,7 +1148,7 @@ namespace org.gartenix.asndt.renravex.type
             long length = this.DecodeLength();
             if (length != 0L)
                 throw new InvalidLengthException(length);
-            return converter.toObject((object)null);
+            return converter.toObject(NullConverter.NULL);
         }
 
         internal override void Encode(

@@ -1670,7 +1670,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override object Decode(NullType type, NullConverter converter)
 		{
-			return converter.toObject(null);
+			return converter.toObject(NullConverter.NULL);
 		}
 
 		// Object identifier
