@@ -121,6 +121,13 @@ public class BerTests
         Bytes.RoundTrip(set, setConverter, value, DER, "31 06 80 01 05 81 01 FF");
         Bytes.RoundTrip(set, setConverter, value, CER, "31 80 80 01 05 81 01 FF 00 00");
 
+        // Extension additions of a SET are matched by their tags, whichever comes first.
+        set.SetExtensible(true);
+        set.SetExtensionAdditions(new ExtensionAddition[] { new ExtensionAdditionType(2, "c", new ImplicitType(0x82, IntegerType.INTEGER)), new ExtensionAdditionType(3, "d", new ImplicitType(0x83, IntegerType.INTEGER)) });
+        setConverter.ComponentConverters = new AsnConverter[] { BooleanConverter.INSTANCE, IntegerConverter.INSTANCE, IntegerConverter.INSTANCE, IntegerConverter.INSTANCE };
+        CompositeValue extended = (CompositeValue)set.Decode(Bytes.Hex("31 0C 83 01 04 80 01 05 81 01 FF 82 01 03"), BER, setConverter);
+        Assert.Equal(new object[] { true, 5, 3, 4 }, extended.values);
+
         ListConverter<int> list = new ListConverter<int>(IntegerConverter.INSTANCE);
         List<int> items = new List<int> { 256, 2, 1 };
         Assert.Equal(items, Bytes.RoundTrip(new SequenceOfType(IntegerType.INTEGER), list, items, DER, "30 0A 02 02 01 00 02 01 02 02 01 01"));

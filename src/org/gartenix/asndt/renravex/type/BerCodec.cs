@@ -870,10 +870,6 @@ namespace org.gartenix.asndt.renravex.type
 
                             return;
                         }
-                        if (extension.IsAbsent())
-                        {
-                            throw new MissingComponentException(extension.GetName());
-                        }
                         if (extension.EncodedDefault != null)
                         {
                             converter.setComponentObject(o0, extension.GetIndex(), extension.DecodeDefault(componentConverter));
