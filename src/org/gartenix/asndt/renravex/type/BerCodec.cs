@@ -593,19 +593,22 @@ namespace org.gartenix.asndt.renravex.type
         /// </summary>
         private int[] componentOrder(object value, CompositeType type, CompositeConverter converter)
         {
+            bool canonical = type is SetType && this.buffer.encodingRules() != 0;
             int[] order = new int[type.GetComponents().Length];
             long[] tags = new long[order.Length];
             for (int index = 0; index < order.Length; ++index)
             {
                 order[index] = index;
-                object obj = converter.getComponentObject(value, index);
+                object obj = canonical ? converter.getComponentObject(value, index) : null;
                 if (obj != null)
                 {
+                    // GetEncodedLength gives the tag a value is encoded with; the order is by
+                    // class, then by number.
                     int[] tag = AsnType.DecodeTag(type.GetComponents()[index].GetAsnType().GetEncodedLength(obj, converter.getComponentConverter(index)));
                     tags[index] = ((long)tag[0] << 32) | (long)tag[2];
                 }
             }
-            if (type is SetType && this.buffer.encodingRules() != 0)
+            if (canonical)
             {
                 Array.Sort(tags, order);
             }
