@@ -126,6 +126,13 @@ public class PerTests
             Assert.Equal(70000 + 3, bytes.Length);
             Assert.Equal(octets, OctetStringType.OCTETSTRING.Decode(bytes, r, OctetStringConverter.INSTANCE));
 
+            BitArray bits = new BitArray(70003);
+            bits[70002] = true;
+            byte[] bitBytes = new BitStringType().Encode(bits, r, BitStringConverter.INSTANCE);
+            Assert.Equal(0xC4, bitBytes[0]);
+            Assert.Equal(Bytes.Hex("91 73"), bitBytes[8193..8195]);
+            Assert.True(((BitArray)new BitStringType().Decode(bitBytes, r, BitStringConverter.INSTANCE))[70002]);
+
             List<int> items = new List<int>(new int[16384]);
             byte[] list = new SequenceOfType(Range(0, 1, false)).Encode(items, r, new ListConverter<int>(IntegerConverter.INSTANCE));
             Assert.Equal(Bytes.Hex("C1"), list[0..1]);
