@@ -39,6 +39,9 @@ public class BerTests
             Assert.Empty((BitArray)Bytes.RoundTrip(new BitStringType(), BitStringConverter.INSTANCE, new BitArray(0), r, "03 01 00"));
             Assert.Equal(new ObjectIdentifier("1.2.840.113549"), Bytes.RoundTrip(ObjectIdentifierType.OBJECT_IDENTIFIER, OIDConverter.INSTANCE, new ObjectIdentifier("1.2.840.113549"), r, "06 06 2A 86 48 86 F7 0D"));
             Assert.Equal(new ObjectIdentifier("8571.3.2"), Bytes.RoundTrip(RelativeOidType.RELATIVE_OID, OIDConverter.INSTANCE, new ObjectIdentifier("8571.3.2"), r, "0D 04 C2 7B 03 02"));
+            // Arcs of 2^28 take five octets each.
+            Bytes.RoundTrip(ObjectIdentifierType.OBJECT_IDENTIFIER, OIDConverter.INSTANCE, new ObjectIdentifier("1.2.268435456.268435456.268435456"), r, "06 10 2A 81 80 80 80 00 81 80 80 80 00 81 80 80 80 00");
+            Bytes.RoundTrip(RelativeOidType.RELATIVE_OID, OIDConverter.INSTANCE, new ObjectIdentifier("268435456.268435456"), r, "0D 0A 81 80 80 80 00 81 80 80 80 00");
             Assert.Equal(Colour.blue, Bytes.RoundTrip(Enumerated(), new ReflectEnumeratedConverter(typeof(Colour)), Colour.blue, r, "0A 01 05"));
             DateTime time = new DateTime(2024, 3, 5, 7, 8, 9, DateTimeKind.Utc);
             Assert.Equal(time, Bytes.RoundTrip(GeneralizedTimeType.GENERALIZED_TIME, DateConverter.INSTANCE, time, r, "18 0F 32 30 32 34 30 33 30 35 30 37 30 38 30 39 5A"));
@@ -100,9 +103,9 @@ public class BerTests
             Assert.Equal(new object[] { 1, null, 5, "x", 7, null }, back.values);
         }
         Bytes.RoundTrip(Sequence(), SequenceConverter(), value, CER, "30 80 " + content + " 00 00");
-        // A value other than the default is sent; an optional member of the group may be absent.
-        CompositeValue other = new CompositeValue(new object[] { 1, true, 6, "x", 8, null });
-        Bytes.RoundTrip(Sequence(), SequenceConverter(), other, DER, "30 0F 02 01 01 01 01 FF 02 01 06 0C 01 78 02 01 08");
+        // A value other than the default is sent; the group's members keep their order.
+        CompositeValue other = new CompositeValue(new object[] { 1, true, 6, "x", 8, false });
+        Bytes.RoundTrip(Sequence(), SequenceConverter(), other, DER, "30 12 02 01 01 01 01 FF 02 01 06 0C 01 78 02 01 08 01 01 00");
         // A mandatory NULL decodes to the NULL marker, so the SEQUENCE is complete.
         SequenceType withNull = new SequenceType(new Component("z", NullType.NULL));
         CompositeValue z = (CompositeValue)Bytes.RoundTrip(withNull, withNull.GetDefaultConverter(), new CompositeValue(new object[] { NullConverter.NULL }), DER, "30 02 05 00");
@@ -189,6 +192,25 @@ public class BerTests
         Assert.Equal(true, BooleanType.BOOLEAN.Decode(Bytes.Hex("01 01 01"), BER, BooleanConverter.INSTANCE));
         CompositeValue sequence = (CompositeValue)Sequence().Decode(Bytes.Hex("30 80 02 01 01 01 01 00 00 00"), BER, SequenceConverter());
         Assert.Equal(new object[] { 1, false, 5, null, null, null }, sequence.values);
+
+        // Local times with an offset: 12:00 at +01:30 is 10:30 UTC.
+        DateTime utc = new DateTime(2024, 1, 1, 10, 30, 0, DateTimeKind.Utc);
+        Assert.Equal(utc, GeneralizedTimeType.GENERALIZED_TIME.Decode(Bytes.Hex("18 0F 32 30 32 34 30 31 30 31 31 32 2B 30 31 33 30"), BER, DateConverter.INSTANCE));
+        Assert.Equal(utc, UTCTimeType.UTC_TIME.Decode(Bytes.Hex("17 0F 32 34 30 31 30 31 31 32 30 30 2B 30 31 33 30"), BER, DateConverter.INSTANCE));
+        // The decimal form (NR2 "1.5") reads the same whatever the current culture.
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(1.5, RealType.REAL.Decode(Bytes.Hex("09 04 02 31 2E 35"), BER, DoubleConverter.INSTANCE));
+            Assert.Equal(1.5f, RealType.REAL.Decode(Bytes.Hex("09 04 02 31 2E 35"), BER, FloatConverter.INSTANCE));
+            Assert.Equal(1.5, RealType.REAL.Decode(Bytes.Hex("04 02 31 2E 35"), EncodingRules.UNALIGNED_PACKED_ENCODING_RULES, DoubleConverter.INSTANCE));
+            Assert.Equal(1.5f, RealType.REAL.Decode(Bytes.Hex("04 02 31 2E 35"), EncodingRules.UNALIGNED_PACKED_ENCODING_RULES, FloatConverter.INSTANCE));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -25,6 +25,7 @@ public class ModuleTests
         project.addType(2, "Shape", Shape);
         project.addType(3, "Obj", Obj);
         project.addType(4, "Corner", new ReferencedType(1, "Point"));
+        project.addType(5, "Flag", BooleanType.BOOLEAN);
         project.addValue(1, 10, Point, new CompositeValue(new object[] { new BigInteger(1), null }));
         project.addValueSet(2, 11, Shape, new List<object> { new ChoiceValue(0, new BigInteger(5)), new ChoiceValue(1, new CompositeValue(new object[] { new BigInteger(2), new BigInteger(3) })) });
         project.addObject(3, 12, Obj, new CompositeValue(new object[] { new BigInteger(1), IntegerType.INTEGER }));
@@ -60,7 +61,10 @@ public class ModuleTests
         Assert.Null(project.getObjectSet(99, Obj.GetDefaultConverter()));
 
         ModuleEntry module = AsnProject.decode(metadata);
-        Assert.Equal(new[] { 1, 2, 3, 4 }, module.types.ConvertAll(t => t.id));
+        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, module.types.ConvertAll(t => t.id));
+        // The alias decodes to the shared BOOLEAN, which keeps its own name.
+        Assert.Same(BooleanType.BOOLEAN, module.types[4].type);
+        Assert.Null(BooleanType.BOOLEAN.name);
         Assert.Equal("Shape", module.types[1].name);
         Assert.Equal(AsnType.TYPE.Encode(Shape, AsnType.CONV), AsnType.TYPE.Encode(module.types[1].type, AsnType.CONV));
         Assert.Equal(1, ((ReferencedType)module.types[3].type).refId);
@@ -106,11 +110,13 @@ public class ModuleTests
     {
         ModuleStorage.ModuleData data = new ModuleStorage.ModuleData();
         data.Types.Add(new NamedValueModel.NamedValue(1, "Point", Point));
+        data.Types.Add(new NamedValueModel.NamedValue(2, "Flag", BooleanType.BOOLEAN));
         data.Values.Add(new EncodedValueModel.EncodedValue(1, 10, Point, new CompositeValue(new object[] { new BigInteger(1), new BigInteger(2) })));
         byte[] bytes = ModuleStorage.ModuleData.Schema.Encode(data, ModuleStorage.ModuleData.Converter);
 
         ModuleStorage.ModuleData back = AsnModule.DeserializeModuleData(bytes);
         Assert.Equal("Point", back.Types[0].Name);
+        Assert.Null(back.Types[1].Type.name);
         Assert.Equal(AsnType.TYPE.Encode(Point, AsnType.CONV), AsnType.TYPE.Encode(back.Types[0].Type, AsnType.CONV));
         Assert.Equal(new[] { 1, 10 }, new[] { back.Values[0].Number, back.Values[0].Scale });
         Assert.Equal(Point.Encode(new CompositeValue(new object[] { new BigInteger(1), new BigInteger(2) }), Point.GetDefaultConverter()), back.Values[0].EncodedBytes);

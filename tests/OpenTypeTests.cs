@@ -49,6 +49,22 @@ public class OpenTypeTests
             Assert.Equal(true, boolean.values[1]);
             Assert.Throws<NoSuchInformationObjectException>(() => Container().Encode(new CompositeValue(new object[] { 3, true }), r, ContainerConverter(true)));
         }
+
+        // The type field may sit in a nested SEQUENCE of the object: OBJ.&inner.&Type.
+        TableConstraintOpenType nested = new TableConstraintOpenType
+        {
+            ObjectType = new SequenceType(new Component("id", IntegerType.INTEGER), new Component("inner", new SequenceType(new Component("Type", AsnType.TYPE)))),
+            Indexers = new[] {
+                new FieldIndexer { fieldIndex = 1, fieldMatchers = new[] { new FieldMatcher { fieldIndex = 0, compomentIndex = 0, compomentLevel = 0 } } },
+                new FieldIndexer { fieldIndex = 0 } }
+        };
+        CompositeConverter innerConverter = new App.Composites.DefaultCompositeConverter(new[] { AsnType.CONV });
+        List<object> objects = new List<object> {
+            new CompositeValue(new object[] { 1, new CompositeValue(new object[] { IntegerType.INTEGER }) }),
+            new CompositeValue(new object[] { 2, new CompositeValue(new object[] { BooleanType.BOOLEAN }) }) };
+        OpenValueConverter open = new OpenValueConverter(objects, new App.Composites.DefaultCompositeConverter(new AsnConverter[] { IntegerConverter.INSTANCE, innerConverter }), new object[] { IntegerConverter.INSTANCE, BooleanConverter.INSTANCE });
+        SequenceType container = new SequenceType(new Component("id", IntegerType.INTEGER), new Component("value", nested));
+        Bytes.RoundTrip(container, new App.Composites.DefaultCompositeConverter(new AsnConverter[] { IntegerConverter.INSTANCE, open }), new CompositeValue(new object[] { 1, 300 }), 0, integerBytes[0]);
     }
 
     [Fact]
@@ -73,5 +89,13 @@ public class OpenTypeTests
         {
             Assert.Equal(5, Bytes.RoundTrip(open, converter, 5, r, bytes[r]));
         }
+        // As an extension addition it is read from the addition's own buffer, which starts
+        // further on: SEQUENCE { a BOOLEAN, ..., b open type of BOOLEAN }.
+        SequenceType extended = new SequenceType(new Component("a", BooleanType.BOOLEAN));
+        extended.SetExtensible(true);
+        extended.SetExtensionAdditions(new ExtensionAddition[] { new ExtensionAdditionType(1, "b", new TypeConstraintOpenType { ActualType = BooleanType.BOOLEAN }) });
+        CompositeConverter extendedConverter = new App.Composites.DefaultCompositeConverter(new AsnConverter[] { BooleanConverter.INSTANCE, new OpenValueConverter(null, null, BooleanConverter.INSTANCE) });
+        CompositeValue back = (CompositeValue)Bytes.RoundTrip(extended, extendedConverter, new CompositeValue(new object[] { true, false }), 3, "C0 40 80 40 00");
+        Assert.Equal(false, back.values[1]);
     }
 }

@@ -61,6 +61,7 @@ public class PerTests
         Assert.Equal(-0.5f, Bytes.RoundTrip(RealType.REAL, FloatConverter.INSTANCE, -0.5f, APER, "03 C0 FF 01"));
         Both(ObjectIdentifierType.OBJECT_IDENTIFIER, OIDConverter.INSTANCE, new ObjectIdentifier("1.2.840.113549"), "06 2A 86 48 86 F7 0D", "06 2A 86 48 86 F7 0D");
         Both(RelativeOidType.RELATIVE_OID, OIDConverter.INSTANCE, new ObjectIdentifier("8571.3.2"), "04 C2 7B 03 02", "04 C2 7B 03 02");
+        Bytes.RoundTrip(RelativeOidType.RELATIVE_OID, OIDConverter.INSTANCE, new ObjectIdentifier("268435456.268435456"), UPER, "0A 81 80 80 80 00 81 80 80 80 00");
         Both(UTF8String.UTF8STRING, StringConverter.INSTANCE, "Ab", "02 41 62", "02 41 62");
         Both(GeneralString.GENERAL_STRING, StringConverter.INSTANCE, "Ab", "02 41 62", "02 41 62");
         Both(new BMPString(), StringConverter.INSTANCE, "Ab", "02 00 41 00 62", "02 00 41 00 62");

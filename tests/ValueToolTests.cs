@@ -82,6 +82,7 @@ public class ValueToolTests
         Assert.True(point.Equals(new Point { x = 3, b = true }, new CompositeValue(new object[] { new BigInteger(3), true }), reflect, point.GetDefaultConverter()));
         Assert.False(point.Equals(new Point { x = 3, b = false }, new CompositeValue(new object[] { new BigInteger(3), true }), reflect, point.GetDefaultConverter()));
         Assert.True(BerTests.Enumerated().Equals(BerTests.Colour.blue, 2, new ReflectEnumeratedConverter(typeof(BerTests.Colour)), EnumeratedConverter.CONVERTER));
+        Assert.True(new ChoiceValue(0, 5).equals(new ChoiceValue(0, 5)));
     }
 
     [Fact]

@@ -79,7 +79,8 @@ namespace org.gartenix.asndt.renravex.type
         /// </summary>
         protected static byte[] unsignedint2bytes(uint number)
         {
-            int numOfBytes = IntegerUtils.numOfOcts(number);
+            // numOfOcts counts the octets of number - 1, so it is asked for number + 1.
+            int numOfBytes = IntegerUtils.numOfOcts(number + 1);
             byte[] bytes = new byte[numOfBytes];
             for (int i = numOfBytes - 1; i >= 0; --i)
             {
@@ -103,7 +104,7 @@ namespace org.gartenix.asndt.renravex.type
 
         protected static byte[] unsignedlong2bytes(ulong number)
         {
-            int numOfBytes = IntegerUtils.numOfOcts(number);
+            int numOfBytes = IntegerUtils.numOfOcts(number + 1);
             byte[] bytes = new byte[numOfBytes];
             for (int i = numOfBytes - 1; i >= 0; --i)
             {
@@ -137,13 +138,12 @@ namespace org.gartenix.asndt.renravex.type
             int pos = buffer.Length;
             buffer[--pos] = (byte) (value & 0x7f);
 
-            // The shift is arithmetic, so a negative value stays negative, never reaches zero, and
-            // makes the loop run past the start of the 5-byte buffer.
-            value >>= 7;
+            // The shift is unsigned, so a value with its top bit set takes five groups.
+            value >>>= 7;
             while (value != 0)
             {
                 buffer[--pos] = ((byte) ((value & 0x7f) | 0x80));
-                value >>= 7;
+                value >>>= 7;
             }
             byte[] retVal = new byte[buffer.Length - pos];
             global::System.Array.Copy(buffer, pos, retVal, 0, buffer.Length - pos);
@@ -347,7 +347,7 @@ namespace org.gartenix.asndt.renravex.type
 
         /// <summary>
         /// Counts shifts until the value reaches zero, with a minimum of 1. For example, 5 gives 3.
-        /// A negative value never shifts to zero, so the loop does not end.
+        /// A negative value shifts down to -1 instead, where the count stops too.
         /// </summary>
         internal static int CountBigIntBits(global::System.Numerics.BigInteger value)
         {
@@ -359,7 +359,7 @@ namespace org.gartenix.asndt.renravex.type
                 shifted = value >> 1;
                 value = shifted;
 
-            } while (!global::System.Numerics.BigInteger.Zero.Equals(shifted));
+            } while (!global::System.Numerics.BigInteger.Zero.Equals(shifted) && !global::System.Numerics.BigInteger.MinusOne.Equals(shifted));
 
             return count;
         }

@@ -468,7 +468,7 @@ namespace org.gartenix.asndt.renravex.type
             for (int i = 0; i < list.Count; i++)
             {
                 Object val = list[i];
-                expandObject(val, tdf.Type, converter, expanded);
+                list[i] = expandObject(val, tdf.Type, converter, expanded);
             }
             return list;
         }

@@ -672,7 +672,7 @@ public class AsnProject {
 		Dictionary<object, object> dejavu = new Dictionary<object, object>();
 		for (int i = 0; i < os.Count; i++) {
 			object o = os[i];
-			this.linkTypeHierarchy(o, te.type, converter, dejavu);
+			os[i] = this.linkTypeHierarchy(o, te.type, converter, dejavu);
 		}
 		return os;
 	}

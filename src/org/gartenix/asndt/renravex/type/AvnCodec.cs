@@ -373,6 +373,9 @@ namespace org.gartenix.asndt.renravex.type
                 }
                 catch (Exception)
                 {
+                    // The failed attempt's push and step-in are undone.
+                    stack.stepout();
+                    stack.pop();
                 }
             }
             if (type.Extensible && type.ExtensionAlternatives != null)
@@ -393,6 +396,8 @@ namespace org.gartenix.asndt.renravex.type
                     }
                     catch (Exception)
                     {
+                        stack.stepout();
+                        stack.pop();
                     }
                 }
             }
@@ -767,7 +772,14 @@ namespace org.gartenix.asndt.renravex.type
 
         internal override void encode(object value, RealType type, org.gartenix.asndt.renravex.conv.FloatConverter converter)
         {
-            Write(FormatRealAsScientific(converter.toValue(value)));
+            float number = converter.toValue(value);
+            // The double form quotes NaN and the infinities, as the decoder expects.
+            if (float.IsNaN(number) || float.IsInfinity(number))
+            {
+                encode((double)number, type, org.gartenix.asndt.renravex.conv.DoubleConverter.INSTANCE);
+                return;
+            }
+            Write(FormatRealAsScientific(number));
         }
 
         internal override object decode(RealType type, org.gartenix.asndt.renravex.conv.FloatConverter converter)
@@ -797,7 +809,9 @@ namespace org.gartenix.asndt.renravex.type
                 WriteQuoted("-INF");
                 return;
             }
-            Write(FormatRealAsScientific(number));
+            // A double that needs more than 15 significant digits takes its shortest exact form.
+            string text = FormatRealAsScientific(number);
+            Write(double.Parse(text, CultureInfo.InvariantCulture) == number ? text : number.ToString("R", CultureInfo.InvariantCulture).Replace("E+", "E"));
         }
 
         internal override object decode(RealType type, org.gartenix.asndt.renravex.conv.DoubleConverter converter)
@@ -1520,9 +1534,8 @@ namespace org.gartenix.asndt.renravex.type
 
         private string FormatRealAsScientific(double value)
         {
-            // Up to 17 significant fraction digits are kept so that a double round-trips, and the
-            // '+' in the exponent is dropped. For example, 1500 becomes "1.5E3" and 0.25 becomes
-            // "2.5E-1".
+            // The custom format keeps at most 15 significant digits, and the '+' in the exponent is
+            // dropped. For example, 1500 becomes "1.5E3" and 0.25 becomes "2.5E-1".
             return value.ToString("0.#################E+0", CultureInfo.InvariantCulture).Replace("E+", "E");
         }
 

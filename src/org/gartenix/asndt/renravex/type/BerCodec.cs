@@ -660,7 +660,8 @@ namespace org.gartenix.asndt.renravex.type
               CompositeType type,
               CompositeConverter converter)
         {
-            for (int index = 0; index < extensionAddition.GetExtensionAdditions().Length; ++index)
+            // The buffer is written backwards, so the last member goes first.
+            for (int index = extensionAddition.GetExtensionAdditions().Length - 1; index >= 0; --index)
             {
                 ExtensionAdditionType component = extensionAddition.GetExtensionAdditions()[index];
                 object componentObject = converter.getComponentObject(composite, component.GetIndex());
@@ -1379,7 +1380,7 @@ namespace org.gartenix.asndt.renravex.type
               OIDConverter converter)
         {
             int[] numArray1 = converter.toValue(value);
-            byte[] numArray2 = new byte[numArray1.Length * 3];
+            byte[] numArray2 = new byte[numArray1.Length * 5];
             int sourceIndex = 0;
             for (int index = 0; index < numArray1.Length; ++index)
             {
@@ -1923,7 +1924,7 @@ namespace org.gartenix.asndt.renravex.type
             {
                 byte[] content;
                 this.buffer.GetBytes(content = new byte[length - 1]);
-                return float.Parse(this.BytesToString(content).Trim());
+                return float.Parse(this.BytesToString(content).Trim(), System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -2002,7 +2003,7 @@ namespace org.gartenix.asndt.renravex.type
             {
                 byte[] content;
                 this.buffer.GetBytes(content = new byte[length - 1]);
-                return double.Parse(this.BytesToString(content).Trim());
+                return double.Parse(this.BytesToString(content).Trim(), System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 

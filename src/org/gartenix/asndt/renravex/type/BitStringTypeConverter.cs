@@ -55,8 +55,7 @@ namespace org.gartenix.asndt.renravex.type {
 				break;
 			case namedBitsIndex:
 				List<NamedNumber> namedNumbers = (List<NamedNumber>)componentObject;
-				// A null list throws here, unlike the getter, which tolerates a null array.
-				AObitstring.NamedBits = namedNumbers.ToArray ();
+				AObitstring.NamedBits = (namedNumbers == null) ? null : namedNumbers.ToArray ();
 				break;
 			}
 		}

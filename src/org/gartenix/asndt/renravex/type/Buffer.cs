@@ -3,8 +3,8 @@ using System;
 namespace org.gartenix.asndt.renravex.type
 {
     /// <summary>
-    /// The position is relative to _offset. Position returns _offset + _position, but its setter
-    /// stores the raw value and checks it against _limit only.
+    /// The position is relative to _offset. Position returns _offset + _position, and its setter
+    /// takes the same form back, so a position read can be assigned again.
     /// </summary>
     public abstract class AsnBuffer : IntegerUtils
     {
@@ -89,7 +89,7 @@ namespace org.gartenix.asndt.renravex.type
         {
             set
             {
-                int newPosition = value;
+                int newPosition = value - _offset;
                 if (newPosition > _limit || newPosition < 0)
                 {
                     throw new System.ArgumentOutOfRangeException(SecureResources.ResourceStrings.GetResourceString(544013015 << 4 ^ 114270518), newPosition, SecureResources.ResourceStrings.GetResourceString(~2015410193 ^ -2015409266));

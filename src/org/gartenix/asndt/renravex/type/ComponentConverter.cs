@@ -21,14 +21,14 @@ namespace org.gartenix.asndt.renravex.type {
 			Component component = (Component)value;
 			switch (index) {
 			case nameIndex:
-				return component.Name;
+				return component.GetName();
 			case typeIndex:
-				return component.Type;
+				return component.GetAsnType();
 			case optionalIndex:
-				return component.Optional;
+				return component.GetOptional();
 			case defvalIndex:
 				// The default value is passed as raw bytes, not decoded, and may be null.
-				return component.defval;
+				return component.EncodedDefault;
 			default:
 				return null;
 			}
@@ -38,18 +38,18 @@ namespace org.gartenix.asndt.renravex.type {
 			Component componentType = (Component)value;
 			switch (index) {
 			case nameIndex:
-				componentType.Name = (string)componentObject;
+				componentType.SetName((string)componentObject);
 				break;
 			case typeIndex:
-				componentType.Type = (AsnType)componentObject;
+				componentType.SetAsnType((AsnType)componentObject);
 				break;
 			case optionalIndex:
 				// Name, type and default value accept null, but a null optional flag throws here.
-				componentType.Optional = ((bool?)componentObject).Value;
+				componentType.SetOptional(((bool?)componentObject).Value);
 				break;
 			case defvalIndex:
 				byte[] defval = (byte[])componentObject;
-				componentType.defval = defval;
+				componentType.EncodedDefault = defval;
 				break;
 			}
 		}

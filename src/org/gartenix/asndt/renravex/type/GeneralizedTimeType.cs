@@ -236,10 +236,10 @@ namespace org.gartenix.asndt.renravex.type {
                 if (chars.Length > pos) {
                     throw new InvalidValueException("invalid GeneralizedTime:" + chars);
                 }
-                // The offset is added to the parsed fields as given, e.g. "2000010112+0130" yields
-                // 13:30 UTC.
+                // The fields are local time ahead of UTC by the offset, e.g. "2000010112+0130"
+                // yields 10:30 UTC.
                 DateTime date = new DateTime(year, month, day, hour, minute, second, millisecond, DateTimeKind.Utc);
-                date = date.Add(new TimeSpan(differHour, differMinute, 0));
+                date = date.Subtract(new TimeSpan(differHour, differMinute, 0));
                 return date;
             } catch (Exception) {
                 throw new InvalidValueException("invalid GeneralizedTime:" + chars);

@@ -37,11 +37,11 @@ namespace org.gartenix.asndt.renravex.type {
 			IntegerType integerType = (IntegerType)value;
 			switch (index) {
 			case bminIndex:
-				// A direct unboxing cast: a null or a non-BigInteger object throws.
-				integerType.Bmin = (BigInteger)componentObject;
+				// A null bound leaves that side unbounded.
+				integerType.Bmin = (BigInteger?)componentObject;
 				break;
 			case bmaxIndex:
-				integerType.Bmax = (BigInteger)componentObject;
+				integerType.Bmax = (BigInteger?)componentObject;
 				break;
 			case extensibleIndex:
 				integerType.Extensible = ((bool?)componentObject).Value;

@@ -727,7 +727,9 @@ public class JerCodec : Codec
         }
         else
         {
-            Write(FormatRealAsScientific(actual));
+            // A double that needs more than 15 significant digits takes its shortest exact form.
+            string text = FormatRealAsScientific(actual);
+            Write(double.Parse(text, CultureInfo.InvariantCulture) == actual ? text : actual.ToString("R", CultureInfo.InvariantCulture).Replace("E+", "E"));
         }
     }
 
@@ -785,9 +787,9 @@ public class JerCodec : Codec
         ResolvedActualType actual = type.resolveActualType(stack, converter);
         if (actual != null)
         {
-            return decode(actual.ActualType, actual.ActualConverter);
+            return actual.ActualType.Decode(this, actual.ActualConverter);
         }
-        return decode(OctetStringType.OCTETSTRING, OctetStringConverter.INSTANCE);
+        return OctetStringType.OCTETSTRING.Decode(this, OctetStringConverter.INSTANCE);
     }
 
     /// <summary>
@@ -849,9 +851,9 @@ public class JerCodec : Codec
             ? converter.actualConverters[0] : null;
         if (actualConverter != null)
         {
-            return decode(type.ActualType, actualConverter);
+            return type.ActualType.Decode(this, actualConverter);
         }
-        return decode(OctetStringType.OCTETSTRING, OctetStringConverter.INSTANCE);
+        return OctetStringType.OCTETSTRING.Decode(this, OctetStringConverter.INSTANCE);
     }
 
     internal override void encode(object value, UTCTimeType type, DateConverter converter)
@@ -1301,7 +1303,7 @@ public class JerCodec : Codec
     }
 
     /// <summary>
-    /// Up to 17 fractional digits, enough to round-trip a double. The "E+" marker is reduced to
+    /// At most 15 significant digits, which the custom format keeps. The "E+" marker is reduced to
     /// "E", so 1500 becomes 1.5E3 and 0.015 becomes 1.5E-2.
     /// </summary>
     private string FormatRealAsScientific(double value)

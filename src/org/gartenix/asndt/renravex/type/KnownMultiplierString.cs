@@ -171,7 +171,7 @@ namespace org.gartenix.asndt.renravex.type
             if (extensible) {
                 str += ",...";
             }
-            str += ")";
+            str += "))";
             if (values != null) {
                 str += " (";
                 // Values are concatenated with no separator.

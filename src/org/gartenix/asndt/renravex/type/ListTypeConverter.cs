@@ -44,8 +44,8 @@ namespace org.gartenix.asndt.renravex.type
 
         /// <summary>
         /// Each cast needs a matching runtime type: int for the bounds, bool for the flag, string
-        /// for the name and AsnType for the component type. A null value for index 0 to 2 throws
-        /// when it is unboxed.
+        /// for the name and AsnType for the component type. A null value for index 0 or 2 throws
+        /// when it is unboxed; a null upper bound means none.
         /// </summary>
         public override void setComponentObject(object value, int index,
                 object componentObject)
@@ -57,7 +57,7 @@ namespace org.gartenix.asndt.renravex.type
                     type.Lmin = (int)componentObject;
                     return;
                 case lmaxIndex:
-                    type.Lmax = (int)componentObject;
+                    type.Lmax = (int?)componentObject;
                     return;
                 case extensibleIndex:
                     type.Extensible = (bool)componentObject;

@@ -239,8 +239,10 @@ internal class TypeEntryConverter : CompositeConverter {
 				break;
 			case typeIndex:
 				typeEntry.type = (AsnType) componentObject;
-				// Depends on name being set first, so name must precede type in component order.
-				typeEntry.type.name = typeEntry.name;
+				// Depends on name being set first, so name must precede type in component order. A
+				// shared instance, the one every BOOLEAN or REAL decodes to, keeps its own name.
+				if (((ChoiceConverter) AsnType.CONVERTER).createAlternative(typeEntry.type.GetTag(), null) != typeEntry.type)
+					typeEntry.type.name = typeEntry.name;
 				break;
 		}
 	}

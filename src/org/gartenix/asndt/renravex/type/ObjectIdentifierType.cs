@@ -46,9 +46,8 @@ namespace org.gartenix.asndt.renravex.type
 		/// </summary>
 		internal byte[] EncodeArcs(int[] a)
 		{
-			// Sized at three bytes per arc and trimmed at the end; a single arc that needs more
-			// than three groups can overrun this buffer.
-			byte[] ret = new byte[a.Length * 3], t;
+			// Sized at five bytes per arc, the most a 32-bit arc takes, and trimmed at the end.
+			byte[] ret = new byte[a.Length * 5], t;
 			int offset = 0;
 			t = IntegerUtils.unsignint2seplets(a[0] * 40 + a[1]);
 			Array.Copy(t, 0, ret, offset, t.Length);

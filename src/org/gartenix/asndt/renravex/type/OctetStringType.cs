@@ -136,7 +136,7 @@ namespace org.gartenix.asndt.renravex.type
 			return writer;
 		}
 
-		public String toString()
+		public override String ToString()
 		{
 			String ret = "OCTET STRING";
 			// Bounds appear only when an upper bound is set, so the "MAX" branch below never

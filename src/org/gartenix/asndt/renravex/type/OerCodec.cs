@@ -1319,13 +1319,21 @@ namespace org.gartenix.asndt.renravex.type
                 {
                     return float.NegativeInfinity;
                 }
+                if (first == 0x42)
+                {
+                    return float.NaN;
+                }
+                if (first == 0x43)
+                {
+                    return -0.0f;
+                }
             }
 
             if ((first & 0x80) == 0)
             {
                 byte[] chars = new byte[length - 1];
                 _.getBytes(chars);
-                return float.Parse(Encoding.ASCII.GetString(chars).Trim());
+                return float.Parse(Encoding.ASCII.GetString(chars).Trim(), System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return (float)decodeBinaryReal(first, length, true);
@@ -1349,13 +1357,21 @@ namespace org.gartenix.asndt.renravex.type
                 {
                     return double.NegativeInfinity;
                 }
+                if (first == 0x42)
+                {
+                    return double.NaN;
+                }
+                if (first == 0x43)
+                {
+                    return -0.0;
+                }
             }
 
             if ((first & 0x80) == 0)
             {
                 byte[] chars = new byte[length - 1];
                 _.getBytes(chars);
-                return double.Parse(Encoding.ASCII.GetString(chars).Trim());
+                return double.Parse(Encoding.ASCII.GetString(chars).Trim(), System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return decodeBinaryReal(first, length, false);

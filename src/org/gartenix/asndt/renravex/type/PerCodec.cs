@@ -1996,7 +1996,7 @@ namespace org.gartenix.asndt.renravex.type
 			{ // IA5
 				byte[] data = new byte[length - 1];
 				bitBuffer.ReadBytes(data, align);
-				return float.Parse(Encoding.UTF8.GetString(data, 0, data.Length).Trim());
+				return float.Parse(Encoding.UTF8.GetString(data, 0, data.Length).Trim(), System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 
@@ -2110,7 +2110,7 @@ namespace org.gartenix.asndt.renravex.type
 			{ // IA5
 				byte[] data = new byte[length - 1];
 				bitBuffer.ReadBytes(data, align);
-				return double.Parse(Encoding.UTF8.GetString(data, 0, data.Length).Trim());
+				return double.Parse(Encoding.UTF8.GetString(data, 0, data.Length).Trim(), System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 

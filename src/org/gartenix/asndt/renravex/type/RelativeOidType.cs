@@ -45,7 +45,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// </summary>
 		internal byte[] EncodeArcs(int[] a)
 		{
-			byte[] ret = new byte[a.Length * 3];
+			byte[] ret = new byte[a.Length * 5];
 			int offset = 0;
 			for (int i = 0; i < a.Length; i++)
 			{

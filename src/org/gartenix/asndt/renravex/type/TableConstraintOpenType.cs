@@ -152,11 +152,9 @@ namespace org.gartenix.asndt.renravex.type
 				{
 					CompositeType ct = (CompositeType) comType0;
 					CompositeConverter cc = (CompositeConverter) comConv0;
-					// A nested composite's result is not returned; this path always ends in false
-					// even when action has run.
-					decode(errStack, containerValue, comValue0, ct, cc, indexers, indexersIndex, action);
+					return decode(errStack, containerValue, comValue0, ct, cc, indexers, indexersIndex, action);
 				}
-				else if (comType0 is SequenceOfType)
+				else if (comType0 is ListType)
 				{
 					// For a list, each element is tried in turn with its own per-element converter
 					// slot, and the first match wins.

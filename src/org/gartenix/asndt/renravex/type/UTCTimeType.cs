@@ -172,9 +172,9 @@ namespace org.gartenix.asndt.renravex.type
 					throw new InvalidValueException("..chars:" + v);
 				}
 				DateTime cal = new DateTime(year, month, date, hour, minute, second, 0, DateTimeKind.Utc);
-				// Adds the offset to the parsed time as given, e.g. "2401011200+0130" gives 13:30
+				// Takes the offset away from the local time, e.g. "2401011200+0130" gives 10:30
 				// UTC.
-				cal = cal.Add(new TimeSpan(offsetHour, offsetMin, 0));
+				cal = cal.Subtract(new TimeSpan(offsetHour, offsetMin, 0));
 				return cal;
 			}
 			catch (Exception)

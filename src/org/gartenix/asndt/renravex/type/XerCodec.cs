@@ -462,7 +462,7 @@ namespace org.gartenix.asndt.renravex.type
             // Whitespace inside the hex text is allowed and removed. An odd count of remaining
             // digits cannot form whole bytes and is rejected.
             string content = RemoveWhitespace(SafeReadCharacters());
-            if (content.Length % 2 != 0) { throw new AsnLicenseException("Invalid hstring: " + content); }
+            if (content.Length % 2 != 0) { throw new InvalidValueException("Invalid hstring: " + content); }
             byte[] bytes = new byte[content.Length / 2];
             for (int i = 0; i < bytes.Length; i++)
             {
@@ -499,7 +499,9 @@ namespace org.gartenix.asndt.renravex.type
             if (double.IsNaN(realValue)) { SafeWriteCharacters("NaN"); return; }
             if (double.IsPositiveInfinity(realValue)) { SafeWriteCharacters("INF"); return; }
             if (double.IsNegativeInfinity(realValue)) { SafeWriteCharacters("-INF"); return; }
-            SafeWriteCharacters(FormatRealAsScientific(realValue));
+            // A double that needs more than 15 significant digits takes its shortest exact form.
+            string text = FormatRealAsScientific(realValue);
+            SafeWriteCharacters(double.Parse(text, System.Globalization.CultureInfo.InvariantCulture) == realValue ? text : realValue.ToString("R", System.Globalization.CultureInfo.InvariantCulture).Replace("E+", "E"));
         }
 
         internal override object decode(RealType type, DoubleConverter converter)
@@ -1007,9 +1009,8 @@ namespace org.gartenix.asndt.renravex.type
 
         private string FormatRealAsScientific(double value)
         {
-            // Up to 17 fraction digits keep enough precision for a double to round-trip. "E+"
-            // becomes "E" so positive exponents have no sign. Example: 1234.5 gives "1.2345E3" and
-            // 0.01 gives "1E-2".
+            // The custom format keeps at most 15 significant digits. "E+" becomes "E" so positive
+            // exponents have no sign. Example: 1234.5 gives "1.2345E3" and 0.01 gives "1E-2".
             return value.ToString("0.#################E+0", System.Globalization.CultureInfo.InvariantCulture).Replace("E+", "E");
         }
 
@@ -1027,6 +1028,7 @@ namespace org.gartenix.asndt.renravex.type
         private sealed class BufferTextWriter : TextWriter
         {
             private readonly AsnBuffer buffer;
+            private char highSurrogate;
 
             internal BufferTextWriter(AsnBuffer buffer)
             {
@@ -1040,9 +1042,16 @@ namespace org.gartenix.asndt.renravex.type
 
             public override void Write(char value)
             {
-                // Single characters are encoded through Write(string). A surrogate half written
-                // alone would not encode as a full character.
-                Write(value.ToString());
+                // Single characters are encoded through Write(string). A high surrogate waits for
+                // its low half, so the pair is encoded as one character.
+                if (char.IsHighSurrogate(value))
+                {
+                    highSurrogate = value;
+                    return;
+                }
+                string text = highSurrogate == '\0' ? value.ToString() : new string(new[] { highSurrogate, value });
+                highSurrogate = '\0';
+                Write(text);
             }
 
             public override void Write(string value)

@@ -44,9 +44,7 @@ namespace org.gartenix.asndt.renravex.value
 				}
 				else
 				{
-					// Compares references, so separately built values with equal content are
-					// unequal.
-					return value == choiceValue.value;
+					return value.Equals(choiceValue.value);
 				}
 			}
 			

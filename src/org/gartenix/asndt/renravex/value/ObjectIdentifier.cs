@@ -10,8 +10,8 @@ namespace org.gartenix.asndt.renravex.value
         public readonly int[] ids;
         
         /// <summary>
-        /// Accepts either "{1 2 3}" with single spaces or dotted "1.2.3"; a double space yields an
-        /// empty part and Int32.Parse throws FormatException.
+        /// Accepts either "{1 2 3}" with single spaces, "{}" with no arcs, or dotted "1.2.3"; a
+        /// double space yields an empty part and Int32.Parse throws FormatException.
         /// </summary>
         public ObjectIdentifier(String oid)
         {
@@ -21,7 +21,7 @@ namespace org.gartenix.asndt.renravex.value
                 && oid.EndsWith("}", StringComparison.Ordinal))
             {
                 oid = oid.Substring(1, oid.Length - 2).Trim();
-                split = oid.Split(' ');
+                split = oid.Length == 0 ? new String[0] : oid.Split(' ');
             }
             else
             {
