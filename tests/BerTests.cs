@@ -33,6 +33,8 @@ public class BerTests
             Assert.Equal(-0.5f, Bytes.RoundTrip(RealType.REAL, FloatConverter.INSTANCE, -0.5f, r, "09 03 C0 FF 01"));
             Assert.Equal(0.0, Bytes.RoundTrip(RealType.REAL, DoubleConverter.INSTANCE, 0.0, r, "09 00"));
             Assert.Equal(double.NegativeInfinity, Bytes.RoundTrip(RealType.REAL, DoubleConverter.INSTANCE, double.NegativeInfinity, r, "09 01 41"));
+            Assert.Equal(double.NaN, Bytes.RoundTrip(RealType.REAL, DoubleConverter.INSTANCE, double.NaN, r, "09 01 42"));
+            Assert.Equal(float.NaN, Bytes.RoundTrip(RealType.REAL, FloatConverter.INSTANCE, float.NaN, r, "09 01 42"));
             Assert.Equal(new byte[] { 1, 2, 3 }, Bytes.RoundTrip(OctetStringType.OCTETSTRING, OctetStringConverter.INSTANCE, new byte[] { 1, 2, 3 }, r, "04 03 01 02 03"));
             BitArray bits = (BitArray)Bytes.RoundTrip(new BitStringType(), BitStringConverter.INSTANCE, new BitArray(new[] { true, false, true }), r, "03 02 05 A0");
             Assert.Equal(new[] { true, false, true }, new[] { bits[0], bits[1], bits[2] });

@@ -59,6 +59,8 @@ public class PerTests
         Both(NullType.NULL, NullConverter.INSTANCE, null, "00", "00");
         Assert.Equal(1.5, Bytes.RoundTrip(RealType.REAL, DoubleConverter.INSTANCE, 1.5, UPER, "03 80 FF 03"));
         Assert.Equal(-0.5f, Bytes.RoundTrip(RealType.REAL, FloatConverter.INSTANCE, -0.5f, APER, "03 C0 FF 01"));
+        Both(RealType.REAL, DoubleConverter.INSTANCE, double.NaN, "01 42", "01 42");
+        Both(RealType.REAL, FloatConverter.INSTANCE, float.NaN, "01 42", "01 42");
         Both(ObjectIdentifierType.OBJECT_IDENTIFIER, OIDConverter.INSTANCE, new ObjectIdentifier("1.2.840.113549"), "06 2A 86 48 86 F7 0D", "06 2A 86 48 86 F7 0D");
         Both(RelativeOidType.RELATIVE_OID, OIDConverter.INSTANCE, new ObjectIdentifier("8571.3.2"), "04 C2 7B 03 02", "04 C2 7B 03 02");
         Bytes.RoundTrip(RelativeOidType.RELATIVE_OID, OIDConverter.INSTANCE, new ObjectIdentifier("268435456.268435456"), UPER, "0A 81 80 80 80 00 81 80 80 80 00");

@@ -1863,6 +1863,8 @@ namespace org.gartenix.asndt.renravex.type
                     return float.PositiveInfinity;
                 if ((int)num1 == 65)
                     return float.NegativeInfinity;
+                if ((int)num1 == 66)
+                    return float.NaN;
             }
             if (((int)num1 & 128) != 0)
             {
@@ -1942,6 +1944,8 @@ namespace org.gartenix.asndt.renravex.type
                     return double.PositiveInfinity;
                 if ((int)num1 == 65)
                     return double.NegativeInfinity;
+                if ((int)num1 == 66)
+                    return double.NaN;
             }
             if (((int)num1 & 128) != 0)
             {

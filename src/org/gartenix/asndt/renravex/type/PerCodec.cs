@@ -1920,6 +1920,10 @@ namespace org.gartenix.asndt.renravex.type
 				{
 					return float.NegativeInfinity;
 				}
+				if (header == 0x42)
+				{
+					return float.NaN;
+				}
 			}
 
 			if ((header & 0x80) != 0)
@@ -2033,6 +2037,10 @@ namespace org.gartenix.asndt.renravex.type
 				if (header == 0x41)
 				{
 					return double.NegativeInfinity;
+				}
+				if (header == 0x42)
+				{
+					return double.NaN;
 				}
 			}
 

@@ -58,6 +58,10 @@ namespace org.gartenix.asndt.renravex.type
 			{
 				return new byte[] {0x41};
 			}
+			if (float.IsNaN(value))
+			{
+				return new byte[] {0x42};
+			}
 
 			byte[] ret = new byte[6], t;
 			int len = 0;
@@ -126,6 +130,10 @@ namespace org.gartenix.asndt.renravex.type
 			if (double.IsNegativeInfinity(value))
 			{
 				return new byte[] {0x41};
+			}
+			if (double.IsNaN(value))
+			{
+				return new byte[] {0x42};
 			}
 
 			byte[] ret = new byte[12], t;
