@@ -91,9 +91,9 @@ namespace AsnChoiceConversion
         }
 
         /// <summary>
-        /// The index returned here is the alternative's tag, not a TYPE_ID_ constant, so it is not
-        /// the inverse of createAlternative. Any alternative that is not an AsnType throws
-        /// InvalidCastException, and a null alternative throws NullReferenceException.
+        /// GetTag gives the type's TYPE_ID_ constant, not its ASN.1 tag, so this is the inverse of
+        /// createAlternative. Any alternative that is not an AsnType throws InvalidCastException,
+        /// and a null alternative throws NullReferenceException.
         /// </summary>
         public override int getAlternativeIndex(object alternative)
         {

@@ -9,7 +9,8 @@ namespace org.gartenix.asndt.renravex.type
   public class BooleanType : AsnType
   {
     /// <summary>
-    /// The runtime returns 0 as the tag here, while MatchesTag accepts 1.
+    /// The type id, TYPE_ID_BOOLEAN, that picks this type's alternative of AsnType.TYPE; the
+    /// universal tag, which MatchesTag accepts, is 1.
     /// </summary>
     override internal int GetTag()
     {
@@ -32,7 +33,7 @@ namespace org.gartenix.asndt.renravex.type
     }
 
     /// <summary>
-    /// A BOOLEAN value is always one octet long, whatever the value.
+    /// The identifier a BOOLEAN value is encoded with, universal tag 1, whatever the value.
     /// </summary>
     override internal int GetEncodedLength(object value, AsnConverter converter)
     {
