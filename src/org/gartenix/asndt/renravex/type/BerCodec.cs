@@ -1380,19 +1380,7 @@ namespace org.gartenix.asndt.renravex.type
               OIDConverter converter)
         {
             int[] numArray1 = converter.toValue(value);
-            byte[] numArray2 = new byte[numArray1.Length * 5];
-            int sourceIndex = 0;
-            for (int index = 0; index < numArray1.Length; ++index)
-            {
-                byte[] numArray3 = IntegerUtils.unsignint2seplets(numArray1[index]);
-                Array.Copy(numArray3, 0, numArray2, sourceIndex, numArray3.Length);
-                sourceIndex += numArray3.Length;
-            }
-            if (sourceIndex < numArray2.Length)
-            {
-                byte[] sourceArray;
-                Array.Copy((Array)(sourceArray = numArray2), 0, (Array)(numArray2 = new byte[sourceIndex]), 0, sourceIndex);
-            }
+            byte[] numArray2 = type.EncodeArcs(numArray1);
             for (int index = numArray2.Length - 1; index >= 0; --index)
             {
                 this.buffer.PutByte(numArray2[index]);
