@@ -91,6 +91,15 @@ namespace AsnChoiceConversion
         }
 
         /// <summary>
+        /// True for the one shared instance that createAlternative gives every value of its type
+        /// id, such as BOOLEAN or REAL; such an instance keeps its own name.
+        /// </summary>
+        internal static bool IsShared(org.gartenix.asndt.renravex.type.AsnType type)
+        {
+            return ((AsnTypeChoiceConverter) org.gartenix.asndt.renravex.type.AsnType.CONVERTER).createAlternative(type.GetTag(), null) == type;
+        }
+
+        /// <summary>
         /// GetTag gives the type's TYPE_ID_ constant, not its ASN.1 tag, so this is the inverse of
         /// createAlternative. Any alternative that is not an AsnType throws InvalidCastException,
         /// and a null alternative throws NullReferenceException.

@@ -119,9 +119,8 @@ namespace NamedValueConverters
                             (org.gartenix.asndt.renravex.type.AsnType)value;
                         // The Name component must already be set, since index 2 copies it onto the
                         // type; decoding in component order (index 1 before 2) guarantees this,
-                        // and a null Type here would throw. A shared instance, the one every BOOLEAN
-                        // or REAL decodes to, keeps its own name.
-                        if (((org.gartenix.asndt.renravex.conv.ChoiceConverter) org.gartenix.asndt.renravex.type.AsnType.CONVERTER).createAlternative(namedValue.Type.GetTag(), null) != namedValue.Type)
+                        // and a null Type here would throw.
+                        if (!AsnChoiceConversion.AsnTypeChoiceConverter.IsShared(namedValue.Type))
                             namedValue.Type.name = namedValue.Name;
                         break;
                     }

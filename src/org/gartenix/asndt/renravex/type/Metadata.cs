@@ -239,9 +239,8 @@ internal class TypeEntryConverter : CompositeConverter {
 				break;
 			case typeIndex:
 				typeEntry.type = (AsnType) componentObject;
-				// Depends on name being set first, so name must precede type in component order. A
-				// shared instance, the one every BOOLEAN or REAL decodes to, keeps its own name.
-				if (((ChoiceConverter) AsnType.CONVERTER).createAlternative(typeEntry.type.GetTag(), null) != typeEntry.type)
+				// Depends on name being set first, so name must precede type in component order.
+				if (!AsnChoiceConversion.AsnTypeChoiceConverter.IsShared(typeEntry.type))
 					typeEntry.type.name = typeEntry.name;
 				break;
 		}
