@@ -21,9 +21,8 @@ namespace org.gartenix.asndt.renravex.type
         internal override void Encode(object value, AsnType type, AsnConverter converter)
         {
             type.EncodeValue(value, this, converter);
-            int tag = this.tag;
-            encodeTag(tag);
-            ((ByteBuffer)(object)this.buffer).Reverse();
+            encodeTag(this.tag);
+            ((ByteBuffer)this.buffer).Reverse();
         }
 
         internal override object Decode(AsnType type, AsnConverter converter)
@@ -44,21 +43,21 @@ namespace org.gartenix.asndt.renravex.type
         {
             byte[] bytes = converter.getBytes(type, value);
             byte unusedBits = converter.getUnusedBits(type, value);
-            if ((this.buffer.encodingRules() == 1) && (bytes.Length > 999))
+            if (this.buffer.encodingRules() == CANONICAL_ENCODING_RULES && bytes.Length > 999)
             {
-                encodeLength(0);
-                encodeTag(0);
-                for (int index1 = bytes.Length; index1 > 0;)
+                encodeLength(LEN_EOC);
+                encodeTag(TAG_EOC);
+                for (int index = bytes.Length; index > 0;)
                 {
-                    int index2 = index1;
-                    do this.buffer.PutByte(bytes[--index1]); while (index1 % 999 != 0);
+                    int end = index;
+                    do this.buffer.PutByte(bytes[--index]); while (index % 999 != 0);
                     this.buffer.PutByte(unusedBits);
                     unusedBits = 0;
-                    encodeLength(index2 - index1 + 1);
-                    encodeTag(3);
+                    encodeLength(end - index + 1);
+                    encodeTag(TAG_BIT_STRING);
                 }
-                encodeLength(-1);
-                this.tag = encodeConstructTag(3);
+                encodeLength(LEN_INDEF);
+                this.tag = encodeConstructTag(TAG_BIT_STRING);
             }
             else
             {
@@ -69,7 +68,7 @@ namespace org.gartenix.asndt.renravex.type
 
                 this.buffer.PutByte(unusedBits);
                 encodeLength(bytes.Length + 1);
-                this.tag = 3;
+                this.tag = TAG_BIT_STRING;
             }
         }
 
@@ -82,38 +81,38 @@ namespace org.gartenix.asndt.renravex.type
             if (this.IsConstruct(tag))
             {
                 List<object> objectList = new List<object>(2);
-                if (segmentLength == -1)
+                if (segmentLength == LEN_INDEF)
                 {
-                    for (int tag1 = decodeTag(); tag1 != 0; tag1 = decodeTag())
+                    for (int segmentTag = decodeTag(); segmentTag != TAG_EOC; segmentTag = decodeTag())
                     {
-                        if (!type.MatchesTag(tag1))
+                        if (!type.MatchesTag(segmentTag))
                         {
-                            throw new InvalidTagException(tag1);
+                            throw new InvalidTagException(segmentTag);
                         }
 
-                        this.tag = tag1;
-                        object obj = this.Decode(type, converter);
-                        objectList.Add(obj);
+                        this.tag = segmentTag;
+                        object segment = this.Decode(type, converter);
+                        objectList.Add(segment);
                     }
-                    int num = this.DecodeLength();
-                    if (num != 0)
+                    int endLength = this.DecodeLength();
+                    if (endLength != LEN_EOC)
                     {
-                        throw new InvalidLengthException((long)num);
+                        throw new InvalidLengthException(endLength);
                     }
                 }
                 else
                 {
-                    int num = this.buffer.Position + segmentLength;
-                    while (this.buffer.Position < num)
+                    int end = this.buffer.Position + segmentLength;
+                    while (this.buffer.Position < end)
                     {
-                        int tag1 = decodeTag();
-                        if (!type.MatchesTag(tag1))
+                        int segmentTag = decodeTag();
+                        if (!type.MatchesTag(segmentTag))
                         {
                             throw new InvalidTagException();
                         }
-                        this.tag = tag1;
-                        object obj = this.Decode(type, converter);
-                        objectList.Add(obj);
+                        this.tag = segmentTag;
+                        object segment = this.Decode(type, converter);
+                        objectList.Add(segment);
                     }
                 }
                 int length = 0;
@@ -121,34 +120,35 @@ namespace org.gartenix.asndt.renravex.type
                 for (int index = 0; index < objectList.Count; ++index)
                 {
                     object objectValue = objectList[index];
-                    byte[] bytes = converter.getBytes((BitStringType)type, objectValue);
-                    byte unusedBits = converter.getUnusedBits((BitStringType)type, objectValue);
+                    byte[] bytes = converter.getBytes(type, objectValue);
+                    byte unusedBits = converter.getUnusedBits(type, objectValue);
                     length += bytes.Length;
                     unusedBit = unusedBits;
                 }
-                byte[] numArray = new byte[length];
-                int sourceIndex = 0;
+                byte[] content = new byte[length];
+                int contentIndex = 0;
                 for (int index = 0; index < objectList.Count; ++index)
                 {
-                    byte[] bytes = (byte[])(object)converter.getBytes((BitStringType)type, objectList[index]);
-                    Array.Copy(bytes, 0, numArray, sourceIndex, bytes.Length);
-                    sourceIndex += bytes.Length;
+                    byte[] bytes = converter.getBytes(type, objectList[index]);
+                    Array.Copy(bytes, 0, content, contentIndex, bytes.Length);
+                    contentIndex += bytes.Length;
                 }
-                 return converter.createObject(numArray, unusedBit);
+                 return converter.createObject(content, unusedBit);
               }
 
-              byte unusedBit1 = this.buffer.GetByte();
-              byte[] content = new byte[segmentLength - 1];
-              this.buffer.GetBytes(content);
-              return converter.createObject(content, unusedBit1);
+              byte segmentUnusedBits = this.buffer.GetByte();
+              byte[] segmentContent = new byte[segmentLength - 1];
+              this.buffer.GetBytes(segmentContent);
+              return converter.createObject(segmentContent, segmentUnusedBits);
         }
 
         internal override void Encode(object value, BooleanType type, BooleanConverter converter)
         {
-            bool flag = converter.toValue(value);
-            this.buffer.PutByte(flag ? byte.MaxValue : (byte)0);
+            bool boolean = converter.toValue(value);
+            this.buffer.PutByte(boolean ? byte.MaxValue : (byte)0);
             this.encodeLength(1);
-            this.tag = 1;
+            this.tag = TAG_BOOLEAN;
+
         }
 
         internal override object Decode(BooleanType type, BooleanConverter converter)
@@ -170,20 +170,20 @@ namespace org.gartenix.asndt.renravex.type
         {
             string str = converter.toValue(value);
             byte[] bytes = type.EncodeText(str);
-            if (this.buffer.encodingRules() == 1 && bytes.Length > 1000)
+            if (this.buffer.encodingRules() == CANONICAL_ENCODING_RULES && bytes.Length > 1000)
             {
-                this.encodeLength(0);
-                this.encodeTag(0);
-                for (int index1 = bytes.Length; index1 > 0;)
+                this.encodeLength(LEN_EOC);
+                this.encodeTag(TAG_EOC);
+                for (int index = bytes.Length; index > 0;)
                 {
-                    int index2 = index1;
+                    int end = index;
                     do
-                        this.buffer.PutByte(bytes[--index1]);
-                    while (index1 % 1000 != 0);
-                    this.encodeLength(index2 - index1);
+                        this.buffer.PutByte(bytes[--index]);
+                    while (index % 1000 != 0);
+                    this.encodeLength(end - index);
                     this.encodeTag(type.Tag);
                 }
-                this.encodeLength(-1);
+                this.encodeLength(LEN_INDEF);
                 this.tag = this.encodeConstructTag(type.Tag);
             }
             else
@@ -200,73 +200,73 @@ namespace org.gartenix.asndt.renravex.type
           StringConverter converter)
         {
             int tag = this.tag;
-            int length = (int)this.DecodeLength();
+            int length = this.DecodeLength();
             if (this.IsConstruct(tag))
             {
                 List<object> objectList = new List<object>(2);
-                if (length == -1)
+                if (length == LEN_INDEF)
                 {
-                    for (int tag1 = this.decodeTag(); tag1 != 0; tag1 = this.decodeTag())
+                    for (int segmentTag = this.decodeTag(); segmentTag != TAG_EOC; segmentTag = this.decodeTag())
                     {
-                        if (!type.MatchesTag(tag1))
+                        if (!type.MatchesTag(segmentTag))
                         {
-                            throw new InvalidTagException(tag1);
+                            throw new InvalidTagException(segmentTag);
                         }
 
-                        byte[] content = new byte[(int)this.DecodeLength()];
+                        byte[] content = new byte[this.DecodeLength()];
                         this.buffer.GetBytes(content);
-                        objectList.Add((object)content);
+                        objectList.Add(content);
                     }
-                    int num = (int)this.DecodeLength();
-                    if (num != 0)
+                    int endLength = this.DecodeLength();
+                    if (endLength != LEN_EOC)
                     {
-                        throw new InvalidLengthException((long)num);
+                        throw new InvalidLengthException(endLength);
                     }
                 }
                 else
                 {
-                    int num = this.buffer.Position + length;
-                    while (this.buffer.Position < num)
+                    int end = this.buffer.Position + length;
+                    while (this.buffer.Position < end)
                     {
-                        int tag1 = this.decodeTag();
-                        if (!type.MatchesTag(tag1))
+                        int segmentTag = this.decodeTag();
+                        if (!type.MatchesTag(segmentTag))
                         {
-                            throw new InvalidTagException(tag1);
+                            throw new InvalidTagException(segmentTag);
                         }
 
-                        byte[] content = new byte[(int)this.DecodeLength()];
+                        byte[] content = new byte[this.DecodeLength()];
                         this.buffer.GetBytes(content);
-                        objectList.Add((object)content);
+                        objectList.Add(content);
                     }
                 }
-                int sourceIndex = 0;
+                int contentIndex = 0;
                 for (int index = 0; index < objectList.Count; ++index)
                 {
-                    byte[] numArray = (byte[])objectList[index];
-                    if (numArray != null)
+                    byte[] segment = (byte[])objectList[index];
+                    if (segment != null)
                     {
-                        sourceIndex += numArray.Length;
+                        contentIndex += segment.Length;
                     }
                 }
-                byte[] destinationArray = new byte[sourceIndex];
-                sourceIndex = 0;
+                byte[] destinationArray = new byte[contentIndex];
+                contentIndex = 0;
                 for (int index = 0; index < objectList.Count; ++index)
                 {
                     byte[] sourceArray = (byte[])objectList[index];
                     if (sourceArray != null)
                     {
-                        Array.Copy(sourceArray, 0, destinationArray, sourceIndex, sourceArray.Length);
-                        sourceIndex += sourceArray.Length;
+                        Array.Copy(sourceArray, 0, destinationArray, contentIndex, sourceArray.Length);
+                        contentIndex += sourceArray.Length;
                     }
                 }
-                string str = type.DecodeText(destinationArray);
-                return converter.toObject(str);
+                string text = type.DecodeText(destinationArray);
+                return converter.toObject(text);
             }
 
             byte[] values = new byte[length];
             this.buffer.GetBytes(values);
-            string str1 = type.DecodeText(values);
-            return converter.toObject(str1);
+            string str = type.DecodeText(values);
+            return converter.toObject(str);
         }
 
         internal override void Encode(
@@ -472,9 +472,9 @@ namespace org.gartenix.asndt.renravex.type
 
         internal override void Encode(object value, ChoiceType type, ChoiceConverter converter)
         {
-            object obj = converter.getAlternativeObject(value);
+            object alternativeObject = converter.getAlternativeObject(value);
             int alternativeIndex = converter.getAlternativeIndex(value);
-            ChoiceAlternative alternative = (ChoiceAlternative)null;
+            ChoiceAlternative alternative = null;
             if (!type.GetHasExtensions() || alternativeIndex < type.GetRootAlternatives().Length)
             {
                 alternative = type.GetRootAlternatives()[alternativeIndex];
@@ -484,63 +484,64 @@ namespace org.gartenix.asndt.renravex.type
                 alternative = type.GetExtensionAlternatives()[alternativeIndex - type.GetRootAlternatives().Length];
             }
 
-            AsnType defaultType = alternative.Type;
+            AsnType alternativeType = alternative.Type;
             AsnConverter alternativeConverter = converter.getAlternativeConverter(alternativeIndex);
             this.stack.PushComponent(alternative.Name);
-            defaultType.EncodeValue(obj, (Codec)this, alternativeConverter);
+            alternativeType.EncodeValue(alternativeObject, this, alternativeConverter);
             this.stack.PopComponent();
         }
 
         internal override object Decode(ChoiceType type, ChoiceConverter converter)
         {
             int tag = this.tag;
-            int length = -1;
+            int alternativeIndex = -1;
             for (int index = 0; index < type.GetRootAlternatives().Length; ++index)
             {
                 ChoiceAlternative alternative = type.GetRootAlternatives()[index];
-                AsnType defaultType = alternative.Type;
-                if (defaultType.MatchesTag(tag))
+                AsnType alternativeType = alternative.Type;
+                if (alternativeType.MatchesTag(tag))
                 {
-                    length = index;
-                    AsnConverter alternativeConverter = converter.getAlternativeConverter(length);
+                    alternativeIndex = index;
+                    AsnConverter alternativeConverter = converter.getAlternativeConverter(alternativeIndex);
                     this.stack.PushComponent(alternative.Name);
-                    object obj1 = defaultType.DecodeValue(this, alternativeConverter);
-                    object obj2 = converter.createAlternative(length, obj1);
+                    object alternativeObject = alternativeType.DecodeValue(this, alternativeConverter);
+                    object choice = converter.createAlternative(alternativeIndex, alternativeObject);
                     this.stack.PopComponent();
 
-                    return obj2;
+                    return choice;
                 }
             }
             if (type.GetHasExtensions())
             {
-                for (int index1 = 0; index1 < type.GetExtensionAlternatives().Length; ++index1)
+                for (int index = 0; index < type.GetExtensionAlternatives().Length; ++index)
                 {
-                    ChoiceAlternative alternative = type.GetExtensionAlternatives()[index1];
-                    AsnType defaultType = alternative.Type;
-                    if (defaultType.MatchesTag(tag))
+                    ChoiceAlternative alternative = type.GetExtensionAlternatives()[index];
+                    AsnType alternativeType = alternative.Type;
+                    if (alternativeType.MatchesTag(tag))
                     {
-                        length = type.GetRootAlternatives().Length + index1;
-                        AsnConverter alternativeConverter = converter.getAlternativeConverter(length);
+                        alternativeIndex = type.GetRootAlternatives().Length + index;
+                        AsnConverter alternativeConverter = converter.getAlternativeConverter(alternativeIndex);
                         this.stack.PushComponent(alternative.Name);
-                        object obj1 = defaultType.DecodeValue(this, alternativeConverter);
-                        object obj2 = converter.createAlternative(length, obj1);
+                        object alternativeObject = alternativeType.DecodeValue(this, alternativeConverter);
+                        object choice = converter.createAlternative(alternativeIndex, alternativeObject);
                         this.stack.PopComponent();
 
-                        return obj2;
+                        return choice;
                     }
                 }
             }
             this.skipTLV(tag);
-            return (object)null;
+            return null;
+
         }
 
         internal override void Encode(object value, CompositeType type, CompositeConverter converter)
         {
             this.stack.Push(value, type, converter);
-            if (this.buffer.encodingRules() == 1)
+            if (this.buffer.encodingRules() == CANONICAL_ENCODING_RULES)
             {
-                this.encodeLength(0);
-                this.encodeTag(0);
+                this.encodeLength(LEN_EOC);
+                this.encodeTag(TAG_EOC);
             }
             int position = this.buffer.Position;
             if (type.GetExtensible())
@@ -552,21 +553,20 @@ namespace org.gartenix.asndt.renravex.type
                 }
             }
             int[] order = this.componentOrder(value, type, converter);
-            for (int position1 = order.Length - 1; position1 >= 0; --position1)
+            for (int orderIndex = order.Length - 1; orderIndex >= 0; --orderIndex)
             {
-                int index = order[position1];
+                int index = order[orderIndex];
                 Component component = type.GetComponents()[index];
-                object obj = converter.getComponentObject(value, index);
-                if (obj != null)
+                object componentObject = converter.getComponentObject(value, index);
+                if (componentObject != null)
                 {
-                    AsnType type1 = component.GetAsnType();
+                    AsnType componentType = component.GetAsnType();
                     AsnConverter componentConverter = converter.getComponentConverter(index);
-                    if (component.EncodedDefault == null || !component.MatchesEncodedDefault(obj, componentConverter))
+                    if (component.EncodedDefault == null || !component.MatchesEncodedDefault(componentObject, componentConverter))
                     {
                         this.stack.PushComponent(component.GetName());
-                        type1.EncodeValue(obj, (Codec)this, componentConverter);
-                        int tag = this.tag;
-                        this.encodeTag(tag);
+                        componentType.EncodeValue(componentObject, this, componentConverter);
+                        this.encodeTag(this.tag);
                         this.stack.PopComponent();
                     }
                 }
@@ -575,9 +575,9 @@ namespace org.gartenix.asndt.renravex.type
                     throw new MissingComponentException(component.GetName());
                 }
             }
-            if (this.buffer.encodingRules() == 1)
+            if (this.buffer.encodingRules() == CANONICAL_ENCODING_RULES)
             {
-                this.encodeLength(-1);
+                this.encodeLength(LEN_INDEF);
             }
             else
             {
@@ -593,18 +593,18 @@ namespace org.gartenix.asndt.renravex.type
         /// </summary>
         private int[] componentOrder(object value, CompositeType type, CompositeConverter converter)
         {
-            bool canonical = type is SetType && this.buffer.encodingRules() != 0;
+            bool canonical = type is SetType && this.buffer.encodingRules() != BASIC_ENCODING_RULES;
             int[] order = new int[type.GetComponents().Length];
             long[] tags = new long[order.Length];
             for (int index = 0; index < order.Length; ++index)
             {
                 order[index] = index;
-                object obj = canonical ? converter.getComponentObject(value, index) : null;
-                if (obj != null)
+                object componentObject = canonical ? converter.getComponentObject(value, index) : null;
+                if (componentObject != null)
                 {
                     // GetEncodedLength gives the tag a value is encoded with; the order is by
                     // class, then by number.
-                    int[] tag = AsnType.DecodeTag(type.GetComponents()[index].GetAsnType().GetEncodedLength(obj, converter.getComponentConverter(index)));
+                    int[] tag = AsnType.DecodeTag(type.GetComponents()[index].GetAsnType().GetEncodedLength(componentObject, converter.getComponentConverter(index)));
                     tags[index] = ((long)tag[0] << 32) | (long)tag[2];
                 }
             }
@@ -621,7 +621,7 @@ namespace org.gartenix.asndt.renravex.type
               CompositeType type,
               CompositeConverter converter)
         {
-            extensionAddition.Encode(composite, (Codec)this, type, converter);
+            extensionAddition.Encode(composite, this, type, converter);
         }
 
         internal override void Encode(
@@ -639,9 +639,8 @@ namespace org.gartenix.asndt.renravex.type
                     return;
                 }
                 this.stack.PushComponent(extensionAddition.GetName());
-                extensionAddition.GetAsnType().EncodeValue(componentObject, (Codec)this, componentConverter);
-                int tag = this.tag;
-                this.encodeTag(tag);
+                extensionAddition.GetAsnType().EncodeValue(componentObject, this, componentConverter);
+                this.encodeTag(this.tag);
                 this.stack.PopComponent();
             }
             else
@@ -690,7 +689,7 @@ namespace org.gartenix.asndt.renravex.type
       CompositeConverter converter)
         {
             this.Encode(value, (CompositeType)type, converter);
-            this.tag = 48;
+            this.tag = TAG_SEQUENCE;
         }
 
         internal override object Decode(
@@ -700,54 +699,54 @@ namespace org.gartenix.asndt.renravex.type
             int length = this.DecodeLength();
             object objectValue = converter.createObject();
             this.stack.Push(objectValue, type, converter);
-            int num = 0;
-            if (length == -1)
+            int index = 0;
+            if (length == LEN_INDEF)
             {
-                for (int tag = this.decodeTag(); tag != 0; tag = this.decodeTag())
+                for (int tag = this.decodeTag(); tag != TAG_EOC; tag = this.decodeTag())
                 {
                     this.tag = tag;
-                    num = this.decodeComponentValue(objectValue, num, type, converter);
+                    index = this.decodeComponentValue(objectValue, index, type, converter);
                 }
-                if (this.DecodeLength() != 0)
+                if (this.DecodeLength() != LEN_EOC)
                     throw new InvalidLengthException();
             }
             else
             {
-                int index = this.buffer.Position + length;
-                while (this.buffer.Position < index)
+                int end = this.buffer.Position + length;
+                while (this.buffer.Position < end)
                 {
                     int tag = this.decodeTag();
                     this.tag = tag;
-                    num = this.decodeComponentValue(objectValue, num, type, converter);
+                    index = this.decodeComponentValue(objectValue, index, type, converter);
                 }
             }
-            this.fillDefaultValues(objectValue, (CompositeType)type, (CompositeConverter)converter);
+            this.fillDefaultValues(objectValue, type, converter);
             this.stack.PopTriplet();
 
             return objectValue;
         }
 
         private int decodeComponentValue(
-      object o0,
-      int components,
+      object value,
+      int index,
       CompositeType type,
       CompositeConverter converter)
         {
             int tag = this.tag;
-            for (; components >= 0 && components < type.GetComponents().Length; ++components)
+            for (; index >= 0 && index < type.GetComponents().Length; ++index)
             {
-                Component component = type.GetComponents()[components];
-                AsnType type1 = component.GetAsnType();
-                AsnConverter componentConverter = converter.getComponentConverter(components);
-                if (type1.MatchesTag(tag))
+                Component component = type.GetComponents()[index];
+                AsnType componentType = component.GetAsnType();
+                AsnConverter componentConverter = converter.getComponentConverter(index);
+                if (componentType.MatchesTag(tag))
                 {
                     this.stack.PushComponent(component.GetName());
-                    object obj = type1.DecodeValue(this, componentConverter);
-                    converter.setComponentObject(o0, components, obj);
+                    object componentObject = componentType.DecodeValue(this, componentConverter);
+                    converter.setComponentObject(value, index, componentObject);
                     this.stack.PopComponent();
 
-                    ++components;
-                    return components;
+                    ++index;
+                    return index;
                 }
                 if (component.IsAbsent())
                 {
@@ -755,7 +754,7 @@ namespace org.gartenix.asndt.renravex.type
                 }
                 if (component.EncodedDefault != null)
                 {
-                    converter.setComponentObject(o0, components, component.DecodeDefault(componentConverter));
+                    converter.setComponentObject(value, index, component.DecodeDefault(componentConverter));
                 }
             }
             if (!type.GetExtensible() && type.GetExtensionAdditionTypes().Length == 0)
@@ -763,43 +762,44 @@ namespace org.gartenix.asndt.renravex.type
                 throw new InvalidTagException();
             }
 
-            if ((DEBUG && components < type.GetComponents().Length))
+            if (DEBUG && index < type.GetComponents().Length)
             {
                 LogMessage("[BerCodec] extension flag? 1 LH:tag = ", new object[0]);
             }
-            if ((DEBUG && type.GetExtensible()))
+            if (DEBUG && type.GetExtensible())
             {
                 LogMessage("[BerCodec] extension flag? 2 LH", new object[0]);
             }
-            while (components >= type.GetComponents().Length && components < type.GetComponents().Length + type.GetExtensionAdditionTypes().Length)
+            while (index >= type.GetComponents().Length && index < type.GetComponents().Length + type.GetExtensionAdditionTypes().Length)
             {
-                ExtensionAdditionType extension = type.GetExtensionAdditionTypes()[components - type.GetComponents().Length];
-                AsnType defaultType = extension.GetAsnType();
+                ExtensionAdditionType extension = type.GetExtensionAdditionTypes()[index - type.GetComponents().Length];
+                AsnType extensionType = extension.GetAsnType();
                 AsnConverter componentConverter = converter.getComponentConverter(extension.GetIndex());
-                if (defaultType.MatchesTag(tag))
+                if (extensionType.MatchesTag(tag))
                 {
                     this.stack.PushComponent(extension.GetName());
-                    object o = defaultType.DecodeValue(this, componentConverter);
-                    converter.setComponentObject(o0, extension.GetIndex(), o);
+                    object extensionObject = extensionType.DecodeValue(this, componentConverter);
+                    converter.setComponentObject(value, extension.GetIndex(), extensionObject);
                     this.stack.PopComponent();
-                    ++components;
-                    return components;
+                    ++index;
+                    return index;
                 }
                 if (extension.EncodedDefault != null)
                 {
-                    converter.setComponentObject(o0, extension.GetIndex(), extension.DecodeDefault(componentConverter));
+                    converter.setComponentObject(value, extension.GetIndex(), extension.DecodeDefault(componentConverter));
                 }
-                ++components;
+                ++index;
             }
             this.skipTLV(tag);
 
-            return components;
+            return index;
         }
+
 
         internal override void Encode(object value, SetType type, CompositeConverter converter)
         {
             this.Encode(value, (CompositeType)type, converter);
-            this.tag = 49;
+            this.tag = TAG_SET;
         }
 
         internal override object Decode(SetType type, CompositeConverter converter)
@@ -807,37 +807,37 @@ namespace org.gartenix.asndt.renravex.type
             int length = this.DecodeLength();
             object value = converter.createObject();
             this.stack.Push(value, type, converter);
-            if (length == -1)
+            if (length == LEN_INDEF)
             {
                 int tag = this.decodeTag();
-                while (tag != 0)
+                while (tag != TAG_EOC)
                 {
                     this.tag = tag;
                     this.decodeComponentValue(value, type, converter);
                     tag = this.decodeTag();
                 }
-                int num = this.DecodeLength();
-                if (num != 0)
-                    throw new InvalidLengthException((long)num);
+                int endLength = this.DecodeLength();
+                if (endLength != LEN_EOC)
+                    throw new InvalidLengthException(endLength);
             }
             else
             {
-                int index = this.buffer.Position + length;
-                while (this.buffer.Position < index)
+                int end = this.buffer.Position + length;
+                while (this.buffer.Position < end)
                 {
                     int tag = this.decodeTag();
                     this.tag = tag;
                     this.decodeComponentValue(value, type, converter);
                 }
             }
-            this.fillDefaultValues(value, (CompositeType)type, (CompositeConverter)converter);
+            this.fillDefaultValues(value, type, converter);
             this.stack.PopTriplet();
 
             return value;
         }
 
         private void decodeComponentValue(
-      object o0,
+      object value,
       CompositeType type,
       CompositeConverter converter)
         {
@@ -845,13 +845,13 @@ namespace org.gartenix.asndt.renravex.type
             for (int index = 0; index < type.GetComponents().Length; ++index)
             {
                 Component component = type.GetComponents()[index];
-                AsnType type1 = component.GetAsnType();
-                if (type1.MatchesTag(tag))
+                AsnType componentType = component.GetAsnType();
+                if (componentType.MatchesTag(tag))
                 {
                     AsnConverter componentConverter = converter.getComponentConverter(index);
                     this.stack.PushComponent(component.GetName());
-                    object o = type1.DecodeValue(this, componentConverter);
-                    converter.setComponentObject(o0, index, o);
+                    object componentObject = componentType.DecodeValue(this, componentConverter);
+                    converter.setComponentObject(value, index, componentObject);
                     this.stack.PopComponent();
                     return;
                 }
@@ -863,20 +863,20 @@ namespace org.gartenix.asndt.renravex.type
                     for (int index = 0; index < type.GetExtensionAdditionTypes().Length; ++index)
                     {
                         ExtensionAdditionType extension = type.GetExtensionAdditionTypes()[index];
-                        AsnType defaultType = extension.GetAsnType();
+                        AsnType extensionType = extension.GetAsnType();
                         AsnConverter componentConverter = converter.getComponentConverter(extension.GetIndex());
-                        if (defaultType.MatchesTag(tag))
+                        if (extensionType.MatchesTag(tag))
                         {
                             this.stack.PushComponent(extension.GetName());
-                            object o = defaultType.DecodeValue(this, componentConverter);
-                            converter.setComponentObject(o0, extension.GetIndex(), o);
+                            object extensionObject = extensionType.DecodeValue(this, componentConverter);
+                            converter.setComponentObject(value, extension.GetIndex(), extensionObject);
                             this.stack.PopComponent();
 
                             return;
                         }
                         if (extension.EncodedDefault != null)
                         {
-                            converter.setComponentObject(o0, extension.GetIndex(), extension.DecodeDefault(componentConverter));
+                            converter.setComponentObject(value, extension.GetIndex(), extension.DecodeDefault(componentConverter));
                         }
                     }
                 }
@@ -886,10 +886,10 @@ namespace org.gartenix.asndt.renravex.type
 
         internal override void Encode(object value, EnumeratedType type, EnumeratedConverter converter)
         {
-            int value1 = converter.toValue((object)value);
-            int num = this.encodeInteger(value1);
-            this.encodeLength(num);
-            this.tag = 10;
+            int enumValue = converter.toValue(value);
+            int length = this.encodeInteger(enumValue);
+            this.encodeLength(length);
+            this.tag = TAG_ENUMERATED;
         }
 
         internal override object Decode(EnumeratedType type, EnumeratedConverter converter)
@@ -912,14 +912,14 @@ namespace org.gartenix.asndt.renravex.type
             for (int index = bytes.Length - 1; index >= 0; --index)
                 this.buffer.PutByte(bytes[index]);
             this.encodeLength(bytes.Length);
-            this.tag = 24;
+            this.tag = TAG_GENERALIZED_TIME;
         }
 
         internal override object Decode(
           GeneralizedTimeType type,
           DateConverter converter)
         {
-            byte[] content = new byte[(int)this.DecodeLength()];
+            byte[] content = new byte[this.DecodeLength()];
             this.buffer.GetBytes(content);
             string str = this.BytesToString(content);
             DateTime objectValue = type.ParseTimestamp(str);
@@ -931,20 +931,20 @@ namespace org.gartenix.asndt.renravex.type
               IntegerType type,
               ZahlenConverter converter)
         {
-            converter.Convert(value, this.buffer, type, (Codec)this);
-            this.tag = 2;
+            converter.Convert(value, this.buffer, type, this);
+            this.tag = TAG_INTEGER;
         }
 
         internal override object Decode(IntegerType type, ZahlenConverter converter)
         {
-            return (object)converter.Convert(this.buffer, type, (Codec)this);
+            return converter.Convert(this.buffer, type, this);
         }
 
         internal override void Encode(object value, IntegerType type, IntegerConverter converter)
         {
-            int value1 = converter.toValue(value);
-            int num = this.encodeLong(value1);
-            this.encodeLength(num);
+            int number = converter.toValue(value);
+            int length = this.encodeLong(number);
+            this.encodeLength(length);
         }
 
         internal override object Decode(IntegerType type, IntegerConverter converter)
@@ -956,9 +956,9 @@ namespace org.gartenix.asndt.renravex.type
 
         internal override void Encode(object value, IntegerType type, LongConverter converter)
         {
-            long value1 = converter.toValue(value);
-            int num = this.encodeLong(value1);
-            this.encodeLength(num);
+            long number = converter.toValue(value);
+            int length = this.encodeLong(number);
+            this.encodeLength(length);
         }
 
         internal override object Decode(IntegerType type, LongConverter converter)
@@ -974,8 +974,9 @@ namespace org.gartenix.asndt.renravex.type
               BigIntegerConverter converter)
         {
             BigInteger bigInteger = converter.ToValue(value);
-            int num = this.encodeBigInteger(bigInteger);
-            this.encodeLength(num);
+            int length = this.encodeBigInteger(bigInteger);
+            this.encodeLength(length);
+
         }
 
         internal override object Decode(
@@ -991,13 +992,13 @@ namespace org.gartenix.asndt.renravex.type
         {
             AsnConverter componentConverter = converter.ComponentConverter;
             int size = converter.getSize(value);
-            if (this.buffer.encodingRules() == 1)
+            if (this.buffer.encodingRules() == CANONICAL_ENCODING_RULES)
             {
-                this.encodeLength(0);
-                this.encodeTag(0);
+                this.encodeLength(LEN_EOC);
+                this.encodeTag(TAG_EOC);
             }
             int position = this.buffer.Position;
-            if (type is SetOfType && this.buffer.encodingRules() != 0)
+            if (type is SetOfType && this.buffer.encodingRules() != BASIC_ENCODING_RULES)
             {
                 // CER and DER put the elements of a SET OF in ascending order of their encodings
                 // (X.690 9.3, 11.6), so each element is encoded on its own first.
@@ -1028,16 +1029,15 @@ namespace org.gartenix.asndt.renravex.type
                     if (componentObject != null)
                     {
                         this.stack.PushIndex(index);
-                        type.ComponentType.EncodeValue(componentObject, (Codec)this, componentConverter);
-                        int tag = this.tag;
-                        this.encodeTag(tag);
+                        type.ComponentType.EncodeValue(componentObject, this, componentConverter);
+                        this.encodeTag(this.tag);
                         this.stack.PopComponent();
                     }
                 }
             }
-            if (this.buffer.encodingRules() == 1)
+            if (this.buffer.encodingRules() == CANONICAL_ENCODING_RULES)
             {
-                this.encodeLength(-1);
+                this.encodeLength(LEN_INDEF);
             }
             else
             {
@@ -1068,9 +1068,9 @@ namespace org.gartenix.asndt.renravex.type
             int length = this.DecodeLength();
             object value = converter.createObject(4);
             int index = 0;
-            if (length == -1)
+            if (length == LEN_INDEF)
             {
-                for (int tag = this.decodeTag(); tag != 0; tag = this.decodeTag())
+                for (int tag = this.decodeTag(); tag != TAG_EOC; tag = this.decodeTag())
                 {
                     if (!type.ComponentType.MatchesTag(tag))
                     {
@@ -1084,14 +1084,14 @@ namespace org.gartenix.asndt.renravex.type
                     this.stack.PopComponent();
                     ++index;
                 }
-                int num = this.DecodeLength();
-                if (num != 0)
-                    throw new InvalidLengthException((long)num);
+                int endLength = this.DecodeLength();
+                if (endLength != LEN_EOC)
+                    throw new InvalidLengthException(endLength);
             }
             else
             {
-                int num = this.buffer.Position + length;
-                while (this.buffer.Position < num)
+                int end = this.buffer.Position + length;
+                while (this.buffer.Position < end)
                 {
                     this.stack.PushIndex(index);
                     int tag = this.decodeTag();
@@ -1116,7 +1116,7 @@ namespace org.gartenix.asndt.renravex.type
               ListConverter converter)
         {
             this.Encode(value, (ListType)type, converter);
-            this.tag = 48;
+            this.tag = TAG_SEQUENCE_OF;
         }
 
         internal override object Decode(
@@ -1129,7 +1129,7 @@ namespace org.gartenix.asndt.renravex.type
         internal override void Encode(object value, SetOfType type, ListConverter converter)
         {
             this.Encode(value, (ListType)type, converter);
-            this.tag = 49;
+            this.tag = TAG_SET_OF;
         }
 
         internal override object Decode(SetOfType type, ListConverter converter)
@@ -1140,7 +1140,7 @@ namespace org.gartenix.asndt.renravex.type
         internal override void Encode(object value, NullType type, NullConverter converter)
         {
             this.encodeLength(0);
-            this.tag = 5;
+            this.tag = TAG_NULL;
         }
 
         internal override object Decode(NullType type, NullConverter converter)
@@ -1164,7 +1164,7 @@ namespace org.gartenix.asndt.renravex.type
             }
 
             this.encodeLength(bytes.Length);
-            this.tag = 6;
+            this.tag = TAG_OBJECT_IDENTIFIER;
         }
 
         internal override object Decode(
@@ -1172,44 +1172,44 @@ namespace org.gartenix.asndt.renravex.type
           OIDConverter converter)
         {
             int length = this.DecodeLength();
-            int[] numArray1 = new int[length + 1];
-            int num1 = 0;
-            int num2 = 0;
+            int[] arcs = new int[length + 1];
+            int count = 0;
+            int arc = 0;
             for (int index = 0; index < length; ++index)
             {
-                byte num3 = this.buffer.GetByte();
-                num2 = (num2 << 7) + ((int)num3 & 127);
-                if (((int)num3 & 128) == 0)
+                byte octet = this.buffer.GetByte();
+                arc = (arc << 7) + (octet & 127);
+                if ((octet & 128) == 0)
                 {
-                    if (num1 == 0)
+                    if (count == 0)
                     {
-                        if (num2 < 40)
+                        if (arc < 40)
                         {
-                            numArray1[num1++] = 0;
-                            numArray1[num1++] = num2;
+                            arcs[count++] = 0;
+                            arcs[count++] = arc;
                         }
-                        else if (num2 < 80)
+                        else if (arc < 80)
                         {
-                            numArray1[num1++] = 1;
-                            numArray1[num1++] = num2 - 40;
+                            arcs[count++] = 1;
+                            arcs[count++] = arc - 40;
                         }
                         else
                         {
-                            numArray1[num1++] = 2;
-                            numArray1[num1++] = num2 - 80;
+                            arcs[count++] = 2;
+                            arcs[count++] = arc - 80;
                         }
                     }
                     else
                     {
-                        numArray1[num1++] = num2;
+                        arcs[count++] = arc;
                     }
-                    num2 = 0;
+                    arc = 0;
                 }
             }
-            int[] numArray2;
-            Array.Copy((Array)numArray1, 0, (Array)(numArray2 = new int[num1]), 0, num1);
+            int[] result = new int[count];
+            Array.Copy(arcs, 0, result, 0, count);
 
-            return converter.toObject(numArray2);
+            return converter.toObject(result);
         }
 
         internal override void Encode(
@@ -1217,30 +1217,31 @@ namespace org.gartenix.asndt.renravex.type
               OctetStringType type,
               OctetStringConverter converter)
         {
-            byte[] numArray = converter.toValue(value);
-            if (this.buffer.encodingRules() == 1 && numArray.Length > 1000)
+            byte[] octets = converter.toValue(value);
+            if (this.buffer.encodingRules() == CANONICAL_ENCODING_RULES && octets.Length > 1000)
             {
-                this.encodeLength(0);
-                this.encodeTag(0);
-                for (int index1 = numArray.Length; index1 > 0;)
+                this.encodeLength(LEN_EOC);
+                this.encodeTag(TAG_EOC);
+                for (int index = octets.Length; index > 0;)
                 {
-                    int index2 = index1;
+                    int end = index;
                     do
-                        this.buffer.PutByte(numArray[--index1]);
-                    while (index1 % 1000 != 0);
-                    this.encodeLength(index2 - index1);
-                    this.encodeTag(4);
+                        this.buffer.PutByte(octets[--index]);
+                    while (index % 1000 != 0);
+                    this.encodeLength(end - index);
+                    this.encodeTag(TAG_OCTET_STRING);
                 }
-                this.encodeLength(-1);
-                this.tag = this.encodeConstructTag(4);
+                this.encodeLength(LEN_INDEF);
+                this.tag = this.encodeConstructTag(TAG_OCTET_STRING);
             }
             else
             {
-                for (int index = numArray.Length - 1; index >= 0; --index)
-                    this.buffer.PutByte(numArray[index]);
-                this.encodeLength(numArray.Length);
-                this.tag = 4;
+                for (int index = octets.Length - 1; index >= 0; --index)
+                    this.buffer.PutByte(octets[index]);
+                this.encodeLength(octets.Length);
+                this.tag = TAG_OCTET_STRING;
             }
+
         }
 
         internal override object Decode(
@@ -1252,62 +1253,62 @@ namespace org.gartenix.asndt.renravex.type
             if (this.IsConstruct(tag))
             {
                 List<object> objectList = new List<object>(2);
-                if (length == -1)
+                if (length == LEN_INDEF)
                 {
-                    for (int tag1 = this.decodeTag(); tag1 != 0; tag1 = this.decodeTag())
+                    for (int segmentTag = this.decodeTag(); segmentTag != TAG_EOC; segmentTag = this.decodeTag())
                     {
-                        if (!type.MatchesTag(tag1))
+                        if (!type.MatchesTag(segmentTag))
                         {
                             throw new InvalidTagException();
                         }
 
-                        this.tag = tag1;
-                        object obj = this.Decode(type, converter);
-                        objectList.Add(obj);
+                        this.tag = segmentTag;
+                        object segment = this.Decode(type, converter);
+                        objectList.Add(segment);
                     }
-                    int num = this.DecodeLength();
-                    if (num != 0)
+                    int endLength = this.DecodeLength();
+                    if (endLength != LEN_EOC)
                     {
-                        throw new InvalidLengthException((long)num);
+                        throw new InvalidLengthException(endLength);
                     }
                 }
                 else
                 {
-                    int num = this.buffer.Position + length;
-                    while (this.buffer.Position < num)
+                    int end = this.buffer.Position + length;
+                    while (this.buffer.Position < end)
                     {
-                        int tag1 = this.decodeTag();
-                        if (!type.MatchesTag(tag1))
+                        int segmentTag = this.decodeTag();
+                        if (!type.MatchesTag(segmentTag))
                         {
-                            throw new InvalidTagException(tag1);
+                            throw new InvalidTagException(segmentTag);
                         }
 
-                        this.tag = tag1;
-                        object obj = this.Decode(type, converter);
-                        objectList.Add(obj);
+                        this.tag = segmentTag;
+                        object segment = this.Decode(type, converter);
+                        objectList.Add(segment);
                     }
                 }
-                int length1 = 0;
+                int totalLength = 0;
                 for (int index = 0; index < objectList.Count; ++index)
                 {
                     byte[] objectValue = converter.toValue(objectList[index]);
                     if (objectValue != null)
                     {
-                        length1 += objectValue.Length;
+                        totalLength += objectValue.Length;
                     }
                 }
-                byte[] numArray1 = new byte[length1];
-                int sourceIndex = 0;
+                byte[] octets = new byte[totalLength];
+                int octetIndex = 0;
                 for (int index = 0; index < objectList.Count; ++index)
                 {
-                    byte[] numArray2 = converter.toValue(objectList[index]);
-                    if (numArray2 != null)
+                    byte[] segmentOctets = converter.toValue(objectList[index]);
+                    if (segmentOctets != null)
                     {
-                        Array.Copy((Array)numArray2, 0, (Array)numArray1, sourceIndex, numArray2.Length);
-                        sourceIndex += numArray2.Length;
+                        Array.Copy(segmentOctets, 0, octets, octetIndex, segmentOctets.Length);
+                        octetIndex += segmentOctets.Length;
                     }
                 }
-                return converter.toObject(numArray1);
+                return converter.toObject(octets);
             }
             byte[] content = new byte[length];
             this.buffer.GetBytes(content);
@@ -1316,25 +1317,25 @@ namespace org.gartenix.asndt.renravex.type
 
         internal override void Encode(object value, RealType type, RealConverter converter)
         {
-            converter.convert(value, type, (Codec)this);
+            converter.convert(value, type, this);
         }
 
         internal override object Decode(RealType type, RealConverter converter)
         {
-            return (object)converter.convert(type, (Codec)this);
+            return converter.convert(type, this);
         }
 
         internal override void Encode(object value, RealType type, FloatConverter converter)
         {
-            float value1 = converter.toValue(value);
-            byte[] bytes = type.EncodeFloat(value1);
+            float number = converter.toValue(value);
+            byte[] bytes = type.EncodeFloat(number);
             for (int index = bytes.Length - 1; index >= 0; --index)
             {
                 this.buffer.PutByte(bytes[index]);
             }
 
             this.encodeLength(bytes.Length);
-            this.tag = 9;
+            this.tag = TAG_REAL;
         }
 
         internal override object Decode(RealType type, FloatConverter converter)
@@ -1346,15 +1347,15 @@ namespace org.gartenix.asndt.renravex.type
 
         internal override void Encode(object value, RealType type, DoubleConverter converter)
         {
-            double value1 = converter.toValue(value);
-            byte[] bytes = type.EncodeDouble(value1);
+            double number = converter.toValue(value);
+            byte[] bytes = type.EncodeDouble(number);
             for (int index = bytes.Length - 1; index >= 0; --index)
             {
                 this.buffer.PutByte(bytes[index]);
             }
 
             this.encodeLength(bytes.Length);
-            this.tag = 9;
+            this.tag = TAG_REAL;
         }
 
         internal override object Decode(RealType type, DoubleConverter converter)
@@ -1366,7 +1367,7 @@ namespace org.gartenix.asndt.renravex.type
 
         internal override void Encode(object value, ReferencedType type, AsnConverter converter)
         {
-            type.underlyingType.EncodeValue(value, (Codec)this, converter);
+            type.underlyingType.EncodeValue(value, this, converter);
         }
 
         internal override object Decode(ReferencedType type, AsnConverter converter)
@@ -1379,15 +1380,15 @@ namespace org.gartenix.asndt.renravex.type
               RelativeOidType type,
               OIDConverter converter)
         {
-            int[] numArray1 = converter.toValue(value);
-            byte[] numArray2 = type.EncodeArcs(numArray1);
-            for (int index = numArray2.Length - 1; index >= 0; --index)
+            int[] vector = converter.toValue(value);
+            byte[] bytes = type.EncodeArcs(vector);
+            for (int index = bytes.Length - 1; index >= 0; --index)
             {
-                this.buffer.PutByte(numArray2[index]);
+                this.buffer.PutByte(bytes[index]);
             }
 
-            this.encodeLength(numArray2.Length);
-            this.tag = 13;
+            this.encodeLength(bytes.Length);
+            this.tag = TAG_RELATIVE_OID;
         }
 
         internal override object Decode(
@@ -1395,23 +1396,23 @@ namespace org.gartenix.asndt.renravex.type
           OIDConverter converter)
         {
             int length = this.DecodeLength();
-            int[] numArray1 = new int[length];
-            int num1 = 0;
-            int num2 = 0;
+            int[] arcs = new int[length];
+            int count = 0;
+            int arc = 0;
             for (int index = 0; index < length; ++index)
             {
-                byte num3 = this.buffer.GetByte();
-                num2 = (num2 << 7) + ((int)num3 & 127);
-                if (((int)num3 & 128) == 0)
+                byte octet = this.buffer.GetByte();
+                arc = (arc << 7) + (octet & 127);
+                if ((octet & 128) == 0)
                 {
-                    numArray1[num1++] = num2;
-                    num2 = 0;
+                    arcs[count++] = arc;
+                    arc = 0;
                 }
             }
-            int[] numArray2;
-            Array.Copy((Array)numArray1, 0, (Array)(numArray2 = new int[num1]), 0, num1);
+            int[] result = new int[count];
+            Array.Copy(arcs, 0, result, 0, count);
 
-            return converter.toObject(numArray2);
+            return converter.toObject(result);
         }
 
         internal override void Encode(
@@ -1419,7 +1420,7 @@ namespace org.gartenix.asndt.renravex.type
               TableConstraintOpenType type,
               OpenValueConverter converter)
         {
-            if ((object)converter.objectSet != null)
+            if (converter.objectSet != null)
             {
                 if (!type.TryMatchObjects(this.stack, converter, new Callback<AsnType, AsnConverter>((actualType, actualConverter) => actualType.EncodeValue(value, this, actualConverter))))
                 {
@@ -1442,7 +1443,7 @@ namespace org.gartenix.asndt.renravex.type
 
         internal override object Decode(TableConstraintOpenType type, OpenValueConverter converter)
         {
-            if ((object)converter.objectSet != null)
+            if (converter.objectSet != null)
             {
                 object decoded = null;
                 if (type.TryMatchObjects(this.stack, converter, new Callback<AsnType, AsnConverter>((actualType, actualConverter) => { decoded = actualType.DecodeValue(this, actualConverter); })))
@@ -1451,11 +1452,11 @@ namespace org.gartenix.asndt.renravex.type
                 }
             }
             int tag = this.tag;
-            int num1 = this.DecodeLength();
-            byte[] content = new byte[num1];
+            int length = this.DecodeLength();
+            byte[] content = new byte[length];
             this.buffer.GetBytes(content);
-            byte[] numArray = new byte[num1 + 16];
-            ByteBuffer byteBuffer = (ByteBuffer)(object)AsnBuffer.Wrap(numArray, this.buffer.encodingRules());
+            byte[] encoding = new byte[length + 16];
+            ByteBuffer byteBuffer = (ByteBuffer)AsnBuffer.Wrap(encoding, this.buffer.encodingRules());
             for (int index = content.Length - 1; index >= 0; --index)
             {
                 byteBuffer.PutByte(content[index]);
@@ -1464,14 +1465,15 @@ namespace org.gartenix.asndt.renravex.type
             // Length and tag go into the copy, not back into the input.
             AsnBuffer input = this.buffer;
             this.buffer = byteBuffer;
-            this.encodeLength(num1);
+            this.encodeLength(length);
             this.encodeTag(tag);
             this.buffer = input;
             byteBuffer.Reverse();
             byte[] result = new byte[byteBuffer.Position];
-            Array.Copy((Array)numArray, 0, (Array)result, 0, byteBuffer.Position);
+            Array.Copy(encoding, 0, result, 0, byteBuffer.Position);
 
-            return (object)result;
+            return result;
+
         }
 
         internal override void Encode(
@@ -1489,18 +1491,17 @@ namespace org.gartenix.asndt.renravex.type
 
         internal override void Encode(object value, ExplicitType type, AsnConverter converter)
         {
-            if (this.buffer.encodingRules() == 1)
+            if (this.buffer.encodingRules() == CANONICAL_ENCODING_RULES)
             {
-                this.encodeLength(0);
-                this.encodeTag(0);
+                this.encodeLength(LEN_EOC);
+                this.encodeTag(TAG_EOC);
             }
             int position = this.buffer.Position;
-            type.wrappedType.EncodeValue(value, (Codec)this, converter);
-            int tag = this.tag;
-            this.encodeTag(tag);
-            if (this.buffer.encodingRules() == 1)
+            type.wrappedType.EncodeValue(value, this, converter);
+            this.encodeTag(this.tag);
+            if (this.buffer.encodingRules() == CANONICAL_ENCODING_RULES)
             {
-                this.encodeLength(-1);
+                this.encodeLength(LEN_INDEF);
             }
             else
             {
@@ -1514,19 +1515,19 @@ namespace org.gartenix.asndt.renravex.type
         {
             int length = this.DecodeLength();
             object objectValue;
-            if (length == -1)
+            if (length == LEN_INDEF)
             {
                 objectValue = this.Decode(type.wrappedType, converter);
                 int tag = this.decodeTag();
-                int num = this.DecodeLength();
-                if (tag != 0 || num != 0)
+                int endLength = this.DecodeLength();
+                if (tag != TAG_EOC || endLength != LEN_EOC)
                     throw new InvalidLengthException();
             }
             else
             {
-                int index = this.buffer.Position + length;
+                int end = this.buffer.Position + length;
                 objectValue = this.Decode(type.wrappedType, converter);
-                if (this.buffer.Position != index)
+                if (this.buffer.Position != end)
                     throw new InvalidLengthException();
             }
 
@@ -1535,7 +1536,7 @@ namespace org.gartenix.asndt.renravex.type
 
         internal override void Encode(object value, ImplicitType type, AsnConverter converter)
         {
-            type.wrappedType.EncodeValue(value, (Codec)this, converter);
+            type.wrappedType.EncodeValue(value, this, converter);
             int tag = this.tag;
             if (this.IsConstruct(tag))
             {
@@ -1560,7 +1561,7 @@ namespace org.gartenix.asndt.renravex.type
             AsnConverter actualConverters = (AsnConverter)converter.actualConverters;
             if (actualConverters != null)
             {
-                type.ActualType.EncodeValue(value, (Codec)this, actualConverters);
+                type.ActualType.EncodeValue(value, this, actualConverters);
             }
             else
             {
@@ -1585,12 +1586,12 @@ namespace org.gartenix.asndt.renravex.type
             for (int index = bytes.Length - 1; index >= 0; --index)
                 this.buffer.PutByte(bytes[index]);
             this.encodeLength(bytes.Length);
-            this.tag = 23;
+            this.tag = TAG_UTC_TIME;
         }
 
         internal override object Decode(UTCTimeType type, DateConverter converter)
         {
-            byte[] content = new byte[(int)this.DecodeLength()];
+            byte[] content = new byte[this.DecodeLength()];
             this.buffer.GetBytes(content);
             string str = this.BytesToString(content);
             DateTime objectValue = type.ParseUtc(str);
@@ -1600,66 +1601,66 @@ namespace org.gartenix.asndt.renravex.type
         private void encodeTag(int tag)
         {
             byte[] bytes = new byte[4];
-            byte count = (byte)0;
-            byte num = (byte)((uint)tag & (uint)byte.MaxValue);
-            bytes[count++] = num;
-            if (((int)num & 31) == 31)
+            int count = 0;
+            byte octet = (byte)(tag & byte.MaxValue);
+            bytes[count++] = octet;
+            if ((octet & NUMBER_MASK) == NUMBER_ESCAPE)
             {
                 do
                 {
                     tag >>= 8;
-                    num = (byte)((uint)tag & (uint)byte.MaxValue);
-                    bytes[count++] = num;
+                    octet = (byte)(tag & byte.MaxValue);
+                    bytes[count++] = octet;
                 }
-                while (((int)num & 128) != 0);
+                while ((octet & 128) != 0);
             }
-            this.buffer.PutBytesReversed(bytes, (int)count);
+            this.buffer.PutBytesReversed(bytes, count);
         }
 
         private int decodeTag()
         {
-            byte b = this.buffer.GetByte();
-            int num2 = (int)b & (int)byte.MaxValue;
-            if (((int)b & 31) == 31)
+            byte octet = this.buffer.GetByte();
+            int tag = octet;
+            if ((octet & NUMBER_MASK) == NUMBER_ESCAPE)
             {
-                int num3 = 0;
+                int shift = 0;
                 while (true)
                 {
-                    num3 += 8;
-                    b = this.buffer.GetByte();
-                    num2 = num2 | ((int)b & (int)byte.MaxValue) << num3;
-                    if (((int)b & 128) == 0)
+                    shift += 8;
+                    octet = this.buffer.GetByte();
+                    tag = tag | octet << shift;
+                    if ((octet & 128) == 0)
                         break;
                 }
             }
-            return num2;
+            return tag;
         }
 
         private int encodeConstructTag(int tag)
         {
             if (!this.IsConstruct(tag))
-                tag |= 32;
+                tag |= FORM_CONSTRUCTED;
             return tag;
         }
 
         private int decodeNativeTag(int tag)
         {
             if (this.IsConstruct(tag))
-                tag &= ~32;
+                tag &= ~FORM_CONSTRUCTED;
             return tag;
         }
 
         private bool IsConstruct(int tag)
         {
-            return (tag & 32) == 32;
+            return (tag & FORM_CONSTRUCTED) == FORM_CONSTRUCTED;
         }
 
         private void encodeLength(int length)
         {
-            int num = 1;
-            if (length == -1)
+            int count = 1;
+            if (length == LEN_INDEF)
             {
-                this.buffer.PutByte((byte)128);
+                this.buffer.PutByte(128);
             }
             else if (length < 128)
             {
@@ -1667,73 +1668,74 @@ namespace org.gartenix.asndt.renravex.type
             }
             else
             {
-                for (num = 0; (uint)length > 0U; length >>= 8)
+                for (count = 0; length != 0; length >>= 8)
                 {
-                    this.buffer.PutByte((byte)((uint)length & (uint)byte.MaxValue));
-                    ++num;
+                    this.buffer.PutByte((byte)(length & byte.MaxValue));
+                    ++count;
                 }
-                this.buffer.PutByte((byte)(128 | num));
+                this.buffer.PutByte((byte)(128 | count));
             }
         }
 
         private int DecodeLength()
         {
-            byte num1 = this.buffer.GetByte();
-            int num2 = 0;
-            if (num1 == (byte)128)
+            byte octet = this.buffer.GetByte();
+            int length = 0;
+            if (octet == 128)
             {
-                num2 = -1;
+                length = LEN_INDEF;
             }
-            else if(((int)num1 & 128) == 0)
+            else if((octet & 128) == 0)
             {
-                num2 = (int)num1;
+                length = octet;
             }
             else
             {
                 long longLength = 0L;
-                for (byte num4 = (byte)((uint)num1 & 127U); (int)num4 > 0; --num4)
+                for (int count = octet & 127; count > 0; --count)
                 {
-                    num1 = this.buffer.GetByte();
-                    longLength = (longLength << 8) + ((long)num1 & (long)byte.MaxValue);
-                    if (longLength > (long)int.MaxValue)
+                    octet = this.buffer.GetByte();
+                    longLength = (longLength << 8) + octet;
+                    if (longLength > int.MaxValue)
                     {
                         throw new InvalidLengthException(longLength);
                     }
                 }
-                num2 = (int)longLength;
+                length = (int)longLength;
             }
-            return num2;
+            return length;
         }
+
 
         protected int encodeInteger(int value)
         {
             int position = this.buffer.Position;
             if (value >= 0)
             {
-                byte num;
+                byte octet;
                 do
                 {
-                    num = (byte)((uint)value & (uint)byte.MaxValue);
-                    this.buffer.PutByte(num);
+                    octet = (byte)(value & byte.MaxValue);
+                    this.buffer.PutByte(octet);
                     value >>= 8;
                 }
                 while (value != 0);
-                if (((int)num & 128) != 0)
+                if ((octet & 128) != 0)
                 {
-                    this.buffer.PutByte((byte)0);
+                    this.buffer.PutByte(0);
                 }
             }
             else
             {
-                byte num;
+                byte octet;
                 do
                 {
-                    num = (byte)((uint)value & (uint)byte.MaxValue);
-                    this.buffer.PutByte(num);
+                    octet = (byte)(value & byte.MaxValue);
+                    this.buffer.PutByte(octet);
                     value >>= 8;
                 }
                 while (value != -1);
-                if (((int)num & 128) == 0)
+                if ((octet & 128) == 0)
                 {
                     this.buffer.PutByte(byte.MaxValue);
                 }
@@ -1748,12 +1750,12 @@ namespace org.gartenix.asndt.renravex.type
                 return 0;
             }
 
-            int num = (int)(sbyte)this.buffer.GetByte();
+            int number = (sbyte)this.buffer.GetByte();
             for (int index = 1; index < length; ++index)
             {
-                num = (num << 8) + ((int)this.buffer.GetByte() & (int)byte.MaxValue);
+                number = (number << 8) + this.buffer.GetByte();
             }
-            return num;
+            return number;
         }
 
         protected int encodeLong(long value)
@@ -1761,30 +1763,30 @@ namespace org.gartenix.asndt.renravex.type
             int position = this.buffer.Position;
             if (value >= 0L)
             {
-                byte num;
+                byte octet;
                 do
                 {
-                    num = (byte)((ulong)value & (ulong)byte.MaxValue);
-                    this.buffer.PutByte(num);
+                    octet = (byte)(value & byte.MaxValue);
+                    this.buffer.PutByte(octet);
                     value >>= 8;
                 }
                 while (value != 0L);
-                if (((int)num & 128) != 0)
+                if ((octet & 128) != 0)
                 {
-                    this.buffer.PutByte((byte)0);
+                    this.buffer.PutByte(0);
                 }
             }
             else
             {
-                byte num;
+                byte octet;
                 do
                 {
-                    num = (byte)((ulong)value & (ulong)byte.MaxValue);
-                    this.buffer.PutByte(num);
+                    octet = (byte)(value & byte.MaxValue);
+                    this.buffer.PutByte(octet);
                     value >>= 8;
                 }
                 while (value != -1L);
-                if (((int)num & 128) == 0)
+                if ((octet & 128) == 0)
                 {
                     this.buffer.PutByte(byte.MaxValue);
                 }
@@ -1799,12 +1801,12 @@ namespace org.gartenix.asndt.renravex.type
                 return 0L;
             }
 
-            long num = (long)(sbyte)this.buffer.GetByte();
+            long number = (sbyte)this.buffer.GetByte();
             for (int index = 1; index < length; ++index)
             {
-                num = (num << 8) + ((long)this.buffer.GetByte() & (long)byte.MaxValue);
+                number = (number << 8) + this.buffer.GetByte();
             }
-            return num;
+            return number;
         }
 
         protected int encodeBigInteger(BigInteger value)
@@ -1813,7 +1815,7 @@ namespace org.gartenix.asndt.renravex.type
             byte[] byteArray = value.ToByteArray();
             if (BitConverter.IsLittleEndian)
             {
-                Array.Reverse((Array)byteArray);
+                Array.Reverse(byteArray);
             }
 
             for (int index = byteArray.Length - 1; index >= 0; --index)
@@ -1830,11 +1832,12 @@ namespace org.gartenix.asndt.renravex.type
                 return BigInteger.Zero;
             }
 
-            byte[] value;
-            this.buffer.GetBytes(value = new byte[length]);
+            byte[] value = new byte[length];
+            this.buffer.GetBytes(value);
             if (BitConverter.IsLittleEndian)
-                Array.Reverse((Array)value);
+                Array.Reverse(value);
             return new BigInteger(value);
+
         }
 
         protected float decodeFloat(int length)
@@ -1844,76 +1847,76 @@ namespace org.gartenix.asndt.renravex.type
                 return 0.0f;
             }
 
-            byte num1 = this.buffer.GetByte();
+            byte first = this.buffer.GetByte();
             if (length == 1)
             {
-                if ((int)num1 == 64)
+                if (first == 64)
                     return float.PositiveInfinity;
-                if ((int)num1 == 65)
+                if (first == 65)
                     return float.NegativeInfinity;
-                if ((int)num1 == 66)
+                if (first == 66)
                     return float.NaN;
             }
-            if (((int)num1 & 128) != 0)
+            if ((first & 128) != 0)
             {
-                int num2 = ((int)num1 & 64) == 0 ? 1 : -1;
-                int index1 = (int)num1 >> 4 & 3;
-                int index2 = (int)num1 >> 2 & 3;
-                int num3 = (int)num1 & 3;
-                int num4 = 0;
-                int num5 = 0;
-                switch (num3)
+                int sign = (first & 64) == 0 ? 1 : -1;
+                int numberBase = first >> 4 & 3;
+                int scale = first >> 2 & 3;
+                int exponentFormat = first & 3;
+                int exponentLength = 0;
+                int mantissaLength = 0;
+                switch (exponentFormat)
                 {
                     case 0:
-                        num4 = 1;
-                        num5 = length - num4 - 1;
+                        exponentLength = 1;
+                        mantissaLength = length - exponentLength - 1;
                         break;
                     case 1:
-                        num4 = 2;
-                        num5 = length - num4 - 1;
+                        exponentLength = 2;
+                        mantissaLength = length - exponentLength - 1;
                         break;
                     case 2:
-                        num4 = 3;
-                        num5 = length - num4 - 1;
+                        exponentLength = 3;
+                        mantissaLength = length - exponentLength - 1;
                         break;
                     case 3:
-                        num4 = (int)this.buffer.GetByte() & (int)byte.MaxValue;
-                        num5 = length - num4 - 2;
+                        exponentLength = this.buffer.GetByte();
+                        mantissaLength = length - exponentLength - 2;
                         break;
                 }
-                int num6 = this.decodeInteger(num4);
-                switch (index1)
+                int exponent = this.decodeInteger(exponentLength);
+                switch (numberBase)
                 {
                     case 0:
                         break;
                     case 1:
-                        num6 = (num6 << 1) + num6;
+                        exponent = (exponent << 1) + exponent;
                         break;
                     case 2:
-                        num6 <<= 2;
+                        exponent <<= 2;
                         break;
                     default:
                         throw new InvalidValueException("Invalid base value");
                 }
 
-                byte[] mantissa;
-                this.buffer.GetBytes(mantissa = new byte[num5]);
-                int num7 = (int)IntegerUtils.bytes2unsignedlong(mantissa) << index2;
-                while (num7 != 0 && ((long)num7 & 8388608L) == 0L)
+                byte[] mantissaBytes = new byte[mantissaLength];
+                this.buffer.GetBytes(mantissaBytes);
+                int mantissa = (int)IntegerUtils.bytes2unsignedlong(mantissaBytes) << scale;
+                while (mantissa != 0 && (mantissa & 8388608) == 0)
                 {
-                    num7 <<= 1;
-                    --num6;
+                    mantissa <<= 1;
+                    --exponent;
                 }
-                int num9 = num6 + 150;
-                int num10 = num2 == 1 ? 0 : int.MinValue;
-                int num11 = (num9 & (int)byte.MaxValue) << 23;
-                int num12 = num9 == 0 ? num7 >> 1 & 8388607 : num7 & 8388607;
-                return IntegerUtils.IntBitsToFloat(num10 | num11 | num12);
+                int biasedExponent = exponent + 150;
+                int signBit = sign == 1 ? 0 : int.MinValue;
+                int exponentBits = (biasedExponent & byte.MaxValue) << 23;
+                int fractionBits = biasedExponent == 0 ? mantissa >> 1 & 8388607 : mantissa & 8388607;
+                return IntegerUtils.IntBitsToFloat(signBit | exponentBits | fractionBits);
             }
             else
             {
-                byte[] content;
-                this.buffer.GetBytes(content = new byte[length - 1]);
+                byte[] content = new byte[length - 1];
+                this.buffer.GetBytes(content);
                 return float.Parse(this.BytesToString(content).Trim(), System.Globalization.CultureInfo.InvariantCulture);
             }
         }
@@ -1925,76 +1928,76 @@ namespace org.gartenix.asndt.renravex.type
                 return 0.0;
             }
 
-            byte num1 = this.buffer.GetByte();
+            byte first = this.buffer.GetByte();
             if (length == 1)
             {
-                if ((int)num1 == 64)
+                if (first == 64)
                     return double.PositiveInfinity;
-                if ((int)num1 == 65)
+                if (first == 65)
                     return double.NegativeInfinity;
-                if ((int)num1 == 66)
+                if (first == 66)
                     return double.NaN;
             }
-            if (((int)num1 & 128) != 0)
+            if ((first & 128) != 0)
             {
-                int num2 = ((int)num1 & 64) == 0 ? 1 : -1;
-                int index1 = (int)num1 >> 4 & 3;
-                int index2 = (int)num1 >> 2 & 3;
-                int num3 = (int)num1 & 3;
-                int num4 = 0;
-                int num5 = 0;
-                switch (num3)
+                int sign = (first & 64) == 0 ? 1 : -1;
+                int numberBase = first >> 4 & 3;
+                int scale = first >> 2 & 3;
+                int exponentFormat = first & 3;
+                int exponentLength = 0;
+                int mantissaLength = 0;
+                switch (exponentFormat)
                 {
                     case 0:
-                        num4 = 1;
-                        num5 = length - num4 - 1;
+                        exponentLength = 1;
+                        mantissaLength = length - exponentLength - 1;
                         break;
                     case 1:
-                        num4 = 2;
-                        num5 = length - num4 - 1;
+                        exponentLength = 2;
+                        mantissaLength = length - exponentLength - 1;
                         break;
                     case 2:
-                        num4 = 3;
-                        num5 = length - num4 - 1;
+                        exponentLength = 3;
+                        mantissaLength = length - exponentLength - 1;
                         break;
                     case 3:
-                        num4 = (int)this.buffer.GetByte() & (int)byte.MaxValue;
-                        num5 = length - num4 - 2;
+                        exponentLength = this.buffer.GetByte();
+                        mantissaLength = length - exponentLength - 2;
                         break;
                 }
-                int num6 = this.decodeInteger(num4);
-                switch (index1)
+                int exponent = this.decodeInteger(exponentLength);
+                switch (numberBase)
                 {
                     case 0:
                         break;
                     case 1:
-                        num6 = (num6 << 1) + num6;
+                        exponent = (exponent << 1) + exponent;
                         break;
                     case 2:
-                        num6 <<= 2;
+                        exponent <<= 2;
                         break;
                     default:
                         throw new InvalidValueException("Invalid base value");
                 }
 
-                byte[] mantissa;
-                this.buffer.GetBytes(mantissa = new byte[num5]);
-                long num7 = (long)IntegerUtils.bytes2unsignedlong(mantissa) << index2;
-                while (num7 != 0L && (num7 & 4503599627370496L) == 0L)
+                byte[] mantissaBytes = new byte[mantissaLength];
+                this.buffer.GetBytes(mantissaBytes);
+                long mantissa = (long)IntegerUtils.bytes2unsignedlong(mantissaBytes) << scale;
+                while (mantissa != 0L && (mantissa & 4503599627370496L) == 0L)
                 {
-                    num7 <<= 1;
-                    --num6;
+                    mantissa <<= 1;
+                    --exponent;
                 }
-                int num9 = num6 + 1075;
-                long num10 = num2 == 1 ? 0L : long.MinValue;
-                long num11 = ((long)num9 & 2047L) << 52;
-                long num12 = num9 == 0 ? num7 >> 1 & 4503599627370495L : num7 & 4503599627370495L;
-                return BitConverter.Int64BitsToDouble(num10 | num11 | num12);
+                int biasedExponent = exponent + 1075;
+                long signBit = sign == 1 ? 0L : long.MinValue;
+                long exponentBits = (biasedExponent & 2047L) << 52;
+                long fractionBits = biasedExponent == 0 ? mantissa >> 1 & 4503599627370495L : mantissa & 4503599627370495L;
+                return BitConverter.Int64BitsToDouble(signBit | exponentBits | fractionBits);
             }
             else
             {
-                byte[] content;
-                this.buffer.GetBytes(content = new byte[length - 1]);
+                byte[] content = new byte[length - 1];
+                this.buffer.GetBytes(content);
                 return double.Parse(this.BytesToString(content).Trim(), System.Globalization.CultureInfo.InvariantCulture);
             }
         }
@@ -2051,13 +2054,13 @@ namespace org.gartenix.asndt.renravex.type
         protected void skipTLV(int tag)
         {
             int length = this.DecodeLength();
-            if (length == -1)
+            if (length == LEN_INDEF)
             {
-                for (int tag1 = this.decodeTag(); tag1 != 0; tag1 = this.decodeTag())
+                for (int innerTag = this.decodeTag(); innerTag != TAG_EOC; innerTag = this.decodeTag())
                 {
-                    this.skipTLV(tag1);
+                    this.skipTLV(innerTag);
                 }
-                if (this.DecodeLength() != 0)
+                if (this.DecodeLength() != LEN_EOC)
                     throw new InvalidLengthException();
             }
             else
@@ -2068,11 +2071,12 @@ namespace org.gartenix.asndt.renravex.type
                 }
                 for (int index = 0; index < length; ++index)
                 {
-                    byte num = this.buffer.GetByte();
+                    byte octet = this.buffer.GetByte();
                     if (BerCodec.DEBUG)
                     {
-                        LogMessage("{0}", new object[] { (int)num & (int)byte.MaxValue });
+                        LogMessage("{0}", new object[] { (int)octet });
                     }
+
                 }
                 if (BerCodec.DEBUG)
                 {
