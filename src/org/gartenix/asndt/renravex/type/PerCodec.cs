@@ -113,7 +113,7 @@ namespace org.gartenix.asndt.renravex.type
 			int index = 0;
 
 			int fragSize = 0;
-			while ((fragSize = getMaxFragmentSize(remain)) >= 16384)
+			while ((fragSize = getMaxFragmentSize(remain)) >= TWO_POW_14)
 			{
 				EncodeLengthDeterminant(fragSize);
 
@@ -124,9 +124,9 @@ namespace org.gartenix.asndt.renravex.type
 			}
 			EncodeLengthDeterminant(remain);
 
-			int byteSize_j = remain >> 3;
-			bitBuffer.WriteBytesRange(bytes, index, byteSize_j, bitBuffer.Align);
-			index += byteSize_j;
+			int lastByteSize = remain >> 3;
+			bitBuffer.WriteBytesRange(bytes, index, lastByteSize, bitBuffer.Align);
+			index += lastByteSize;
 
 			if (unusedBits != 0)
 			{
@@ -195,10 +195,10 @@ namespace org.gartenix.asndt.renravex.type
 			else
 			{
 				bitStringLength = (int) DecodeConstrainedLength(type.LowerBound, type.ValueOrder, type.numOfBits, type.numOfOcts);
-				int byteSize2 = bitStringLength >> 3;
+				int byteSize = bitStringLength >> 3;
 				remainder = bitStringLength & 7;
 				unusedBits = remainder == 0 ? (byte) 0 : (byte)(8 - remainder);
-				data = ReadBitStringBytes(byteSize2, remainder, bitBuffer.Align);
+				data = ReadBitStringBytes(byteSize, remainder, bitBuffer.Align);
 			}
 
 			return converter.createObject(data, unusedBits);
@@ -214,7 +214,7 @@ namespace org.gartenix.asndt.renravex.type
 			int byteSize = bitLength >> 3;
 
 			data = new byte[byteSize];
-			while (bitLength >= 16384)
+			while (bitLength >= TWO_POW_14)
 			{
 				bitBuffer.ReadBytesRange(data, index, byteSize, bitBuffer.Align);
 				index += byteSize;
@@ -245,10 +245,10 @@ namespace org.gartenix.asndt.renravex.type
 			}
 			else
 			{
-				byte byte_j = (byte)(8 - remainder);
+				byte shift = (byte)(8 - remainder);
 				data = new byte[byteSize + 1];
 				bitBuffer.ReadBytesRange(data, 0, byteSize, align);
-				data[byteSize] = (byte)(bitBuffer.ReadLongBits(remainder, align) << byte_j);
+				data[byteSize] = (byte)(bitBuffer.ReadLongBits(remainder, align) << shift);
 			}
 			return data;
 		}
@@ -273,7 +273,7 @@ namespace org.gartenix.asndt.renravex.type
 			int index = 0;
 
 			int fragSize = 0;
-			while ((fragSize = getMaxFragmentSize(remain)) >= 16384)
+			while ((fragSize = getMaxFragmentSize(remain)) >= TWO_POW_14)
 			{
 				EncodeLengthDeterminant(fragSize);
 				bitBuffer.WriteBytesRange(bytes, index, fragSize, bitBuffer.Align);
@@ -290,7 +290,7 @@ namespace org.gartenix.asndt.renravex.type
 
 			int byteSize = DecodeLengthDeterminant();
 			byte[] bytes = new byte[byteSize];
-			while (byteSize >= 16384)
+			while (byteSize >= TWO_POW_14)
 			{
 				bitBuffer.ReadBytesRange(bytes, index, byteSize, bitBuffer.Align);
 				index += byteSize;
@@ -403,7 +403,7 @@ namespace org.gartenix.asndt.renravex.type
 			int byteSize = chars.Length;
 			int index = 0;
 			int fragSize = 0;
-			while ((fragSize = getMaxFragmentSize(byteSize)) >= 16384)
+			while ((fragSize = getMaxFragmentSize(byteSize)) >= TWO_POW_14)
 			{
 				EncodeLengthDeterminant(fragSize);
 				WriteCharacterFragment(type, chars, index, fragSize, bitBuffer.Align);
@@ -440,8 +440,8 @@ namespace org.gartenix.asndt.renravex.type
 					for (int index = 0; index < length; index++)
 					{
 						int j = chars[index];
-						int j_p2 = type.ValueToIndex[j];
-						bitBuffer.WriteIntBits(j_p2, bitsPerChar);
+						int charIndex = type.ValueToIndex[j];
+						bitBuffer.WriteIntBits(charIndex, bitsPerChar);
 					}
 				}
 				else
@@ -472,8 +472,8 @@ namespace org.gartenix.asndt.renravex.type
 					for (int index = 0; index < count; index++)
 					{
 						int j = chars[offset + index];
-						int j_p2 = type.ValueToIndex[j];
-						bitBuffer.WriteIntBits(j_p2, bitsPerChar);
+						int charIndex = type.ValueToIndex[j];
+						bitBuffer.WriteIntBits(charIndex, bitsPerChar);
 					}
 				}
 				else
@@ -539,7 +539,7 @@ namespace org.gartenix.asndt.renravex.type
 
 			string str = null;
 
-			while (byteSize >= 16384)
+			while (byteSize >= TWO_POW_14)
 			{
 				str = ReadCharacterFragment(type, byteSize, bitBuffer.Align);
 				builder.Append(str);
@@ -621,8 +621,8 @@ namespace org.gartenix.asndt.renravex.type
 					for (int index = 0; index < count; index++)
 					{
 						int j = (int) bitBuffer.ReadLongBits(bitsPerChar);
-						int j_p2 = type.IndexToValue[j];
-						charCode[index] = j_p2;
+						int charValue = type.IndexToValue[j];
+						charCode[index] = charValue;
 					}
 				}
 				else
@@ -1540,7 +1540,7 @@ namespace org.gartenix.asndt.renravex.type
 			AsnConverter componentConverter = converter.ComponentConverter;
 			int index = 0;
 			int fragSize = 0;
-			while ((fragSize = getMaxFragmentSize(size)) >= 16384)
+			while ((fragSize = getMaxFragmentSize(size)) >= TWO_POW_14)
 			{
 				EncodeLengthDeterminant(fragSize);
 				for (int j = 0; j < fragSize; j++)
@@ -1615,7 +1615,7 @@ namespace org.gartenix.asndt.renravex.type
 			int size = DecodeLengthDeterminant();
 			int index = 0;
 			object value = converter.createObject(size);
-			while (size >= 16384)
+			while (size >= TWO_POW_14)
 			{
 				for (int j = 0; j < size; j++)
 				{
@@ -1693,36 +1693,36 @@ namespace org.gartenix.asndt.renravex.type
 		{
 			int[] ints = new int[length + 1];
 			int index = 0;
-			int td = 0;
+			int arc = 0;
 			for (int i = 0; i < length; i++)
 			{
 				byte octet = bitBuffer.ReadByte(align);
-				td = (td << 7) + (octet & 127);
+				arc = (arc << 7) + (octet & 127);
 				if ((octet & 128) == 0) // end
 				{
 					if (index == 0)
 					{
-						if (td < 40)
+						if (arc < 40)
 						{
 							ints[index++] = 0;
-							ints[index++] = td;
+							ints[index++] = arc;
 						}
-						else if (td < 80)
+						else if (arc < 80)
 						{
 							ints[index++] = 1;
-							ints[index++] = td - 40;
+							ints[index++] = arc - 40;
 						}
 						else
 						{
 							ints[index++] = 2;
-							ints[index++] = td - 80;
+							ints[index++] = arc - 80;
 						}
 					}
 					else
 					{
-						ints[index++] = td;
+						ints[index++] = arc;
 					}
-					td = 0;
+					arc = 0;
 				}
 			}
 
@@ -1931,27 +1931,27 @@ namespace org.gartenix.asndt.renravex.type
 				int S = (header & 0x40) == 0 ? 1 : -1;
 				int Base = (header >> 4) & 0x3;
 				int F = (header >> 2) & 0x3;
-				int eLength = header & 0x3;
+				int eFormat = header & 0x3;
 
-				int E = 0;
+				int nLength = 0;
 				int ELength = 0;
-				switch (eLength)
+				switch (eFormat)
 				{
 					case 0:
 						ELength = 1;
-						E = length - ELength - 1;
+						nLength = length - ELength - 1;
 						break;
 					case 1:
 						ELength = 2;
-						E = length - ELength - 1;
+						nLength = length - ELength - 1;
 						break;
 					case 2:
 						ELength = 3;
-						E = length - ELength - 1;
+						nLength = length - ELength - 1;
 						break;
 					case 3:
 						ELength = bitBuffer.ReadByte(align) & 0xFF;
-						E = length - ELength - 2;
+						nLength = length - ELength - 2;
 						break;
 					default:
 						break;
@@ -1973,11 +1973,11 @@ namespace org.gartenix.asndt.renravex.type
 						throw new org.gartenix.asndt.renravex.error.InvalidValueException("Unsupported base!");
 				}
 
-				if (E < 0)
+				if (nLength < 0)
 				{
 					throw new org.gartenix.asndt.renravex.error.InvalidValueException("Invalid real encoding length");
 				}
-				byte[] nb = new byte[E];
+				byte[] nb = new byte[nLength];
 				bitBuffer.ReadBytes(nb, align);
 				int n = (int) IntegerUtils.bytes2unsignedlong(nb);
 				n <<= F;
@@ -2049,27 +2049,27 @@ namespace org.gartenix.asndt.renravex.type
 				int S = (header & 0x40) == 0 ? 1 : -1;
 				int Base = (header >> 4) & 0x3;
 				int F = (header >> 2) & 0x3;
-				int eLength = header & 0x3;
+				int eFormat = header & 0x3;
 
-				int E = 0;
+				int nLength = 0;
 				int ELength = 0;
-				switch (eLength)
+				switch (eFormat)
 				{
 					case 0:
 						ELength = 1;
-						E = length - ELength - 1;
+						nLength = length - ELength - 1;
 						break;
 					case 1:
 						ELength = 2;
-						E = length - ELength - 1;
+						nLength = length - ELength - 1;
 						break;
 					case 2:
 						ELength = 3;
-						E = length - ELength - 1;
+						nLength = length - ELength - 1;
 						break;
 					case 3:
 						ELength = bitBuffer.ReadByte(align) & 0xFF;
-						E = length - ELength - 2;
+						nLength = length - ELength - 2;
 						break;
 					default:
 						break;
@@ -2091,11 +2091,11 @@ namespace org.gartenix.asndt.renravex.type
 						throw new org.gartenix.asndt.renravex.error.InvalidValueException("Unsupported base!");
 				}
 
-				if (E < 0)
+				if (nLength < 0)
 				{
 					throw new org.gartenix.asndt.renravex.error.InvalidValueException("Invalid real encoding length");
 				}
-				byte[] nb = new byte[E];
+				byte[] nb = new byte[nLength];
 				bitBuffer.ReadBytes(nb, align);
 				ulong n = IntegerUtils.bytes2unsignedlong(nb);
 				n <<= F;
@@ -2498,7 +2498,7 @@ namespace org.gartenix.asndt.renravex.type
 						bitBuffer.WriteByte((byte)(s & 0xFF), bitBuffer.Align);
 						break;
 					case 3: // indefinite length field for UB > 65535
-						ulong c = (ulong) s;
+						ulong c = s;
 						int numOfBytes = IntegerUtils.numOfOcts(c + 1);
 						byte[] bytes = new byte[numOfBytes];
 						for (int i2 = numOfBytes - 1; i2 >= 0; i2--)
@@ -2507,10 +2507,9 @@ namespace org.gartenix.asndt.renravex.type
 							c >>= 8;
 						}
 
-						int td = octets;
-						int theOrderOfDist = IntegerUtils.orderOfDist((uint)td);
-						int theNumOfBits = IntegerUtils.numOfBits((uint)td);
-						int theNumOfOcts = IntegerUtils.numOfOcts((uint)td);
+						int theOrderOfDist = IntegerUtils.orderOfDist((uint)octets);
+						int theNumOfBits = IntegerUtils.numOfBits((uint)octets);
+						int theNumOfOcts = IntegerUtils.numOfOcts((uint)octets);
 						EncodeConstrainedWholeNumber(numOfBytes, 1, theOrderOfDist, theNumOfBits, theNumOfOcts);
 						bitBuffer.WriteBytes(bytes, bitBuffer.Align);
 						break;
@@ -2539,10 +2538,9 @@ namespace org.gartenix.asndt.renravex.type
 						bv = ((bv << 8) & 0xFFFF) + (bitBuffer.ReadByte(bitBuffer.Align) & 0xFF);
 						break;
 					case 3: // indefinite length field for UB > 65535
-						int ibValue = octets;
-						int theOrderOfDist = IntegerUtils.orderOfDist((uint)ibValue);
-						int theNumOfBits = IntegerUtils.numOfBits((uint)ibValue);
-						int theNumOfOcts = IntegerUtils.numOfOcts((uint)ibValue);
+						int theOrderOfDist = IntegerUtils.orderOfDist((uint)octets);
+						int theNumOfBits = IntegerUtils.numOfBits((uint)octets);
+						int theNumOfOcts = IntegerUtils.numOfOcts((uint)octets);
 
 						int numOfBytes = (int) DecodeConstrainedWholeNumber(1L, theOrderOfDist, theNumOfBits, theNumOfOcts);
 						bv = 0;
@@ -2623,21 +2621,21 @@ namespace org.gartenix.asndt.renravex.type
 			BigInteger c = value - lowerBound;
 			if (bitBuffer.Align)
 			{ // aligned
-				long union;
+				long number;
 				switch (order)
 				{
 					case 0: // telescopic range
-						union = (long) c;
-						bitBuffer.WriteLongBits(union, bits);
+						number = (long) c;
+						bitBuffer.WriteLongBits(number, bits);
 						break;
 					case 1: // single byte - max ub = 255
-						union = (long) c;
-						bitBuffer.WriteByte((byte) union, bitBuffer.Align);
+						number = (long) c;
+						bitBuffer.WriteByte((byte) number, bitBuffer.Align);
 						break;
 					case 2: // double byte - max ub = 65535
-						union = (long) c;
-						bitBuffer.WriteByte((byte)((union >> 8) & 0xFF), bitBuffer.Align);
-						bitBuffer.WriteByte((byte)(union & 0xFF), bitBuffer.Align);
+						number = (long) c;
+						bitBuffer.WriteByte((byte)((number >> 8) & 0xFF), bitBuffer.Align);
+						bitBuffer.WriteByte((byte)(number & 0xFF), bitBuffer.Align);
 						break;
 					case 3: // indefinite length field for UB > 65535
 						int byteSize = IntegerUtils.BigIntByteCount(c);
@@ -2647,10 +2645,9 @@ namespace org.gartenix.asndt.renravex.type
 							Array.Reverse(bytes);
 						}
 
-						int ints = octets;
-						int theOrderOfDist = IntegerUtils.orderOfDist((uint)ints);
-						int theNumOfBits = IntegerUtils.numOfBits((uint)ints);
-						int theNumOfOcts = IntegerUtils.numOfOcts((uint)ints);
+						int theOrderOfDist = IntegerUtils.orderOfDist((uint)octets);
+						int theNumOfBits = IntegerUtils.numOfBits((uint)octets);
+						int theNumOfOcts = IntegerUtils.numOfOcts((uint)octets);
 						EncodeConstrainedWholeNumber(byteSize, 1, theOrderOfDist, theNumOfBits, theNumOfOcts);
 						for (int index = (bytes.Length - byteSize); index < bytes.Length; index++)
 						{
@@ -2681,14 +2678,14 @@ namespace org.gartenix.asndt.renravex.type
 				}
 				if (remainder != 0)
 				{
-					byte b1 = bytes[bytes.Length - (byteSize + 1)];
-					bitBuffer.WriteIntBits(b1, remainder);
+					byte octet = bytes[bytes.Length - (byteSize + 1)];
+					bitBuffer.WriteIntBits(octet, remainder);
 				}
 
 				for (int index = (bytes.Length - byteSize); index < bytes.Length; index++)
 				{
-					byte b1 = bytes[index];
-					bitBuffer.WriteByte(b1, false);
+					byte octet = bytes[index];
+					bitBuffer.WriteByte(octet, false);
 				}
 			}
 		}
@@ -2704,19 +2701,18 @@ namespace org.gartenix.asndt.renravex.type
 						bigInteger = new BigInteger(j);
 						break;
 					case 1: // single byte - max ub = 255
-						long j_2 = bitBuffer.ReadByte(bitBuffer.Align) & 0xFF;
-						bigInteger = new BigInteger(j_2);
+						long octet = bitBuffer.ReadByte(bitBuffer.Align) & 0xFF;
+						bigInteger = new BigInteger(octet);
 						break;
 					case 2: // double byte - max ub = 65535
-						long j_3 = bitBuffer.ReadByte(bitBuffer.Align) & 0xFF;
-						j_3 = (j_3 << 8) + (bitBuffer.ReadByte(bitBuffer.Align) & 0xFF);
-						bigInteger = new BigInteger(j_3);
+						long twoOctets = bitBuffer.ReadByte(bitBuffer.Align) & 0xFF;
+						twoOctets = (twoOctets << 8) + (bitBuffer.ReadByte(bitBuffer.Align) & 0xFF);
+						bigInteger = new BigInteger(twoOctets);
 						break;
 					case 3: // indefinite length field for UB > 65535
-						int ints = octets;
-						int theOrderOfDist = IntegerUtils.orderOfDist((uint)ints);
-						int theNumOfBits = IntegerUtils.numOfBits((uint)ints);
-						int theNumOfOcts = IntegerUtils.numOfOcts((uint)ints);
+						int theOrderOfDist = IntegerUtils.orderOfDist((uint)octets);
+						int theNumOfBits = IntegerUtils.numOfBits((uint)octets);
+						int theNumOfOcts = IntegerUtils.numOfOcts((uint)octets);
 
 						int numOfBytes = (int) DecodeConstrainedWholeNumber(1L, theOrderOfDist, theNumOfBits, theNumOfOcts);
 						byte[] bytes = new byte[numOfBytes];
@@ -2740,11 +2736,11 @@ namespace org.gartenix.asndt.renravex.type
 				int remainder = bits & 7;
 				int checkSize = remainder == 0 ? byteSize : byteSize + 1;
 				byte[] bytes = new byte[checkSize];
-				int i2 = 0;
-				if (remainder > 0) { bytes[i2++] = (byte)(bitBuffer.ReadLongBits(remainder)); }
-				while (i2 < checkSize) {
-					bytes[i2] = bitBuffer.ReadByte(false);
-					i2++;
+				int index = 0;
+				if (remainder > 0) { bytes[index++] = (byte)(bitBuffer.ReadLongBits(remainder)); }
+				while (index < checkSize) {
+					bytes[index] = bitBuffer.ReadByte(false);
+					index++;
 				}
 
 				if ((sbyte) bytes[0] < 0) {
@@ -2841,7 +2837,7 @@ namespace org.gartenix.asndt.renravex.type
 
 			int index = 0;
 			int fragSize = 0;
-			while ((fragSize = getMaxFragmentSize(remain)) >= 16384)
+			while ((fragSize = getMaxFragmentSize(remain)) >= TWO_POW_14)
 			{
 				EncodeLengthDeterminant(fragSize);
 				bitBuffer.WriteBytesRange(bytes, index, fragSize, bitBuffer.Align);
@@ -2857,7 +2853,7 @@ namespace org.gartenix.asndt.renravex.type
 
 			int length = DecodeLengthDeterminant();
 			byte[] bytes = new byte[length];
-			while (length >= 16384)
+			while (length >= TWO_POW_14)
 			{
 				bitBuffer.ReadBytesRange(bytes, index, length, bitBuffer.Align);
 				index += length;
