@@ -9,7 +9,7 @@ namespace org.gartenix.asndt.renravex
 	public class AsnRuntime
 	{
 		public static string VERSION;
-		public new static bool DEBUG;
+		public static bool DEBUG;
 		public static bool VERBOSE;
 		
 		

@@ -1,5 +1,4 @@
 using System;
-using org.gartenix.asndt.renravex.error;
 namespace org.gartenix.asndt.renravex.error
 {
     public class InvalidValueException : AsnRuntimeException

@@ -32,14 +32,14 @@ namespace org.gartenix.asndt.renravex.type
 
       // Alignment is on only for encoding rules value 4, which Codec.Create also routes to the PER
       // codec.
-      align = (encodingRules == 4);
+      align = (encodingRules == ALIGNED_PACKED_ENCODING_RULES);
     }
 
     /// <summary></summary>
     /// <remarks>
     /// Building a bitbuffer around a byte array.  Note that the internal array is NOT copied
     /// from a, so the caller is probably sharing the byte array, and had better not modify 
-    /// it themseves until after they are done with this ac.
+    /// it themselves until after they are done with this buffer.
     /// </remarks>
     public  BitBuffer(byte[] array, byte encodingRules):base()
     {
@@ -51,7 +51,7 @@ namespace org.gartenix.asndt.renravex.type
       _capacity = array.Length << 3;
       _encodingRules = encodingRules;
 
-      align = (encodingRules == 4);
+      align = (encodingRules == ALIGNED_PACKED_ENCODING_RULES);
     }
 
     public bool Align
@@ -94,14 +94,14 @@ namespace org.gartenix.asndt.renravex.type
         }
         else
         {
-          int shiftLevel = _capacity;
-          newCapacity = _capacity + shiftLevel;
+          int defaultIncrement = _capacity;
+          newCapacity = _capacity + defaultIncrement;
 
           // If doubling overflows int, the added amount is halved until the sum fits again.
           while (newCapacity < 0)
           {
-            shiftLevel >>= 1;
-            newCapacity = _capacity + shiftLevel;
+            defaultIncrement >>= 1;
+            newCapacity = _capacity + defaultIncrement;
           }
 
           if (newCapacity < 0)
@@ -210,11 +210,11 @@ namespace org.gartenix.asndt.renravex.type
           byte theValue = this._buf[arrayIndex];
           // An unaligned byte spans two array bytes: the low bits of the first byte followed by
           // the high bits of the second.
-          byte sortOfValue = this._buf[arrayIndex + 1];
+          byte nextValue = this._buf[arrayIndex + 1];
 
           // For example, at bitIndex 3 the value is the low 5 bits of theValue shifted up by 3,
-          // followed by the top 3 bits of sortOfValue.
-          return ((byte)(((((int)theValue & Constants.FIRST_MASK[bitIndex]) << bitIndex) | (((int)sortOfValue & Constants.SECOND_MASK[bitIndex]) >> (8 - bitIndex)))));
+          // followed by the top 3 bits of nextValue.
+          return ((byte)(((((int)theValue & Constants.FIRST_MASK[bitIndex]) << bitIndex) | (((int)nextValue & Constants.SECOND_MASK[bitIndex]) >> (8 - bitIndex)))));
         }
       }
     }

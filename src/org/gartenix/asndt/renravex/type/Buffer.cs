@@ -33,19 +33,19 @@ namespace org.gartenix.asndt.renravex.type
             {
                 throw new System.ArgumentException(SecureResources.ResourceStrings.GetResourceString(unchecked(-(152174467)) ^ -152171625));
             }
-            if (encodingRules >= 0 && encodingRules <= 2)
+            if (encodingRules >= BASIC_ENCODING_RULES && encodingRules <= DISTINGUISHED_ENCODING_RULES)
             {
                 return new ByteBuffer(length, encodingRules);
             }
-            else if (encodingRules >= 3 && encodingRules <= 4)
+            else if (encodingRules >= UNALIGNED_PACKED_ENCODING_RULES && encodingRules <= ALIGNED_PACKED_ENCODING_RULES)
             {
                 return new BitBuffer(length, encodingRules);
             }
-            else if (encodingRules == 8)
+            else if (encodingRules == OCTET_ENCODING_RULES)
             {
                 return new ByteBuffer(length, encodingRules);
             }
-            else if (encodingRules == 16)
+            else if (encodingRules == XML_ENCODING_RULES)
             {
                 return new ByteBuffer(length, encodingRules);
             }
@@ -57,19 +57,19 @@ namespace org.gartenix.asndt.renravex.type
 
         public static AsnBuffer Wrap(byte[] array, byte encodingRules)
         {
-            if (encodingRules >= 0 && encodingRules <= 2)
+            if (encodingRules >= BASIC_ENCODING_RULES && encodingRules <= DISTINGUISHED_ENCODING_RULES)
             {
                 return new ByteBuffer(array, encodingRules);
             }
-            else if (encodingRules >= 3 && encodingRules <= 4)
+            else if (encodingRules >= UNALIGNED_PACKED_ENCODING_RULES && encodingRules <= ALIGNED_PACKED_ENCODING_RULES)
             {
                 return new BitBuffer(array, encodingRules);
             }
-            else if (encodingRules == 8)
+            else if (encodingRules == OCTET_ENCODING_RULES)
             {
                 return new ByteBuffer(array, encodingRules);
             }
-            else if (encodingRules == 16)
+            else if (encodingRules == XML_ENCODING_RULES)
             {
                 return new ByteBuffer(array, encodingRules);
             }

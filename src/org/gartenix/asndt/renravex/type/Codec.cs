@@ -124,14 +124,15 @@ namespace org.gartenix.asndt.renravex.type
 
       switch (rules)
       {
-        case 0:
-        case 1:
-        case 2:
+        case BASIC_ENCODING_RULES:
+        case CANONICAL_ENCODING_RULES:
+        case DISTINGUISHED_ENCODING_RULES:
           return new BerCodec(buffer, new TraceStack());
 
-        case 3:
-        case 4:
+        case UNALIGNED_PACKED_ENCODING_RULES:
+        case ALIGNED_PACKED_ENCODING_RULES:
           return new PerCodec(buffer, new TraceStack());
+
 
       }
       // The message includes the rejected rules value.

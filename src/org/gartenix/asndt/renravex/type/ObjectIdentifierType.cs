@@ -49,12 +49,12 @@ namespace org.gartenix.asndt.renravex.type
 			// Sized at five bytes per arc, the most a 32-bit arc takes, and trimmed at the end.
 			byte[] ret = new byte[a.Length * 5], t;
 			int offset = 0;
-			t = IntegerUtils.unsignint2seplets(a[0] * 40 + a[1]);
+			t = IntegerUtils.unsignedint2septets(a[0] * 40 + a[1]);
 			Array.Copy(t, 0, ret, offset, t.Length);
 			offset += t.Length;
 			for (int i = 2; i < a.Length; i++)
 			{
-				t = IntegerUtils.unsignint2seplets(a[i]);
+				t = IntegerUtils.unsignedint2septets(a[i]);
 				Array.Copy(t, 0, ret, offset, t.Length);
 				offset += t.Length;
 			}

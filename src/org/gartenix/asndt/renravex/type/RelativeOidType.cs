@@ -50,7 +50,7 @@ namespace org.gartenix.asndt.renravex.type
 			for (int i = 0; i < a.Length; i++)
 			{
 				byte[] t;
-				t = IntegerUtils.unsignint2seplets(a[i]);
+				t = IntegerUtils.unsignedint2septets(a[i]);
 				Array.Copy(t, 0, ret, offset, t.Length);
 				offset += t.Length;
 			}

@@ -9,7 +9,7 @@ namespace org.gartenix.asndt.renravex.type
     /// <summary></summary>
     /// <remarks>
     /// Identifies a structured type used to construct a hierarchical representation of structured type information.
-    /// Each item in the structure types list is a Triplet identified by value, type, and converter.
+    /// Each item in the structure types list is an AsnTriplet identified by value, type, and converter.
     /// A list is used rather than a stack because items in the middle are read by index.
     /// </remarks>
     List<AsnTriplet> structuredTypeStack;

@@ -1,42 +1,3 @@
-namespace FloatIntUnion
-{
-    using System;
-    using System.Runtime.CompilerServices;
-    using System.Runtime.InteropServices;
-
-    /// <summary>
-    /// Both fields share offset 0, so writing one and reading the other reinterprets the same 32
-    /// bits without any numeric conversion.
-    /// </summary>
-    [StructLayout(LayoutKind.Explicit)]
-    internal struct IntFloatUnion
-    {
-        [FieldOffset(0)]
-        int intValue;
-        [FieldOffset(0)]
-        float floatValue;
-
-        internal IntFloatUnion(int value)
-        {
-            // A struct constructor must assign every field before returning. The overlapping field
-            // is set first so the second assignment decides the final bits.
-            floatValue = 0;
-            intValue = value;
-        }
-
-        internal IntFloatUnion(float value)
-        {
-            intValue = 0;
-            floatValue = value;
-        }
-
-        [SpecialName]
-        internal int AsInt() { return intValue; }
-
-        [SpecialName]
-        internal float AsFloat() { return floatValue; }
-    }
-}
 namespace org.gartenix.asndt.renravex.type
 {
     /// <summary>
@@ -132,7 +93,7 @@ namespace org.gartenix.asndt.renravex.type
         /// Splits the value into 7-bit groups, most significant first. Every group except the last
         /// has its top bit set. For example, 300 becomes 82 2C. Five bytes are enough for 32 bits.
         /// </summary>
-        protected static byte[] unsignint2seplets(int value)
+        protected static byte[] unsignedint2septets(int value)
         {
             byte[] buffer = new byte[5];
             int pos = buffer.Length;
@@ -254,7 +215,7 @@ namespace org.gartenix.asndt.renravex.type
 
         protected static int numOfOcts(uint n)
         {
-            int NumOfOcts = 0;
+            int count = 0;
             // Decrementing first means an exact power of 256 uses one byte fewer than its plain
             // byte count. For example, 256 gives 1 and 257 gives 2. For n = 0 the decrement wraps
             // around and the result is 4.
@@ -262,47 +223,47 @@ namespace org.gartenix.asndt.renravex.type
             do
             {
                 n >>= 8;
-                NumOfOcts++;
+                count++;
             } while (n != 0);
-            return NumOfOcts;
+            return count;
         }
 
         protected static int numOfOcts(ulong n)
         {
-            ulong NumOfOcts = 0;
+            int count = 0;
             --n; // transform n relative to powerOfTwo
             do
             {
                 n >>= 8;
-                NumOfOcts++;
+                count++;
             } while (n != 0);
-            return (int)NumOfOcts;
+            return count;
         }
 
         protected static int numOfBits(uint n)
         {
-            int NumOfBits = 0;
+            int count = 0;
             // This computes ceil(log2 n). For example, 8 gives 3 and 9 gives 4. Both 1 and 0 give
             // 0 here, the second because of wraparound.
             --n; // transform n relative to powerOfTwo
             while (n != 0)
             {
                 n >>= 1;
-                NumOfBits++;
+                count++;
             }
-            return NumOfBits;
+            return count;
         }
 
         protected static int numOfBits(ulong n)
         {
-            int NumOfBits = 0;
+            int count = 0;
             --n; // transform n relative to powerOfTwo
             while (n != 0)
             {
                 n >>= 1;
-                NumOfBits++;
+                count++;
             }
-            return NumOfBits;
+            return count;
         }
 
         /*
@@ -366,14 +327,12 @@ namespace org.gartenix.asndt.renravex.type
 
         internal static int FloatToIntBits(float value)
         {
-            FloatIntUnion.IntFloatUnion union = new FloatIntUnion.IntFloatUnion(value);
-            return union.AsInt();
+            return new Int32SingleUnion(value).AsInt32;
         }
 
         internal static float IntBitsToFloat(int value)
         {
-            FloatIntUnion.IntFloatUnion union = new FloatIntUnion.IntFloatUnion(value);
-            return union.AsFloat();
+            return new Int32SingleUnion(value).AsSingle;
         }
 
         internal static int[] StringToCodePoints(string text)
