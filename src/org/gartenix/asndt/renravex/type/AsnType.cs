@@ -70,13 +70,13 @@ namespace org.gartenix.asndt.renravex.type
 		{
 			// Rule code 3 is used whenever no encoding rules are given; Decode without rules uses
 			// the same code, so the two defaults match.
-			return Encode(value, (byte)3, converter);
+			return Encode(value, UNALIGNED_PACKED_ENCODING_RULES, converter);
 		}
 
 		/// <see cref="AsnType.Decode(byte[],byte,AsnConverter)"/>
 		public object Decode(byte[] content, AsnConverter converter)
 		{
-			return Decode(content, (byte)3, converter);
+			return Decode(content, UNALIGNED_PACKED_ENCODING_RULES, converter);
 		}
 
 		/// <summary> Encodes the given value with the specified encoding rules.</summary>
@@ -303,23 +303,23 @@ namespace org.gartenix.asndt.renravex.type
 			// constructed bit and number, or 0x1F when the number follows in the next bytes. For
 			// example, number 200 gives 0x1F, then (200 >> 7) | 0x80 = 0x81, then 200 & 0x7F =
 			// 0x48, so the result is class | cons | 0x1F | 0x81 << 8 | 0x48 << 16.
-			if (tag_num < 0x1F)
+			if (tag_num < NUMBER_ESCAPE)
 			{
 				return tag_class | tag_cons | tag_num;
 			}
 			else if (tag_num < 128)
 			{
-				return tag_class | tag_cons | 0x1F | ((tag_num & 0x7F) << 8);
+				return tag_class | tag_cons | NUMBER_ESCAPE | ((tag_num & 0x7F) << 8);
 			}
 			else if (tag_num < 16384)
 			{
-				return tag_class | tag_cons | 0x1F | ((((tag_num >> 7) & 0x7F) | 0x80) << 8) | ((tag_num & 0x7F) << 16);
+				return tag_class | tag_cons | NUMBER_ESCAPE | ((((tag_num >> 7) & 0x7F) | 0x80) << 8) | ((tag_num & 0x7F) << 16);
 			}
 			else
 			{
 				// Tag numbers of 16384 and above keep only their low 21 bits, spread over three
 				// 7-bit groups; larger numbers wrap silently instead of failing.
-				return tag_class | tag_cons | 0x1F | ((((tag_num >> 14) & 0x7F) | 0x80) << 8) | ((((tag_num >> 7) & 0x7F) | 0x80) << 16) | ((tag_num & 0x7F) << 24);
+				return tag_class | tag_cons | NUMBER_ESCAPE | ((((tag_num >> 14) & 0x7F) | 0x80) << 8) | ((((tag_num >> 7) & 0x7F) | 0x80) << 16) | ((tag_num & 0x7F) << 24);
 			}
 		}
 
@@ -335,11 +335,11 @@ namespace org.gartenix.asndt.renravex.type
 			// Only the low byte is consulted for class (0xC0), constructed (0x20) and the
 			// short-form number (0x1F); the higher bytes matter only when that number is 0x1F.
 			int first = tag & 0xFF;
-			int tag_class = first & 0xC0;
-			int tag_cons = first & 0x20;
-			int tag_num = first & 0x1F;
+			int tag_class = first & CLASS_MASK;
+			int tag_cons = first & FORM_MASK;
+			int tag_num = first & NUMBER_MASK;
 			// Get multple bytes tag number.
-			if (tag_num == 0x1F)
+			if (tag_num == NUMBER_ESCAPE)
 			{
 				// Each further byte adds 7 bits to the number until a byte without the 0x80
 				// continuation bit appears; this is the reverse of EncodeTag. For 0x48811F, the
@@ -364,14 +364,14 @@ namespace org.gartenix.asndt.renravex.type
 		/// </summary>
 		internal static bool IsConstructed(int tag)
 		{
-			return (tag & 0x20) == 0x20;
+			return (tag & FORM_CONSTRUCTED) == FORM_CONSTRUCTED;
 		}
 
 		internal static int SetConstructed(int tag)
 		{
 			if (!IsConstructed(tag))
 			{
-				tag |= 0x20;
+				tag |= FORM_CONSTRUCTED;
 			}
 			return tag;
 		}
@@ -380,7 +380,7 @@ namespace org.gartenix.asndt.renravex.type
 		{
 			if (IsConstructed(tag))
 			{
-				tag &= ~0x20;
+				tag &= ~FORM_CONSTRUCTED;
 			}
 			return tag;
 		}
@@ -390,21 +390,21 @@ namespace org.gartenix.asndt.renravex.type
 			// Values at or above 16384 snap down to the nearest of the fixed thresholds 16384,
 			// 32768, 49152 or 65536; anything at or above 65536 becomes 65536, and smaller values
 			// come back unchanged.
-			if (tag >= 65536)
+			if (tag >= TWO_POW_16)
 			{
-				return 65536;
+				return TWO_POW_16;
 			}
 			else if (tag >= 49152)
 			{
 				return 49152;
 			}
-			else if (tag >= 32768)
+			else if (tag >= TWO_POW_15)
 			{
-				return 32768;
+				return TWO_POW_15;
 			}
-			else if (tag >= 16384)
+			else if (tag >= TWO_POW_14)
 			{
-				return 16384;
+				return TWO_POW_14;
 			}
 			return tag;
 		}
@@ -415,7 +415,7 @@ namespace org.gartenix.asndt.renravex.type
 
 			// The reference lets components point back to the whole Value choice without building
 			// an endless tree.
-			AsnType ValueRef = new ReferencedType(0, ResourceStrings.GetResourceString(1162), (AsnType)Value);
+			AsnType ValueRef = new ReferencedType(0, ResourceStrings.GetResourceString(1162), Value);
 
 			UTF8String StringValue = new UTF8String();
 
@@ -425,25 +425,25 @@ namespace org.gartenix.asndt.renravex.type
 
 			OctetStringType BytesValue = new OctetStringType();
 
-			SequenceType TBCD_STRING = new SequenceType(new Component[] {
+			SequenceType IntegerInfo = new SequenceType(new Component[] {
 			        new Component(ResourceStrings.GetResourceString(1180), IntegerValue, true),
 			        new Component(ResourceStrings.GetResourceString(1192), IntegerValue, true),
 			        new Component(ResourceStrings.GetResourceString(1204), BooleanValue)});
 
-			SequenceOfType SEQUENCE_OF_Value = 
-	            new SequenceOfType((AsnType) new SequenceType(new Component[] {
+			SequenceOfType NamedNumberList = 
+	            new SequenceOfType(new SequenceType(new Component[] {
 	                        new Component(ResourceStrings.GetResourceString(1228), StringValue),
 	                        new Component(ResourceStrings.GetResourceString(1240), IntegerValue)}));
-			SequenceType MsgCapInfo = new SequenceType(new Component[] {
-			        new Component(ResourceStrings.GetResourceString(1256), SEQUENCE_OF_Value),
+			SequenceType EnumeratedInfo = new SequenceType(new Component[] {
+			        new Component(ResourceStrings.GetResourceString(1256), NamedNumberList),
 			        new Component(ResourceStrings.GetResourceString(1204), BooleanValue),
-			        new Component(ResourceStrings.GetResourceString(1290), SEQUENCE_OF_Value)});
+			        new Component(ResourceStrings.GetResourceString(1290), NamedNumberList)});
 
 			SequenceType BitStringInfo = new SequenceType(new Component[] {
 			        new Component(ResourceStrings.GetResourceString(1334), IntegerValue, true),
 			        new Component(ResourceStrings.GetResourceString(1346), IntegerValue, true),
 			        new Component(ResourceStrings.GetResourceString(1204), BooleanValue),
-			        new Component(ResourceStrings.GetResourceString(1358), SEQUENCE_OF_Value, true)});
+			        new Component(ResourceStrings.GetResourceString(1358), NamedNumberList, true)});
 
 			SequenceType OctetStringInfo = new SequenceType(new Component[] {
 			        new Component(ResourceStrings.GetResourceString(1334), IntegerValue, true),
@@ -482,14 +482,14 @@ namespace org.gartenix.asndt.renravex.type
 			        new Component(ResourceStrings.GetResourceString(1204), BooleanValue),
 			        new Component(ResourceStrings.GetResourceString(1668), new SequenceOfType(ExtensionChoice))});
 
-			SequenceType DecodeCfg = new SequenceType(new Component[] {
+			SequenceType ListInfo = new SequenceType(new Component[] {
 			        new Component(ResourceStrings.GetResourceString(1334), IntegerValue, true),
 			        new Component(ResourceStrings.GetResourceString(1346), IntegerValue, true),
 			        new Component(ResourceStrings.GetResourceString(1204), BooleanValue),
 			        new Component(ResourceStrings.GetResourceString(1708), StringValue, true),
 			        new Component(ResourceStrings.GetResourceString(1738), ValueRef)});
 
-			SequenceOfType AlternativeList = new SequenceOfType((AsnType) new SequenceType(new Component[] {
+			SequenceOfType AlternativeList = new SequenceOfType(new SequenceType(new Component[] {
 			        new Component(ResourceStrings.GetResourceString(1228), StringValue),
 			        new Component(ResourceStrings.GetResourceString(1420), ValueRef)}));
 
@@ -506,7 +506,7 @@ namespace org.gartenix.asndt.renravex.type
 			        new Component(ResourceStrings.GetResourceString(1892), IntegerValue),
 			        new Component(ResourceStrings.GetResourceString(1228), StringValue)});
 
-			SequenceOfType FieldMatchers = new SequenceOfType((AsnType) new SequenceType(new Component[] {
+			SequenceOfType FieldMatchers = new SequenceOfType(new SequenceType(new Component[] {
 			        new Component(ResourceStrings.GetResourceString(1906), IntegerValue),
 			        new Component(ResourceStrings.GetResourceString(1930), IntegerValue),
 			        new Component(ResourceStrings.GetResourceString(1962), IntegerValue)}));
@@ -528,8 +528,8 @@ namespace org.gartenix.asndt.renravex.type
 			Value.SetRootAlternatives(new ChoiceAlternative[] { 
 					new ChoiceAlternative(ResourceStrings.GetResourceString(2092), NullType.NULL),
 					new ChoiceAlternative(ResourceStrings.GetResourceString(2110), NullType.NULL),
-					new ChoiceAlternative(ResourceStrings.GetResourceString(2122), TBCD_STRING),
-					new ChoiceAlternative(ResourceStrings.GetResourceString(2140), MsgCapInfo),
+					new ChoiceAlternative(ResourceStrings.GetResourceString(2122), IntegerInfo),
+					new ChoiceAlternative(ResourceStrings.GetResourceString(2140), EnumeratedInfo),
 					new ChoiceAlternative(ResourceStrings.GetResourceString(2164), NullType.NULL),
 					new ChoiceAlternative(ResourceStrings.GetResourceString(2176), BitStringInfo),
 					new ChoiceAlternative(ResourceStrings.GetResourceString(2200), OctetStringInfo),
@@ -552,8 +552,8 @@ namespace org.gartenix.asndt.renravex.type
 					new ChoiceAlternative(ResourceStrings.GetResourceString(2716), NullType.NULL),
 					new ChoiceAlternative(ResourceStrings.GetResourceString(2742), CompositeInfo),
 					new ChoiceAlternative(ResourceStrings.GetResourceString(2762), CompositeInfo),
-					new ChoiceAlternative(ResourceStrings.GetResourceString(2772), DecodeCfg),
-					new ChoiceAlternative(ResourceStrings.GetResourceString(2798), DecodeCfg),
+					new ChoiceAlternative(ResourceStrings.GetResourceString(2772), ListInfo),
+					new ChoiceAlternative(ResourceStrings.GetResourceString(2798), ListInfo),
 					new ChoiceAlternative(ResourceStrings.GetResourceString(2814), ChoiceInfo),
 					new ChoiceAlternative(ResourceStrings.GetResourceString(2830), TaggedInfo),
 					new ChoiceAlternative(ResourceStrings.GetResourceString(2850), TaggedInfo),
@@ -568,8 +568,8 @@ namespace org.gartenix.asndt.renravex.type
 		{
 			ChoiceConverter ValueConverter = new AsnChoiceConversion.AsnTypeChoiceConverter();
 
-			AsnConverter ListOfValue = new ListConverter<Component>(
-			        (AsnConverter)new ComponentConversion.ComponentConverter(
+			AsnConverter ComponentsConverter = new ListConverter<Component>(
+			        new ComponentConversion.ComponentConverter(
 			                new AsnConverter[]{ StringConverter.INSTANCE,
 			                        ValueConverter,
 			                        BooleanConverter.INSTANCE,
@@ -577,7 +577,7 @@ namespace org.gartenix.asndt.renravex.type
 			                })
 			);
 
-			ExtensionAdditionConversion.ExtensionAdditionTypeConverter ValuePair = new ExtensionAdditionConversion.ExtensionAdditionTypeConverter(
+			ExtensionAdditionConversion.ExtensionAdditionTypeConverter AdditionConverter = new ExtensionAdditionConversion.ExtensionAdditionTypeConverter(
 			        new AsnConverter[]{
 			                IntegerConverter.INSTANCE,
 			                StringConverter.INSTANCE,
@@ -585,38 +585,38 @@ namespace org.gartenix.asndt.renravex.type
 			                BooleanConverter.INSTANCE,
 			                OctetStringConverter.INSTANCE
 			        });
-			ExtensionAdditionGroupConversion.ExtensionAdditionGroupConverter NameValues = new ExtensionAdditionGroupConversion.ExtensionAdditionGroupConverter(
-			        new AsnConverter[]{ new ListConverter<ExtensionAdditionType>(ValuePair)});
+			ExtensionAdditionGroupConversion.ExtensionAdditionGroupConverter GroupConverter = new ExtensionAdditionGroupConversion.ExtensionAdditionGroupConverter(
+			        new AsnConverter[]{ new ListConverter<ExtensionAdditionType>(AdditionConverter)});
 
 			AsnConverter ExtensionsConverter = new ListConverter<ExtensionAddition>(
-			        (AsnConverter)new AlternativeConversion.AlternativeConverter(
-			                new AsnConverter[]{ ValuePair, NameValues}));
+			        new AlternativeConversion.AlternativeConverter(
+			                new AsnConverter[]{ AdditionConverter, GroupConverter}));
 
-			AsnConverter SetOfValue = new ListConverter<ChoiceAlternative>(
-			        (AsnConverter)new ChoiceConverters.ChoiceAlternativeConverter(
+			AsnConverter AlternativesConverter = new ListConverter<ChoiceAlternative>(
+			        new ChoiceConverters.ChoiceAlternativeConverter(
 			                new AsnConverter[]{ StringConverter.INSTANCE, ValueConverter}));
-			AsnConverter OriginInfo = new FieldMatchConverters.FieldMatcherConverter(
+			AsnConverter MatcherConverter = new FieldMatchConverters.FieldMatcherConverter(
 			        new AsnConverter[]{
 			                IntegerConverter.INSTANCE,IntegerConverter.INSTANCE,IntegerConverter.INSTANCE
 			        });
 
-			AsnConverter ClassMatcher = new FieldIndexConverters.FieldIndexerConverter(
+			AsnConverter IndexerConverter = new FieldIndexConverters.FieldIndexerConverter(
 			        new AsnConverter[]{
 			                IntegerConverter.INSTANCE,
-			                new ListConverter<FieldMatcher>(OriginInfo)
+			                new ListConverter<FieldMatcher>(MatcherConverter)
 			        });
 
 			// These three converters match the three components of CompositeInfo in order;
 			// SequenceType and SetType share the same list.
-			AsnConverter[] ParsedTypeConverters = new AsnConverter[]{
-					ListOfValue,
+			AsnConverter[] CompositeInfoConverters = new AsnConverter[]{
+					ComponentsConverter,
 			        BooleanConverter.INSTANCE,
 			        ExtensionsConverter
 			};
 
-			// The five entries match the five components of DecodeCfg in order; optional
+			// The five entries match the five components of ListInfo in order; optional
 			// components still take a slot.
-			AsnConverter[] ParsedValueConverters = new AsnConverter[]{
+			AsnConverter[] ListInfoConverters = new AsnConverter[]{
 					IntegerConverter.INSTANCE,
 					IntegerConverter.INSTANCE,
 			        BooleanConverter.INSTANCE,
@@ -626,7 +626,7 @@ namespace org.gartenix.asndt.renravex.type
 
 			// The two entries match the two components of TaggedInfo: the integer first, then the
 			// nested value.
-			AsnConverter[] DecodeCfgConverters = new AsnConverter[]{
+			AsnConverter[] TaggedInfoConverters = new AsnConverter[]{
 					IntegerConverter.INSTANCE,
 					ValueConverter            
 			};			
@@ -645,11 +645,11 @@ namespace org.gartenix.asndt.renravex.type
 					new ListConverter<int>(IntegerConverter.INSTANCE)
 			};
 
-			SequenceTypeConversion.SequenceTypeConverter ParsedType = new SequenceTypeConversion.SequenceTypeConverter(
-			        ParsedTypeConverters);
+			SequenceTypeConversion.SequenceTypeConverter SequenceConverter = new SequenceTypeConversion.SequenceTypeConverter(
+			        CompositeInfoConverters);
 
-			SetTypeConversion.SetTypeConverter POp = new SetTypeConversion.SetTypeConverter(
-			        ParsedTypeConverters);
+			SetTypeConversion.SetTypeConverter SetConverter = new SetTypeConversion.SetTypeConverter(
+			        CompositeInfoConverters);
 
 			// This array is positional: entry N converts the choice alternative at index N of the
 			// root alternatives set in BuildType, so both lists must keep the same length and
@@ -684,22 +684,22 @@ namespace org.gartenix.asndt.renravex.type
 				NullConverter.INSTANCE ,
 				NullConverter.INSTANCE ,
 				NullConverter.INSTANCE,
-				ParsedType,
-				POp,
-				new SequenceOfConverters.SequenceOfConverter(ParsedValueConverters),
-				new SetOfConverters.SetOfConverter(ParsedValueConverters),
+				SequenceConverter,
+				SetConverter,
+				new SequenceOfConverters.SequenceOfConverter(ListInfoConverters),
+				new SetOfConverters.SetOfConverter(ListInfoConverters),
 				new ChoiceConversion.ChoiceTypeConverter(new AsnConverter[]{ 
-					SetOfValue ,
+					AlternativesConverter ,
 			        BooleanConverter.INSTANCE ,
-					SetOfValue
+					AlternativesConverter
 			 }),
-				new ImplicitTypeConverters.ImplicitTypeConverter(DecodeCfgConverters),
-				new ExplicitTypeConverters.ExplicitTypeConverter(DecodeCfgConverters),
+				new ImplicitTypeConverters.ImplicitTypeConverter(TaggedInfoConverters),
+				new ExplicitTypeConverters.ExplicitTypeConverter(TaggedInfoConverters),
 				new ReferencedTypeConverters.ReferencedTypeConverter { ComponentConverters = new AsnConverter[]{
 					IntegerConverter.INSTANCE, StringConverter.INSTANCE } },
 				new TableConstraintOpenTypeConverters.TableConstraintOpenTypeConverter(new AsnConverter[]{
 				ValueConverter,
-				new ListConverter<FieldIndexer>(ClassMatcher)}),
+				new ListConverter<FieldIndexer>(IndexerConverter)}),
 				new TypeConstraintOpenTypeConverters.TypeConstraintOpenTypeConverter(new AsnConverter[] { ValueConverter })
 			};		
 			
