@@ -10,13 +10,13 @@ namespace org.gartenix.asndt.renravex.type
     public class BMPString : KnownMultiplierString
     {
 
-        public BMPString() : base( 30, 65535L )
+        public BMPString() : base( TAG_BMP_STRING, 65535L )
         {
         }
 
         internal override int GetTag()
         {
-            return 18;
+            return TYPE_ID_BMPSTRING;
         }
 
         internal override string GetTypeName()

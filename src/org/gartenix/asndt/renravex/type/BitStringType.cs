@@ -101,7 +101,7 @@ namespace org.gartenix.asndt.renravex.type {
 		}
 
 		internal override int GetTag() {
-			return 5;
+			return TYPE_ID_BITSTRING;
 		}
 
 		internal override string GetTypeName() {
@@ -204,7 +204,7 @@ namespace org.gartenix.asndt.renravex.type {
 			return writer;
 		}
 		internal override int GetEncodedLength(object value, AsnConverter converter) {
-			return 3;
+			return TAG_BIT_STRING;
 		}
 
 		internal override bool MatchesTag(int tag) {

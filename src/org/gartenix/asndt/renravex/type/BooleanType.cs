@@ -14,7 +14,7 @@ namespace org.gartenix.asndt.renravex.type
     /// </summary>
     override internal int GetTag()
     {
-      return 0;
+      return TYPE_ID_BOOLEAN;
     }
 
     override internal string GetTypeName()
@@ -37,12 +37,12 @@ namespace org.gartenix.asndt.renravex.type
     /// </summary>
     override internal int GetEncodedLength(object value, AsnConverter converter)
     {
-      return 1;
+      return TAG_BOOLEAN;
     }
 
     override internal bool MatchesTag(int tag)
     {
-      return tag == 1;
+      return tag == TAG_BOOLEAN;
     }
 
     /// <summary>

@@ -13,13 +13,13 @@ namespace org.gartenix.asndt.renravex.type
         /// </summary>
         public static readonly CharacterString CHARACTER_STRING = new CharacterString();
 
-        public CharacterString() : base( 29 )
+        public CharacterString() : base( TAG_CHARACTER_STRING )
         {
         }
 
         internal override int GetTag()
         {
-            return 20;
+            return TYPE_ID_CHARACTERSTRING;
         }
 
         internal override string GetTypeName()

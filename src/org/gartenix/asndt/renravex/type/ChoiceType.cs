@@ -34,7 +34,7 @@ namespace org.gartenix.asndt.renravex.type {
 
 		internal override int GetTag()
 		{
-			return 28;
+			return TYPE_ID_CHOICE;
 		}
 		
 		internal override System.String GetTypeName()

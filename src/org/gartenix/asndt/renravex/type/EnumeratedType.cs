@@ -24,7 +24,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetTag()
 		{
-			return 3;
+			return TYPE_ID_ENUMERATED;
 		}
 
 		internal override string GetTypeName()
@@ -90,7 +90,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// </summary>
 		internal override int GetEncodedLength(object value, AsnConverter converter)
 		{
-			return 10;
+			return TAG_ENUMERATED;
 		}
 
 		/// <summary>
@@ -98,7 +98,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// </summary>
 		internal override bool MatchesTag(int tag)
 		{
-			return tag == 10;
+			return tag == TAG_ENUMERATED;
 		}
 
 		/// <summary>

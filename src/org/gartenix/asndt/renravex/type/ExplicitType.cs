@@ -15,7 +15,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetTag()
 		{
-			return 30;
+			return TYPE_ID_EXPLICIT;
 		}
 
 		/// <summary>

@@ -10,13 +10,13 @@ namespace org.gartenix.asndt.renravex.type
 
         public static readonly GeneralString GENERAL_STRING = new GeneralString();
 
-        public GeneralString() : base( 27 )
+        public GeneralString() : base( TAG_GENERAL_STRING )
         {
         }
 
         internal override int GetTag()
         {
-            return 16;
+            return TYPE_ID_GENERALSTRING;
         }
 
         internal override string GetTypeName()

@@ -12,7 +12,7 @@ namespace org.gartenix.asndt.renravex.type {
         public static readonly GeneralizedTimeType GENERALIZED_TIME = new GeneralizedTimeType();
 
         internal override int GetTag() {
-            return 22;
+            return TYPE_ID_GENERALIZEDTIME;
         }
 
         internal override string GetTypeName() {
@@ -20,11 +20,11 @@ namespace org.gartenix.asndt.renravex.type {
         }
 
         internal override int GetEncodedLength(object value, AsnConverter converter) {
-            return 24;
+            return TAG_GENERALIZED_TIME;
         }
 
         internal override bool MatchesTag(int tag) {
-            return tag == 24;
+            return tag == TAG_GENERALIZED_TIME;
         }
 
         internal override void EncodeValue(object value, Codec codec, AsnConverter converter) {

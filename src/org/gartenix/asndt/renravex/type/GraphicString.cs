@@ -10,13 +10,13 @@ namespace org.gartenix.asndt.renravex.type
 
         public static readonly GraphicString GRAPHIC_STRING = new GraphicString();
 
-        public GraphicString() : base( 25 )
+        public GraphicString() : base( TAG_GRAPHIC_STRING )
         {
         }
 
         internal override int GetTag()
         {
-            return 15;
+            return TYPE_ID_GRAPHICSTRING;
         }
 
         internal override string GetTypeName()

@@ -16,7 +16,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// <summary>
 		/// The second argument is the highest permitted character value, 127.
 		/// </summary>
-		public IA5String():base(22, 127L)
+		public IA5String():base(TAG_IA5_STRING, 127L)
 		{
 			// Every instance points at the same static array, so changing it through one instance
 			// changes all of them.
@@ -27,7 +27,7 @@ namespace org.gartenix.asndt.renravex.type
 		{
 			// Returned as this type's tag number; the codec relies on each string type keeping its
 			// own number.
-			return 12;
+			return TYPE_ID_IA5STRING;
 		}
 		
 		internal override System.String GetTypeName()

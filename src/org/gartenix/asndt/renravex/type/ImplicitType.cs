@@ -15,7 +15,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetTag()
 		{
-			return 29;
+			return TYPE_ID_IMPLICIT;
 		}
 
 		internal override int GetEncodedLength(object value, AsnConverter converter)

@@ -169,7 +169,7 @@ namespace org.gartenix.asndt.renravex.type {
         }
 
         internal override int GetTag() {
-            return 2;
+            return TYPE_ID_INTEGER;
         }
 
         internal override string GetTypeName() {
@@ -177,11 +177,11 @@ namespace org.gartenix.asndt.renravex.type {
         }
 
         internal override int GetEncodedLength(object value, AsnConverter converter) {
-            return 2;
+            return TAG_INTEGER;
         }
 
         internal override bool MatchesTag(int tag) {
-            return tag == 2;
+            return tag == TAG_INTEGER;
         }
 
         internal override void EncodeValue(object value, Codec codec, AsnConverter converter) {

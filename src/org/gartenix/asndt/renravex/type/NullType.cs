@@ -9,7 +9,7 @@ namespace org.gartenix.asndt.renravex.type {
         public static readonly NullType NULL = new NullType();
 
         internal override int GetTag() {
-            return 1;
+            return TYPE_ID_NULL;
         }
 
         internal override string GetTypeName() {
@@ -17,11 +17,11 @@ namespace org.gartenix.asndt.renravex.type {
         }
 
         internal override int GetEncodedLength(object value, AsnConverter converter) {
-            return 5;
+            return TAG_NULL;
         }
 
         internal override bool MatchesTag(int tag) {
-            return tag == 5;
+            return tag == TAG_NULL;
         }
 
         internal override void EncodeValue(object value, Codec codec, AsnConverter converter) {

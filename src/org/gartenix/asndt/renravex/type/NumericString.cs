@@ -14,7 +14,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// <summary>
 		/// The upper bound 57 is the highest permitted character value.
 		/// </summary>
-		public NumericString():base(18, 57L)
+		public NumericString():base(TAG_NUMERIC_STRING, 57L)
 		{
 			// All instances share the static array, so it must not be changed in place.
 			Values = characterValues;
@@ -22,7 +22,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetTag()
 		{
-			return 9;
+			return TYPE_ID_NUMERICSTRING;
 		}
 		
 		internal override System.String GetTypeName()

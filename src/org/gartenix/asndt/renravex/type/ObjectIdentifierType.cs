@@ -11,7 +11,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetTag()
 		{
-			return 7;
+			return TYPE_ID_OBJECTIDENTIFIER;
 		}
 
 		internal override string GetTypeName()
@@ -21,12 +21,12 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetEncodedLength(Object value, AsnConverter converter)
 		{
-			return 6;
+			return TAG_OBJECT_IDENTIFIER;
 		}
 
 		internal override bool MatchesTag(int tag)
 		{
-			return tag == 6;
+			return tag == TAG_OBJECT_IDENTIFIER;
 		}
 
 		internal override void EncodeValue(Object value, Codec codec, AsnConverter converter)

@@ -65,7 +65,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetTag()
 		{
-			return 6;
+			return TYPE_ID_OCTETSTRING;
 		}
 
 		internal override string GetTypeName()
@@ -75,7 +75,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetEncodedLength(Object value, AsnConverter converter)
 		{
-			return 4;
+			return TAG_OCTET_STRING;
 		}
 
 		internal override bool MatchesTag(int tag)

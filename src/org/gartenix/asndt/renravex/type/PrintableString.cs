@@ -16,7 +16,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// <summary>
 		/// 122 is the highest code point in the permitted set and serves as the upper bound.
 		/// </summary>
-		public PrintableString():base(19, 122L)
+		public PrintableString():base(TAG_PRINTABLE_STRING, 122L)
 		{
 			// Installs the shared array rather than a copy, so any change to it reaches every
 			// instance.
@@ -25,7 +25,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetTag()
 		{
-			return 10;
+			return TYPE_ID_PRINTABLESTRING;
 		}
 		
 		internal override System.String GetTypeName()

@@ -10,7 +10,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetTag()
 		{
-			return 4;
+			return TYPE_ID_REAL;
 		}
 
 		internal override string GetTypeName()
@@ -20,12 +20,12 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetEncodedLength(Object value, AsnConverter converter)
 		{
-			return 9;
+			return TAG_REAL;
 		}
 
 		internal override bool MatchesTag(int tag)
 		{
-			return tag == 9;
+			return tag == TAG_REAL;
 		}
 
 		internal override void EncodeValue(Object value, Codec codec, AsnConverter converter)

@@ -42,7 +42,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// </summary>
 		internal override int GetTag()
 		{
-			return 31;
+			return TYPE_ID_REFERENCE;
 		}
 
 		internal override int GetEncodedLength(object value, AsnConverter converter)

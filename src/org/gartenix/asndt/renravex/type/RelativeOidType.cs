@@ -11,7 +11,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetTag()
 		{
-			return 8;
+			return TYPE_ID_RELATIVEOID;
 		}
 
 		internal override string GetTypeName()
@@ -21,12 +21,12 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetEncodedLength(Object value, AsnConverter converter)
 		{
-			return 13;
+			return TAG_RELATIVE_OID;
 		}
 
 		internal override bool MatchesTag(int tag)
 		{
-			return tag == 13;
+			return tag == TAG_RELATIVE_OID;
 		}
 
 		internal override void EncodeValue(Object value, Codec codec, AsnConverter converter)

@@ -19,7 +19,7 @@ namespace org.gartenix.asndt.renravex.type
 		internal override int GetTag()
 		{
 
-			return 26;
+			return TYPE_ID_SEQUENCEOF;
 		}
 
 		internal override string GetTypeName()
@@ -32,14 +32,14 @@ namespace org.gartenix.asndt.renravex.type
 		{
 
 			// Returns the fixed value 48, the same value MatchesTag accepts.
-			return 48;
+			return TAG_SEQUENCE_OF;
 		}
 
 		internal override bool MatchesTag(int tag)
 		{
 
 			// Only the value 48 is recognised as this type.
-			return tag == 48;
+			return tag == TAG_SEQUENCE_OF;
 		}
 
 		internal override void EncodeValue(object value, Codec codec, AsnConverter converter)

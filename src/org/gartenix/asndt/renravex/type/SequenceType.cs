@@ -9,7 +9,7 @@ namespace org.gartenix.asndt.renravex.type
 	{
 		internal override int GetTag()
 		{
-			return 24;
+			return TYPE_ID_SEQUENCE;
 		}
 
 		internal override string GetTypeName()
@@ -32,7 +32,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// </summary>
 		internal override int GetEncodedLength(object value, AsnConverter converter)
 		{
-			return 48;
+			return TAG_SEQUENCE;
 		}
 
 		/// <summary>
@@ -40,7 +40,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// </summary>
 		internal override bool MatchesTag(int tag)
 		{
-			return tag == 48;
+			return tag == TAG_SEQUENCE;
 		}
 
 		public SequenceType()

@@ -19,7 +19,7 @@ namespace org.gartenix.asndt.renravex.type
 		internal override int GetTag()
 		{
 
-			return 27;
+			return TYPE_ID_SETOF;
 		}
 
 		internal override string GetTypeName()
@@ -32,14 +32,14 @@ namespace org.gartenix.asndt.renravex.type
 		{
 
 			// Returns the fixed value 49, the same value MatchesTag accepts.
-			return 49;
+			return TAG_SET_OF;
 		}
 
 		internal override bool MatchesTag(int tag)
 		{
 
 			// Only the value 49 is recognised as this type.
-			return tag == 49;
+			return tag == TAG_SET_OF;
 		}
 
 		internal override void EncodeValue(object value, Codec codec, AsnConverter converter)

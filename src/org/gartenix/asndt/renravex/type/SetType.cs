@@ -9,7 +9,7 @@ namespace org.gartenix.asndt.renravex.type
 	{
 		internal override int GetTag()
 		{
-			return 25;
+			return TYPE_ID_SET;
 		}
 
 		internal override string GetTypeName()
@@ -32,7 +32,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// </summary>
 		internal override int GetEncodedLength(object value, AsnConverter converter)
 		{
-			return 49;
+			return TAG_SET;
 		}
 
 		/// <summary>
@@ -40,7 +40,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// </summary>
 		internal override bool MatchesTag(int tag)
 		{
-			return tag == 49;
+			return tag == TAG_SET;
 		}
 
 		public SetType()

@@ -43,7 +43,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetTag()
 		{
-			return 32;
+			return TYPE_ID_TABLE_CONSTRAINT_OPEN;
 		}
 
 		internal override string GetTypeName()

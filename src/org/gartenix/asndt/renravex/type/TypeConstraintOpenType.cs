@@ -27,7 +27,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetTag()
 		{
-			return 33;
+			return TYPE_ID_TYPE_CONSTRAINT_OPEN;
 		}
 
 		internal override string GetTypeName()

@@ -13,7 +13,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetTag()
 		{
-			return 23;
+			return TYPE_ID_UTCTIME;
 		}
 
 		internal override string GetTypeName()
@@ -23,12 +23,12 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal override int GetEncodedLength(Object value, AsnConverter converter)
 		{
-			return 23;
+			return TAG_UTC_TIME;
 		}
 
 		internal override bool MatchesTag(int tag)
 		{
-			return tag == 23;
+			return tag == TAG_UTC_TIME;
 		}
 
 		internal override void EncodeValue(Object value, Codec codec, AsnConverter converter)

@@ -12,13 +12,13 @@ namespace org.gartenix.asndt.renravex.type
 		/// <summary>
 		/// The upper bound covers the full unsigned 32-bit range.
 		/// </summary>
-		public UniversalString():base(28, 4294967295L)
+		public UniversalString():base(TAG_UNIVERSAL_STRING, 4294967295L)
 		{
 		}
 		
 		internal override int GetTag()
 		{
-			return 17;
+			return TYPE_ID_UNIVERSALSTRING;
 		}
 		
 		internal override System.String GetTypeName()

@@ -14,14 +14,14 @@ namespace org.gartenix.asndt.renravex.type
 		/// <summary>
 		/// 126 is the highest permitted character value.
 		/// </summary>
-		public VisibleString():base(26, 126L)
+		public VisibleString():base(TAG_VISIBLE_STRING, 126L)
 		{
 			Values = characterValues;
 		}
 
 		internal override int GetTag()
 		{
-			return 11;
+			return TYPE_ID_VISIBLESTRING;
 		}
 		
 		internal override System.String GetTypeName()
