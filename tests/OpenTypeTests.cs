@@ -19,7 +19,7 @@ public class OpenTypeTests
         TableConstraintOpenType open = new TableConstraintOpenType
         {
             ObjectType = objectType,
-            Indexers = new[] { new FieldIndexer { fieldIndex = 1, fieldMatchers = new[] { new FieldMatcher { fieldIndex = 0, compomentIndex = 0, compomentLevel = 0 } } } }
+            Indexers = new[] { new FieldIndexer { fieldIndex = 1, fieldMatchers = new[] { new FieldMatcher { fieldIndex = 0, componentIndex = 0, componentLevel = 0 } } } }
         };
         return new SequenceType(new Component("id", IntegerType.INTEGER), new Component("value", open));
     }
@@ -55,7 +55,7 @@ public class OpenTypeTests
         {
             ObjectType = new SequenceType(new Component("id", IntegerType.INTEGER), new Component("inner", new SequenceType(new Component("Type", AsnType.TYPE)))),
             Indexers = new[] {
-                new FieldIndexer { fieldIndex = 1, fieldMatchers = new[] { new FieldMatcher { fieldIndex = 0, compomentIndex = 0, compomentLevel = 0 } } },
+                new FieldIndexer { fieldIndex = 1, fieldMatchers = new[] { new FieldMatcher { fieldIndex = 0, componentIndex = 0, componentLevel = 0 } } },
                 new FieldIndexer { fieldIndex = 0 } }
         };
         CompositeConverter innerConverter = new App.Composites.DefaultCompositeConverter(new[] { AsnType.CONV });

@@ -5,7 +5,7 @@ namespace FieldMatchConverters
 {
 
 	/// <summary>
-	/// Component order is fixed: 0 fieldIndex, 1 compomentIndex, 2 compomentLevel.
+	/// Component order is fixed: 0 fieldIndex, 1 componentIndex, 2 componentLevel.
 	/// </summary>
 	internal class FieldMatcherConverter : CompositeConverter
 	{
@@ -24,9 +24,9 @@ namespace FieldMatchConverters
 				case 0:
 					return value.fieldIndex;
 				case 1:
-					return value.compomentIndex;
+					return value.componentIndex;
 				case 2:
-					return value.compomentLevel;
+					return value.componentLevel;
 			}
 			// Any index outside 0 to 2 reads as null.
 			return null;
@@ -41,10 +41,10 @@ namespace FieldMatchConverters
 					fieldMatcher.fieldIndex = (int)value;
 					break;
 				case 1:
-					fieldMatcher.compomentIndex = (int)value;
+					fieldMatcher.componentIndex = (int)value;
 					break;
 				case 2:
-					fieldMatcher.compomentLevel = (int)value;
+					fieldMatcher.componentLevel = (int)value;
 					break;
 			}
 		}

@@ -570,7 +570,7 @@ namespace org.gartenix.asndt.renravex.type
                         this.stack.PopComponent();
                     }
                 }
-                else if (component.IsAbsent())
+                else if (component.IsMandatory())
                 {
                     throw new MissingComponentException(component.GetName());
                 }
@@ -645,7 +645,7 @@ namespace org.gartenix.asndt.renravex.type
             }
             else
             {
-                if (!extensionAddition.IsAbsent())
+                if (!extensionAddition.IsMandatory())
                 {
                     return;
                 }
@@ -666,7 +666,7 @@ namespace org.gartenix.asndt.renravex.type
                 object componentObject = converter.getComponentObject(composite, component.GetIndex());
                 if (componentObject == null)
                 {
-                    if (component.IsAbsent())
+                    if (component.IsMandatory())
                     {
                         throw new MissingComponentException(component.GetName());
                     }
@@ -748,7 +748,7 @@ namespace org.gartenix.asndt.renravex.type
                     ++index;
                     return index;
                 }
-                if (component.IsAbsent())
+                if (component.IsMandatory())
                 {
                     throw new MissingComponentException(component.GetName());
                 }
@@ -2012,7 +2012,7 @@ namespace org.gartenix.asndt.renravex.type
                 Component component = type.GetComponents()[index];
                 if (converter.getComponentObject(value, index) == null)
                 {
-                    if (component.IsAbsent())
+                    if (component.IsMandatory())
                     {
                         throw new MissingComponentException(component.GetName());
                     }

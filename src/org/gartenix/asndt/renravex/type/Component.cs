@@ -4,8 +4,8 @@ using org.gartenix.asndt.renravex.conv;
 namespace org.gartenix.asndt.renravex.type
 {
     /// <summary>
-    /// One root field of a composite. It is optional, defaulted, or otherwise counted as absent by
-    /// IsAbsent.
+    /// One root field of a composite. It is optional, defaulted, or otherwise counted as mandatory by
+    /// IsMandatory.
     /// </summary>
     public class Component
     {
@@ -105,7 +105,7 @@ namespace org.gartenix.asndt.renravex.type
         /// True only for a field that is neither optional nor defaulted. Such fields get no
         /// presence bit.
         /// </summary>
-        internal bool IsAbsent()
+        internal bool IsMandatory()
         {
             return (!optional && null == this.EncodedDefault);
         }

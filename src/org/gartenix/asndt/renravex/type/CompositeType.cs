@@ -44,7 +44,7 @@ namespace org.gartenix.asndt.renravex.type
             PresentComponentCount = 0;
             for (int i = 0; i < components.Length; i++)
             {
-                if (!components[i].IsAbsent())
+                if (!components[i].IsMandatory())
                 {
                     PresentComponentCount++;
                 }
@@ -130,7 +130,7 @@ namespace org.gartenix.asndt.renravex.type
             for (int i = 0; i < components.Length; i++)
             {
                 Component component = components[i];
-                if (component.IsAbsent())
+                if (component.IsMandatory())
                 {
                     continue;
                 }
@@ -276,7 +276,7 @@ namespace org.gartenix.asndt.renravex.type
             stack.Push(value, this, converter);
             writer.Write("{");
             // Component lines are indented three columns deeper than the closing brace.
-            int width = indent + 3;
+            int width = indent + IndentStep;
 
             List<PrintItem> cvs = new List<PrintItem>(components.Length + ExtensionAdditionTypes.Length);
 

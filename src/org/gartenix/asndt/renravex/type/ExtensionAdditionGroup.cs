@@ -29,7 +29,7 @@ namespace org.gartenix.asndt.renravex.type
 			optionalCount = 0;
 			for (int i = 0; i < extensionAdditions.Length; i++)
 			{
-				if (!extensionAdditions[i].IsAbsent())
+				if (!extensionAdditions[i].IsMandatory())
 				{
 					optionalCount++;
 				}
@@ -97,7 +97,7 @@ namespace org.gartenix.asndt.renravex.type
 			{
 				ExtensionAdditionType eat = extensionAdditions[i];
 
-				if (!eat.IsAbsent())
+				if (!eat.IsMandatory())
 				{
 					object o = converter.getComponentObject(value, eat.GetIndex());
 

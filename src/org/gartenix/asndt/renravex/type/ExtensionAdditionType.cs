@@ -122,7 +122,7 @@ namespace org.gartenix.asndt.renravex.type
         /// </summary>
         internal override bool IsPresentIn(object composite, CompositeConverter compositeConverter)
         {
-            if (IsAbsent())
+            if (IsMandatory())
             {
                 return true;
             }
@@ -176,7 +176,7 @@ namespace org.gartenix.asndt.renravex.type
         /// <summary>
         /// True only when the addition is neither optional nor defaulted.
         /// </summary>
-        internal bool IsAbsent()
+        internal bool IsMandatory()
         {
             return (!optional && EncodedDefault == null);
         }

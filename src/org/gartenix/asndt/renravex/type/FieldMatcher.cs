@@ -8,9 +8,9 @@ namespace org.gartenix.asndt.renravex.type
 	{
 		public int fieldIndex;
 
-		public int compomentIndex;
+		public int componentIndex;
 
-		public int compomentLevel;
+		public int componentLevel;
 
 		public FieldMatcher() : base()
 		{

@@ -39,11 +39,11 @@ namespace org.gartenix.asndt.renravex.type {
         /// </summary>
         private BigInteger? bmin;
         private BigInteger? bmax;
-        private bool ard;
+        private bool extensible;
         internal long minimumLong;
         internal long maximumLong;
         internal int rangeCategory;
-        internal int rangeOctets;
+        internal int rangeBits;
         internal int n;
         internal int tagIndex;
 
@@ -75,7 +75,7 @@ namespace org.gartenix.asndt.renravex.type {
             }
             set {
                 this.bmin = value;
-                #region range boundry
+                #region range boundary
                 // minimumLong is updated only when the bound fits in a long; otherwise it keeps
                 // its previous value.
                 if (this.bmin.HasValue) {
@@ -95,7 +95,7 @@ namespace org.gartenix.asndt.renravex.type {
             }
             set {
                 this.bmax = value;
-                #region range boundry
+                #region range boundary
                 if (this.bmax.HasValue) {
                     if (this.bmax.Value.CompareTo(BigInteger_LongMinValue) >= 0) {
                         if (this.bmax.Value.CompareTo(BigInteger_LongMaxValue) <= 0) {
@@ -107,11 +107,11 @@ namespace org.gartenix.asndt.renravex.type {
                         BigInteger range = this.bmax.Value - this.bmin.Value;
                         this.rangeCategory = getLenLen(range);
                         // A single permitted value takes no bits.
-                        this.rangeOctets = range.IsZero ? 0 : IntegerUtils.BigIntBitLength(range);
-                        this.n = IntegerUtils.BitsToBytes(this.rangeOctets);
+                        this.rangeBits = range.IsZero ? 0 : IntegerUtils.BigIntBitLength(range);
+                        this.n = IntegerUtils.BitsToBytes(this.rangeBits);
                         // Extensible types keep tagIndex -1, so the fixed width is chosen only for
                         // non-extensible ranges.
-                        if (!this.ard) {
+                        if (!this.extensible) {
                             int n = -1;
                             // A non-negative lower bound selects an unsigned width from Bmax
                             // alone, e.g. 0..255 gives 1 and 0..65535 gives 2.
@@ -159,11 +159,11 @@ namespace org.gartenix.asndt.renravex.type {
         /// </summary>
         public bool Extensible {
             get {
-                return this.ard;
+                return this.extensible;
             }
             set {
-                this.ard = value;
-                if (this.ard)
+                this.extensible = value;
+                if (this.extensible)
                     this.tagIndex = -1;
             }
         }
@@ -186,8 +186,8 @@ namespace org.gartenix.asndt.renravex.type {
 
         internal override void EncodeValue(object value, Codec codec, AsnConverter converter) {
             codec.Encode(value, this, (ZahlenConverter)converter);
-            return;
         }
+
 
         internal override object DecodeValue(Codec codec, AsnConverter converter) {
             return codec.Decode(this, (ZahlenConverter)converter);
@@ -258,7 +258,7 @@ namespace org.gartenix.asndt.renravex.type {
             s += !bmin.HasValue ? "-inf" : bmin.Value.ToString();
             s += "..";
             s += !bmax.HasValue ? "inf" : bmax.Value.ToString();
-            if (ard) {
+            if (extensible) {
                 s += ", ...";
             }
             s += ")";

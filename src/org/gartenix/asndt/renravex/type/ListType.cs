@@ -180,33 +180,33 @@ namespace org.gartenix.asndt.renravex.type
 			AsnConverter compConv = conv.ComponentConverter;
 			writer.Write(ASNFormat.LEFT_BRACE);
 			// Elements are indented three columns deeper than the braces.
-			int ind = indent + 3;
+			int componentIndent = indent + IndentStep;
 			int size = conv.getSize(value);
 			// Null elements are dropped first when trimNulls is set, so the comma logic below sees
 			// only printed elements.
-			var compobjs = new System.Collections.Generic.List<object>(size);
+			var components = new System.Collections.Generic.List<object>(size);
 			for (int j = 0; j < size; j++)
 			{
 				object comp = conv.getComponentObject(value, j);
 				if (comp != null || !trimNulls)
 				{
-					compobjs.Add(comp);
+					components.Add(comp);
 				}
 			}
-			for (int j = 0; j < compobjs.Count; j++)
+			for (int j = 0; j < components.Count; j++)
 			{
-				object comp = compobjs[j];
-				WriteIndent(ind, writer);
+				object comp = components[j];
+				WriteIndent(componentIndent, writer);
 				if (comp != null)
 				{
-					componentType.PrintValue(stack, comp, compConv, ind, trimNulls, writer);
+					componentType.PrintValue(stack, comp, compConv, componentIndent, trimNulls, writer);
 				}
 				else
 				{
 					writer.Write(ASNFormat.NULL);
 				}
 				// No comma after the last printed element.
-				if (j != compobjs.Count - 1)
+				if (j != components.Count - 1)
 				{
 					writer.Write(ASNFormat.COMMA);
 				}

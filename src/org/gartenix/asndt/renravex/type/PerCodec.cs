@@ -890,7 +890,7 @@ namespace org.gartenix.asndt.renravex.type
 			for (int i = 0; i < type.GetComponents().Length; i++)
 			{
 				Component component = type.GetComponents()[i];
-				if (component.IsAbsent())
+				if (component.IsMandatory())
 				{
 					object componentObject = converter.getComponentObject(value, i);
 					if (componentObject == null)
@@ -960,7 +960,7 @@ namespace org.gartenix.asndt.renravex.type
 			{
 				ExtensionAdditionType component = extensionAddition.GetExtensionAdditions()[i];
 				Object componentObject = converter.getComponentObject(composite, component.GetIndex());
-				if (component.IsAbsent())
+				if (component.IsMandatory())
 				{
 					if (componentObject == null)
 					{
@@ -1031,7 +1031,7 @@ namespace org.gartenix.asndt.renravex.type
 				AsnType componentType = component.GetAsnType();
 				AsnConverter componentConverter = converter.getComponentConverter(i);
 
-				if (component.IsAbsent())
+				if (component.IsMandatory())
 				{
 					stack.PushComponent(component.GetName());
 					object componentObject = componentType.DecodeValue(this, componentConverter);
@@ -1080,7 +1080,7 @@ namespace org.gartenix.asndt.renravex.type
 			for (int i = 0; i < extensionAddition.GetExtensionAdditions().Length; i++)
 			{
 				ExtensionAdditionType component = extensionAddition.GetExtensionAdditions()[i];
-				if (component.IsAbsent())
+				if (component.IsMandatory())
 				{
 					Decode(composite, component, type, converter);
 				}
@@ -1268,7 +1268,7 @@ namespace org.gartenix.asndt.renravex.type
 						{
 							EncodeExtensionBit(false); // not extended
 						}
-						EncodeConstrainedWholeNumber(number, type.minimumLong, type.rangeCategory, type.rangeOctets, type.n);
+						EncodeConstrainedWholeNumber(number, type.minimumLong, type.rangeCategory, type.rangeBits, type.n);
 					}
 					else
 					{
@@ -1328,12 +1328,12 @@ namespace org.gartenix.asndt.renravex.type
 						}
 						else
 						{
-							value = DecodeConstrainedWholeNumber(type.minimumLong, type.rangeCategory, type.rangeOctets, type.n);
+							value = DecodeConstrainedWholeNumber(type.minimumLong, type.rangeCategory, type.rangeBits, type.n);
 						}
 					}
 					else
 					{
-						value = DecodeConstrainedWholeNumber(type.minimumLong, type.rangeCategory, type.rangeOctets, type.n);
+						value = DecodeConstrainedWholeNumber(type.minimumLong, type.rangeCategory, type.rangeBits, type.n);
 					}
 				}
 				else
@@ -1377,7 +1377,7 @@ namespace org.gartenix.asndt.renravex.type
 						{
 							EncodeExtensionBit(false); // not extended
 						}
-						EncodeConstrainedBigInteger(number, type.Bmin.Value, type.rangeCategory, type.rangeOctets, type.n);
+						EncodeConstrainedBigInteger(number, type.Bmin.Value, type.rangeCategory, type.rangeBits, type.n);
 					}
 					else
 					{
@@ -1441,12 +1441,12 @@ namespace org.gartenix.asndt.renravex.type
 						}
 						else
 						{
-							number = DecodeConstrainedBigInteger(type.Bmin.Value, type.rangeCategory, type.rangeOctets, type.n);
+							number = DecodeConstrainedBigInteger(type.Bmin.Value, type.rangeCategory, type.rangeBits, type.n);
 						}
 					}
 					else
 					{
-						number = DecodeConstrainedBigInteger(type.Bmin.Value, type.rangeCategory, type.rangeOctets, type.n);
+						number = DecodeConstrainedBigInteger(type.Bmin.Value, type.rangeCategory, type.rangeBits, type.n);
 					}
 				}
 				else

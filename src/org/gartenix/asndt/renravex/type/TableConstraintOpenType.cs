@@ -84,10 +84,10 @@ namespace org.gartenix.asndt.renravex.type
 				object item = objectSet[i];
 				// Per-object converter already built for this value, if there is one; missing
 				// entries become null.
-				object aco = (actualConvsOnDemand != null && i < actualConvsOnDemand.Length) ? actualConvsOnDemand[i] : null;
-				SequenceType obj = (SequenceType) ObjectType.ResolveBaseType();
-				CompositeConverter o = otc.objectConverter;
-				bool result = decode(errStack, aco, item, obj, o, indexers, 0, action);
+				object actualConverter = (actualConvsOnDemand != null && i < actualConvsOnDemand.Length) ? actualConvsOnDemand[i] : null;
+				SequenceType objectType = (SequenceType) ObjectType.ResolveBaseType();
+				CompositeConverter objectConverter = otc.objectConverter;
+				bool result = decode(errStack, actualConverter, item, objectType, objectConverter, indexers, 0, action);
 				if (result)
 				{
 					return true;
@@ -111,11 +111,11 @@ namespace org.gartenix.asndt.renravex.type
 					object comValue = c.getComponentObject(value, fieldMatcher.fieldIndex);
 					AsnType comType = t.GetComponents()[fieldMatcher.fieldIndex].GetAsnType();
 					AsnConverter comConv = c.getComponentConverter(fieldMatcher.fieldIndex);
-					AsnTriplet prevTriplet = errStack.PeekTriplet(fieldMatcher.compomentLevel);
+					AsnTriplet prevTriplet = errStack.PeekTriplet(fieldMatcher.componentLevel);
 					CompositeConverter prevConv = (CompositeConverter) prevTriplet.converter;
-					object renderer = prevConv.getComponentObject(prevTriplet.value, fieldMatcher.compomentIndex);
-					AsnConverter prevComponentConverter = prevConv.getComponentConverter(fieldMatcher.compomentIndex);
-					if (!comType.Equals(comValue, renderer, comConv, prevComponentConverter))
+					object referencedValue = prevConv.getComponentObject(prevTriplet.value, fieldMatcher.componentIndex);
+					AsnConverter prevComponentConverter = prevConv.getComponentConverter(fieldMatcher.componentIndex);
+					if (!comType.Equals(comValue, referencedValue, comConv, prevComponentConverter))
 					{
 						return false;
 					}
@@ -166,12 +166,12 @@ namespace org.gartenix.asndt.renravex.type
 					object[] containerValueArr = (object[]) containerValue;
 					for (int i = 0;i < size;i++)
 					{
-						object meo = lc.getComponentObject(comValue0, i);
+						object element = lc.getComponentObject(comValue0, i);
 						containerValue = (containerValueArr != null && i < containerValueArr.Length) ? containerValueArr[i] : null;
-						bool r = decode(errStack, containerValue, meo, ct, cc, indexers, indexersIndex, action);
-						if (r)
+						bool matched = decode(errStack, containerValue, element, ct, cc, indexers, indexersIndex, action);
+						if (matched)
 						{
-							return r;
+							return matched;
 						}
 					}
 				}
