@@ -96,17 +96,17 @@ namespace AsnChoiceConversion
         /// </summary>
         internal static bool IsShared(org.gartenix.asndt.renravex.type.AsnType type)
         {
-            return ((AsnTypeChoiceConverter) org.gartenix.asndt.renravex.type.AsnType.CONVERTER).createAlternative(type.GetTag(), null) == type;
+            return ((AsnTypeChoiceConverter) org.gartenix.asndt.renravex.type.AsnType.CONVERTER).createAlternative(type.GetTypeId(), null) == type;
         }
 
         /// <summary>
-        /// GetTag gives the type's TYPE_ID_ constant, not its ASN.1 tag, so this is the inverse of
+        /// GetTypeId gives the type's TYPE_ID_ constant, so this is the inverse of
         /// createAlternative. Any alternative that is not an AsnType throws InvalidCastException,
         /// and a null alternative throws NullReferenceException.
         /// </summary>
         public override int getAlternativeIndex(object alternative)
         {
-            return ((org.gartenix.asndt.renravex.type.AsnType) alternative).GetTag();
+            return ((org.gartenix.asndt.renravex.type.AsnType) alternative).GetTypeId();
         }
 
         /// <summary>

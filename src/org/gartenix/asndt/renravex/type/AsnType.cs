@@ -26,7 +26,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// <summary> Default value conveter.</summary>
 		public static readonly AsnConverter CONVERTER = CONV;
 
-		internal abstract int GetTag();
+		internal abstract int GetTypeId();
 
 		/// <summary> Normalized method to get the origin output of name.</summary>
 		internal abstract string GetTypeName();
@@ -40,7 +40,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// <summary> Creates the converter of this type.</summary>
 		internal abstract AsnConverter CreateConverter(Dictionary<object, object> dejavu);
 
-		internal abstract int GetEncodedLength(object value, AsnConverter converter);
+		internal abstract int GetEncodedTag(object value, AsnConverter converter);
 
 		public string name;
 

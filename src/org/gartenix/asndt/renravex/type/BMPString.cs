@@ -14,7 +14,7 @@ namespace org.gartenix.asndt.renravex.type
         {
         }
 
-        internal override int GetTag()
+        internal override int GetTypeId()
         {
             return TYPE_ID_BMPSTRING;
         }

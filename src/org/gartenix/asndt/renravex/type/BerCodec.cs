@@ -602,9 +602,9 @@ namespace org.gartenix.asndt.renravex.type
                 object componentObject = canonical ? converter.getComponentObject(value, index) : null;
                 if (componentObject != null)
                 {
-                    // GetEncodedLength gives the tag a value is encoded with; the order is by
+                    // GetEncodedTag gives the tag a value is encoded with; the order is by
                     // class, then by number.
-                    int[] tag = AsnType.DecodeTag(type.GetComponents()[index].GetAsnType().GetEncodedLength(componentObject, converter.getComponentConverter(index)));
+                    int[] tag = AsnType.DecodeTag(type.GetComponents()[index].GetAsnType().GetEncodedTag(componentObject, converter.getComponentConverter(index)));
                     tags[index] = ((long)tag[0] << 32) | (long)tag[2];
                 }
             }

@@ -100,7 +100,7 @@ namespace org.gartenix.asndt.renravex.type {
 			}
 		}
 
-		internal override int GetTag() {
+		internal override int GetTypeId() {
 			return TYPE_ID_BITSTRING;
 		}
 
@@ -203,7 +203,7 @@ namespace org.gartenix.asndt.renravex.type {
 			}
 			return writer;
 		}
-		internal override int GetEncodedLength(object value, AsnConverter converter) {
+		internal override int GetEncodedTag(object value, AsnConverter converter) {
 			return TAG_BIT_STRING;
 		}
 

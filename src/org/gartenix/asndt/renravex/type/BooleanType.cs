@@ -12,7 +12,7 @@ namespace org.gartenix.asndt.renravex.type
     /// The type id, TYPE_ID_BOOLEAN, that picks this type's alternative of AsnType.TYPE; the
     /// universal tag, which MatchesTag accepts, is 1.
     /// </summary>
-    override internal int GetTag()
+    override internal int GetTypeId()
     {
       return TYPE_ID_BOOLEAN;
     }
@@ -35,7 +35,7 @@ namespace org.gartenix.asndt.renravex.type
     /// <summary>
     /// The identifier a BOOLEAN value is encoded with, universal tag 1, whatever the value.
     /// </summary>
-    override internal int GetEncodedLength(object value, AsnConverter converter)
+    override internal int GetEncodedTag(object value, AsnConverter converter)
     {
       return TAG_BOOLEAN;
     }

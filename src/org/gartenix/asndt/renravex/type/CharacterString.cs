@@ -3,7 +3,7 @@ using org.gartenix.asndt.renravex.conv;
 namespace org.gartenix.asndt.renravex.type
 {
     /// <summary>
-    /// The CHARACTER STRING type; the constructor tag differs from the GetTag result.
+    /// The CHARACTER STRING type; the constructor tag differs from the GetTypeId result.
     /// </summary>
     public class CharacterString : CharacterStringType
     {
@@ -17,7 +17,7 @@ namespace org.gartenix.asndt.renravex.type
         {
         }
 
-        internal override int GetTag()
+        internal override int GetTypeId()
         {
             return TYPE_ID_CHARACTERSTRING;
         }

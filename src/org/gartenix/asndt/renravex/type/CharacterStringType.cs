@@ -71,7 +71,7 @@ namespace org.gartenix.asndt.renravex.type
         /// <summary>
         /// Returns the stored tag number, not a length computed from the value.
         /// </summary>
-        internal override int GetEncodedLength(object value, AsnConverter converter)
+        internal override int GetEncodedTag(object value, AsnConverter converter)
         {
             return _tag;
         }

@@ -32,7 +32,7 @@ namespace org.gartenix.asndt.renravex.type {
 			SetRootAlternatives(alternatives);
 		}
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_CHOICE;
 		}
@@ -201,7 +201,7 @@ namespace org.gartenix.asndt.renravex.type {
 			return writer;
 		}
 
-		internal override int GetEncodedLength(object value, org.gartenix.asndt.renravex.conv.AsnConverter converter)
+		internal override int GetEncodedTag(object value, org.gartenix.asndt.renravex.conv.AsnConverter converter)
 		{
 			org.gartenix.asndt.renravex.conv.ChoiceConverter choiceConverter = (org.gartenix.asndt.renravex.conv.ChoiceConverter) converter;
 
@@ -222,7 +222,7 @@ namespace org.gartenix.asndt.renravex.type {
 			AsnType alternativeType = alt.Type;
 			org.gartenix.asndt.renravex.conv.AsnConverter alternativeConverter = choiceConverter.getAlternativeConverter(alternativeIndex);
 			
-			return alternativeType.GetEncodedLength(alternativeValue, alternativeConverter);
+			return alternativeType.GetEncodedTag(alternativeValue, alternativeConverter);
 		}
 
 		internal override bool MatchesTag(int tag)

@@ -22,7 +22,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		internal int RootOctets;
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_ENUMERATED;
 		}
@@ -88,7 +88,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// <summary>
 		/// Returns the fixed value 10, the same number MatchesTag accepts.
 		/// </summary>
-		internal override int GetEncodedLength(object value, AsnConverter converter)
+		internal override int GetEncodedTag(object value, AsnConverter converter)
 		{
 			return TAG_ENUMERATED;
 		}

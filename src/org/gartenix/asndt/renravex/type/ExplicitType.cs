@@ -13,15 +13,15 @@ namespace org.gartenix.asndt.renravex.type
 		{
 		}
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_EXPLICIT;
 		}
 
 		/// <summary>
-		/// Returns the tag value as the length contribution.
+		/// Returns the tag value, the identifier the value is encoded with.
 		/// </summary>
-		internal override int GetEncodedLength(object value, AsnConverter converter)
+		internal override int GetEncodedTag(object value, AsnConverter converter)
 		{
 			return tagValue;
 		}

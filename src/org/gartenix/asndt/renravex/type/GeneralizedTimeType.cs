@@ -11,7 +11,7 @@ namespace org.gartenix.asndt.renravex.type {
     public class GeneralizedTimeType : AsnType {
         public static readonly GeneralizedTimeType GENERALIZED_TIME = new GeneralizedTimeType();
 
-        internal override int GetTag() {
+        internal override int GetTypeId() {
             return TYPE_ID_GENERALIZEDTIME;
         }
 
@@ -19,7 +19,7 @@ namespace org.gartenix.asndt.renravex.type {
             return "GeneralizedTime";
         }
 
-        internal override int GetEncodedLength(object value, AsnConverter converter) {
+        internal override int GetEncodedTag(object value, AsnConverter converter) {
             return TAG_GENERALIZED_TIME;
         }
 

@@ -23,7 +23,7 @@ namespace org.gartenix.asndt.renravex.type
 			Values = characterValues;
 		}
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			// Returned as this type's tag number; the codec relies on each string type keeping its
 			// own number.

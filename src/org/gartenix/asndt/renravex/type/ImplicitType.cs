@@ -13,12 +13,12 @@ namespace org.gartenix.asndt.renravex.type
 		{
 		}
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_IMPLICIT;
 		}
 
-		internal override int GetEncodedLength(object value, AsnConverter converter)
+		internal override int GetEncodedTag(object value, AsnConverter converter)
 		{
 			return tagValue;
 		}

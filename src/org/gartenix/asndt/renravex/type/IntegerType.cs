@@ -168,7 +168,7 @@ namespace org.gartenix.asndt.renravex.type {
             }
         }
 
-        internal override int GetTag() {
+        internal override int GetTypeId() {
             return TYPE_ID_INTEGER;
         }
 
@@ -176,7 +176,7 @@ namespace org.gartenix.asndt.renravex.type {
             return "INTEGER";
         }
 
-        internal override int GetEncodedLength(object value, AsnConverter converter) {
+        internal override int GetEncodedTag(object value, AsnConverter converter) {
             return TAG_INTEGER;
         }
 

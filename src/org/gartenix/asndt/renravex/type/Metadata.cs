@@ -538,7 +538,7 @@ internal class AsnTypeConverter : ChoiceConverter {
 	public override int getAlternativeIndex(object value) {
 		// The alternative index is the type id, so ids must keep matching the case numbers in
 		// createAlternative.
-		return ((AsnType) value).GetTag();
+		return ((AsnType) value).GetTypeId();
 	}
 
 	public override object getAlternativeObject(object value) {

@@ -8,7 +8,7 @@ namespace org.gartenix.asndt.renravex.type {
     public class NullType : AsnType {
         public static readonly NullType NULL = new NullType();
 
-        internal override int GetTag() {
+        internal override int GetTypeId() {
             return TYPE_ID_NULL;
         }
 
@@ -16,7 +16,7 @@ namespace org.gartenix.asndt.renravex.type {
             return "NULL";
         }
 
-        internal override int GetEncodedLength(object value, AsnConverter converter) {
+        internal override int GetEncodedTag(object value, AsnConverter converter) {
             return TAG_NULL;
         }
 

@@ -20,7 +20,7 @@ namespace org.gartenix.asndt.renravex.type
 			Values = characterValues;
 		}
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_NUMERICSTRING;
 		}

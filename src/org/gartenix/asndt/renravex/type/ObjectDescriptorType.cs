@@ -11,7 +11,7 @@ namespace org.gartenix.asndt.renravex.type {
 		{
 		}
 		
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_OBJECTDESCRIPTOR;
 		}
@@ -23,7 +23,7 @@ namespace org.gartenix.asndt.renravex.type {
 		
 		/// <summary>
 		/// Only tag 7 matches. This is the value passed to the base constructor, not the 21
-		/// returned by GetTag, so the two numbers must be kept in step with their separate uses.
+		/// returned by GetTypeId, so the two numbers must be kept in step with their separate uses.
 		/// </summary>
 		internal override bool MatchesTag(int tag)
 		{

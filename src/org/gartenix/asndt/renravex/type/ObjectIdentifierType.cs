@@ -9,7 +9,7 @@ namespace org.gartenix.asndt.renravex.type
 	{
 		public static readonly ObjectIdentifierType OBJECT_IDENTIFIER = new ObjectIdentifierType();
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_OBJECTIDENTIFIER;
 		}
@@ -19,7 +19,7 @@ namespace org.gartenix.asndt.renravex.type
 			return "OBJECT IDENTIFIER";
 		}
 
-		internal override int GetEncodedLength(Object value, AsnConverter converter)
+		internal override int GetEncodedTag(Object value, AsnConverter converter)
 		{
 			return TAG_OBJECT_IDENTIFIER;
 		}

@@ -63,7 +63,7 @@ namespace org.gartenix.asndt.renravex.type
 			this.extensibilityMarked = value;
 		}
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_OCTETSTRING;
 		}
@@ -73,7 +73,7 @@ namespace org.gartenix.asndt.renravex.type
 			return "OCTET STRING";
 		}
 
-		internal override int GetEncodedLength(Object value, AsnConverter converter)
+		internal override int GetEncodedTag(Object value, AsnConverter converter)
 		{
 			return TAG_OCTET_STRING;
 		}

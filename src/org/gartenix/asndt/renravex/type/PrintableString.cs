@@ -23,7 +23,7 @@ namespace org.gartenix.asndt.renravex.type
 			Values = characterValues;
 		}
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_PRINTABLESTRING;
 		}

@@ -8,7 +8,7 @@ namespace org.gartenix.asndt.renravex.type
 	{
 		public static readonly RealType REAL = new RealType();
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_REAL;
 		}
@@ -18,7 +18,7 @@ namespace org.gartenix.asndt.renravex.type
 			return "REAL";
 		}
 
-		internal override int GetEncodedLength(Object value, AsnConverter converter)
+		internal override int GetEncodedTag(Object value, AsnConverter converter)
 		{
 			return TAG_REAL;
 		}

@@ -40,14 +40,14 @@ namespace org.gartenix.asndt.renravex.type
 		/// The type-kind code 31 identifies referenced types; explicit, implicit, table-constrained
 		/// and type-constrained open types use 30, 29, 32 and 33.
 		/// </summary>
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_REFERENCE;
 		}
 
-		internal override int GetEncodedLength(object value, AsnConverter converter)
+		internal override int GetEncodedTag(object value, AsnConverter converter)
 		{
-			return underlyingType.GetEncodedLength(value, converter);
+			return underlyingType.GetEncodedTag(value, converter);
 		}
 
 		internal override bool MatchesTag(int tag)

@@ -9,7 +9,7 @@ namespace org.gartenix.asndt.renravex.type
 	{
 		public static readonly RelativeOidType RELATIVE_OID = new RelativeOidType();
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_RELATIVEOID;
 		}
@@ -19,7 +19,7 @@ namespace org.gartenix.asndt.renravex.type
 			return "RELATIVE-OID";
 		}
 
-		internal override int GetEncodedLength(Object value, AsnConverter converter)
+		internal override int GetEncodedTag(Object value, AsnConverter converter)
 		{
 			return TAG_RELATIVE_OID;
 		}

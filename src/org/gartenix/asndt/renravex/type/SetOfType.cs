@@ -16,7 +16,7 @@ namespace org.gartenix.asndt.renravex.type
 		{
 		}
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 
 			return TYPE_ID_SETOF;
@@ -28,7 +28,7 @@ namespace org.gartenix.asndt.renravex.type
 			return ASNFormat.SET_OF;
 		}
 
-		internal override int GetEncodedLength(object value, AsnConverter converter)
+		internal override int GetEncodedTag(object value, AsnConverter converter)
 		{
 
 			// Returns the fixed value 49, the same value MatchesTag accepts.

@@ -7,7 +7,7 @@ namespace org.gartenix.asndt.renravex.type
 	/// </summary>
 	public class SetType : CompositeType
 	{
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_SET;
 		}
@@ -30,7 +30,7 @@ namespace org.gartenix.asndt.renravex.type
 		/// <summary>
 		/// Returns the fixed value 49, the same number MatchesTag accepts.
 		/// </summary>
-		internal override int GetEncodedLength(object value, AsnConverter converter)
+		internal override int GetEncodedTag(object value, AsnConverter converter)
 		{
 			return TAG_SET;
 		}

@@ -41,7 +41,7 @@ namespace org.gartenix.asndt.renravex.type
 			}
 		}
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_TABLE_CONSTRAINT_OPEN;
 		}
@@ -51,7 +51,7 @@ namespace org.gartenix.asndt.renravex.type
 			return null;
 		}
 
-		internal override int GetEncodedLength(object value, AsnConverter converter)
+		internal override int GetEncodedTag(object value, AsnConverter converter)
 		{
 			return 0;
 		}

@@ -11,7 +11,7 @@ namespace org.gartenix.asndt.renravex.type {
 		{
 		}
 		
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_TELETEXSTRING;
 		}

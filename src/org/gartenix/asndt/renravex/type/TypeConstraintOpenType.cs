@@ -25,7 +25,7 @@ namespace org.gartenix.asndt.renravex.type
 			}
 		}
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_TYPE_CONSTRAINT_OPEN;
 		}
@@ -35,7 +35,7 @@ namespace org.gartenix.asndt.renravex.type
 			return ActualType.GetTypeName();
 		}
 
-		internal override int GetEncodedLength(object value, AsnConverter converter)
+		internal override int GetEncodedTag(object value, AsnConverter converter)
 		{
 			// Length and tag matching do not constrain open types: any tag is accepted and the
 			// length contributes zero.

@@ -11,7 +11,7 @@ namespace org.gartenix.asndt.renravex.type
 	{
 		public static readonly UTCTimeType UTC_TIME = new UTCTimeType();
 
-		internal override int GetTag()
+		internal override int GetTypeId()
 		{
 			return TYPE_ID_UTCTIME;
 		}
@@ -21,7 +21,7 @@ namespace org.gartenix.asndt.renravex.type
 			return "UTCTime";
 		}
 
-		internal override int GetEncodedLength(Object value, AsnConverter converter)
+		internal override int GetEncodedTag(Object value, AsnConverter converter)
 		{
 			return TAG_UTC_TIME;
 		}
