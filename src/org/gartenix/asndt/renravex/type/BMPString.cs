@@ -47,7 +47,7 @@ namespace org.gartenix.asndt.renravex.type
             try {
             	// Falls back to UTF-8 if the UTF-16 lookup throws, which changes the byte layout.
             	return Encoding.GetEncoding("utf-16BE").GetBytes(value);
-            } catch (Exception e) {
+            } catch (Exception) {
             	return Encoding.UTF8.GetBytes(value);
             }
         }
@@ -56,7 +56,7 @@ namespace org.gartenix.asndt.renravex.type
         {
             try {
                 return Encoding.GetEncoding("utf-16BE").GetString( content, offset, length );
-            } catch (Exception e) {
+            } catch (Exception) {
                 return Encoding.UTF8.GetString(content, offset, length);
             }
         }

@@ -44,7 +44,7 @@ namespace org.gartenix.asndt.renravex.type
             // output is UTF-8 either way.
             try {
             	return Encoding.GetEncoding("utf-8").GetBytes(value);
-            } catch (Exception e) {
+            } catch (Exception) {
             	return Encoding.UTF8.GetBytes(value);
             }
         }
@@ -58,7 +58,7 @@ namespace org.gartenix.asndt.renravex.type
         {
             try {
                 return Encoding.GetEncoding("utf-8").GetString( content, offset, length );
-            } catch (Exception e) {
+            } catch (Exception) {
                 return Encoding.UTF8.GetString(content, offset, length);
             }
         }
