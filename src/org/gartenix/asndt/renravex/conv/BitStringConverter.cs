@@ -34,15 +34,15 @@ namespace org.gartenix.asndt.renravex.conv
             byte[] bytes = new byte[(bitArray.Length + 7) / 8];
             for (int i = 0; i < bitArray.Length; i++)
             {
-                int idx1 = i >> 3;
-                int idx2 = i & 7;
+                int byteIndex = i >> 3;
+                int bitIndex = i & 7;
                 if (bitArray.Get(i))
                 {
-                    bytes[idx1] = (byte)(bytes[idx1] | SET_MASK[idx2]);
+                    bytes[byteIndex] = (byte)(bytes[byteIndex] | SET_MASK[bitIndex]);
                 }
                 else
                 {
-                    bytes[idx1] = (byte)(bytes[idx1] & CLEAR_MASK[idx2]);
+                    bytes[byteIndex] = (byte)(bytes[byteIndex] & CLEAR_MASK[bitIndex]);
                 }
             }
             return bytes;

@@ -43,17 +43,17 @@ namespace org.gartenix.asndt.renravex.conv
             alternativeFactoryMethods = new List<MethodInfo>();
             foreach (FieldInfo alternativeField in alternativeFields)
             {
-                Type alternativType = alternativeField.FieldType;
+                Type alternativeType = alternativeField.FieldType;
                 // A nullable field such as int? is looked up by its underlying type int, since the
                 // factory takes the plain value.
-                if(IsNullable(alternativType))
+                if(IsNullable(alternativeType))
                 {
-                    alternativType = Nullable.GetUnderlyingType(alternativType);
+                    alternativeType = Nullable.GetUnderlyingType(alternativeType);
                 }
                 // For a field named "foo" the static factory must be CreateAlternativeFoo taking
                 // the field's type; without it the list holds null and createAlternative fails.
                 String methodName = "CreateAlternative" + Capitalize(alternativeField.Name);
-                var alternativeFactoryMethod = objectType.GetRuntimeMethod(methodName, new Type[] { alternativType });
+                var alternativeFactoryMethod = objectType.GetRuntimeMethod(methodName, new Type[] { alternativeType });
                 alternativeFactoryMethods.Add(alternativeFactoryMethod);
             }
 
