@@ -5,7 +5,7 @@ namespace NamedNumberConversion
 {
     // 0 - NAME : IA5String
     // 1 - NUMBER : INT
-    internal partial class NamedNumberConverter : CompositeConverter
+    internal class NamedNumberConverter : CompositeConverter
     {
 
         /// <summary>

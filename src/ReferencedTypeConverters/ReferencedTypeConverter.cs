@@ -11,8 +11,7 @@ namespace ReferencedTypeConverters
 	{
 		public override object createObject()
 		{
-			ReferencedType obj = new ReferencedType();
-			return obj;
+			return new ReferencedType();
 		}
 
 		public override object getComponentObject(object o, int index)

@@ -148,7 +148,6 @@ namespace org.gartenix.asndt.renravex.type
             this.buffer.PutByte(boolean ? byte.MaxValue : (byte)0);
             this.encodeLength(1);
             this.tag = TAG_BOOLEAN;
-
         }
 
         internal override object Decode(BooleanType type, BooleanConverter converter)
@@ -532,7 +531,6 @@ namespace org.gartenix.asndt.renravex.type
             }
             this.skipTLV(tag);
             return null;
-
         }
 
         internal override void Encode(object value, CompositeType type, CompositeConverter converter)
@@ -795,7 +793,6 @@ namespace org.gartenix.asndt.renravex.type
             return index;
         }
 
-
         internal override void Encode(object value, SetType type, CompositeConverter converter)
         {
             this.Encode(value, (CompositeType)type, converter);
@@ -976,7 +973,6 @@ namespace org.gartenix.asndt.renravex.type
             BigInteger bigInteger = converter.ToValue(value);
             int length = this.encodeBigInteger(bigInteger);
             this.encodeLength(length);
-
         }
 
         internal override object Decode(
@@ -1241,7 +1237,6 @@ namespace org.gartenix.asndt.renravex.type
                 this.encodeLength(octets.Length);
                 this.tag = TAG_OCTET_STRING;
             }
-
         }
 
         internal override object Decode(
@@ -1473,7 +1468,6 @@ namespace org.gartenix.asndt.renravex.type
             Array.Copy(encoding, 0, result, 0, byteBuffer.Position);
 
             return result;
-
         }
 
         internal override void Encode(
@@ -1706,7 +1700,6 @@ namespace org.gartenix.asndt.renravex.type
             return length;
         }
 
-
         protected int encodeInteger(int value)
         {
             int position = this.buffer.Position;
@@ -1837,7 +1830,6 @@ namespace org.gartenix.asndt.renravex.type
             if (BitConverter.IsLittleEndian)
                 Array.Reverse(value);
             return new BigInteger(value);
-
         }
 
         protected float decodeFloat(int length)
@@ -2076,7 +2068,6 @@ namespace org.gartenix.asndt.renravex.type
                     {
                         LogMessage("{0}", new object[] { (int)octet });
                     }
-
                 }
                 if (BerCodec.DEBUG)
                 {

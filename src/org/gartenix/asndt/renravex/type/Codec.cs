@@ -133,7 +133,6 @@ namespace org.gartenix.asndt.renravex.type
         case ALIGNED_PACKED_ENCODING_RULES:
           return new PerCodec(buffer, new TraceStack());
 
-
       }
       // The message includes the rejected rules value.
       throw new AsnRuntimeException(SecureResources.ResourceStrings.GetResourceString(523745630 ^ 523744286) + buffer.encodingRules().ToString());

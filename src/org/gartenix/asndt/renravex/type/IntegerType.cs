@@ -188,7 +188,6 @@ namespace org.gartenix.asndt.renravex.type {
             codec.Encode(value, this, (ZahlenConverter)converter);
         }
 
-
         internal override object DecodeValue(Codec codec, AsnConverter converter) {
             return codec.Decode(this, (ZahlenConverter)converter);
         }

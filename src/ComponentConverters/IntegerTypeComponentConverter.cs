@@ -8,36 +8,35 @@ namespace ComponentConverters {
     /// </summary>
     internal class IntegerTypeComponentConverter : CompositeConverter {
         public override Object createObject() {
-            org.gartenix.asndt.renravex.type.IntegerType obj = new org.gartenix.asndt.renravex.type.IntegerType();
-            return obj;
+            return new org.gartenix.asndt.renravex.type.IntegerType();
         }
-        public override Object getComponentObject(Object parent, int c_index) {
-            org.gartenix.asndt.renravex.type.IntegerType obj = (org.gartenix.asndt.renravex.type.IntegerType)parent;
-            switch (c_index) {
+        public override Object getComponentObject(Object parent, int index) {
+            org.gartenix.asndt.renravex.type.IntegerType integerType = (org.gartenix.asndt.renravex.type.IntegerType)parent;
+            switch (index) {
             case 0:
-                return obj.Bmin;
+                return integerType.Bmin;
             case 1:
-                return obj.Bmax;
+                return integerType.Bmax;
             case 2:
-                return obj.Extensible;
+                return integerType.Extensible;
             default:
                 return null;
             }
         }
-        public override void setComponentObject(Object parent, int c_index, Object v) {
-            org.gartenix.asndt.renravex.type.IntegerType obj = (org.gartenix.asndt.renravex.type.IntegerType)parent;
-            switch (c_index) {
+        public override void setComponentObject(Object parent, int index, Object v) {
+            org.gartenix.asndt.renravex.type.IntegerType integerType = (org.gartenix.asndt.renravex.type.IntegerType)parent;
+            switch (index) {
 
             // Components must be set in index order so Bmin is present when Bmax triggers the
             // range calculation. A null v throws on the unboxing cast.
             case 0:
-                obj.Bmin = (System.Numerics.BigInteger)v;
+                integerType.Bmin = (System.Numerics.BigInteger)v;
                 break;
             case 1:
-                obj.Bmax = (System.Numerics.BigInteger)v;
+                integerType.Bmax = (System.Numerics.BigInteger)v;
                 break;
             case 2:
-                obj.Extensible = (bool)v;
+                integerType.Extensible = (bool)v;
                 break;
             default:
                 break;

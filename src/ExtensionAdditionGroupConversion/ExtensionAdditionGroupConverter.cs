@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using org.gartenix.asndt.renravex;
 using org.gartenix.asndt.renravex.type;
 using org.gartenix.asndt.renravex.conv;
 
@@ -14,27 +13,27 @@ class ExtensionAdditionGroupConverter : CompositeConverter
 
 	public override object createObject()
 	{
-		return new global::org.gartenix.asndt.renravex.type.ExtensionAdditionGroup();
+		return new ExtensionAdditionGroup();
 	}
 
 	public override object getComponentObject(object o, int i)
 	{
-		global::org.gartenix.asndt.renravex.type.ExtensionAdditionGroup value = (global::org.gartenix.asndt.renravex.type.ExtensionAdditionGroup)o;
+		ExtensionAdditionGroup value = (ExtensionAdditionGroup)o;
 		switch (i)
 		{
 			case 0:
-				global::org.gartenix.asndt.renravex.type.ExtensionAdditionType[] list = value.GetExtensionAdditions();
+				ExtensionAdditionType[] list = value.GetExtensionAdditions();
 				// A new list, so adding or removing items does not change the group's array.
-				List<global::org.gartenix.asndt.renravex.type.ExtensionAdditionType> r = new global::System.Collections.Generic.List<global::org.gartenix.asndt.renravex.type.ExtensionAdditionType>(list.Length);
+				List<ExtensionAdditionType> additions = new List<ExtensionAdditionType>(list.Length);
 				for (int j = 0; j < list.Length; j++)
 				{
-					global::org.gartenix.asndt.renravex.type.ExtensionAdditionType item = list[j];
-					r.Add(item);
-				} //for
-				return r;
+					ExtensionAdditionType item = list[j];
+					additions.Add(item);
+				}
+				return additions;
 			default:
 				return null;
-		} //switch
+		}
 	}
 
 	/// <summary>
@@ -43,13 +42,13 @@ class ExtensionAdditionGroupConverter : CompositeConverter
 	/// </summary>
 	public override void setComponentObject(object o, int i, object v)
 	{
-		global::org.gartenix.asndt.renravex.type.ExtensionAdditionGroup value = (global::org.gartenix.asndt.renravex.type.ExtensionAdditionGroup)o;
+		ExtensionAdditionGroup value = (ExtensionAdditionGroup)o;
 		switch (i)
 		{
 			case 0:
-				List<global::org.gartenix.asndt.renravex.type.ExtensionAdditionType> list = (List<global::org.gartenix.asndt.renravex.type.ExtensionAdditionType>)v;
+				List<ExtensionAdditionType> list = (List<ExtensionAdditionType>)v;
 				value.SetExtensionAdditions(list.ToArray());
 				break;
-		} //switch
+		}
 	}
 }

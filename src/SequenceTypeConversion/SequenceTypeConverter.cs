@@ -1,4 +1,3 @@
-using org.gartenix.asndt.renravex;
 using org.gartenix.asndt.renravex.type;
 using org.gartenix.asndt.renravex.conv;
 using CompositeConversion;
@@ -15,6 +14,6 @@ class SequenceTypeConverter : CompositeTypeConverter
 
 	public override object createObject()
 	{
-		return new global::org.gartenix.asndt.renravex.type.SequenceType();
+		return new SequenceType();
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using org.gartenix.asndt.renravex;
 using org.gartenix.asndt.renravex.type;
 using org.gartenix.asndt.renravex.conv;
 
@@ -15,7 +14,7 @@ class ComponentConverter : CompositeConverter
 
 	public override object createObject()
 	{
-		return new global::org.gartenix.asndt.renravex.type.Component();
+		return new Component();
 	}
 
 	/// <summary>
@@ -23,7 +22,7 @@ class ComponentConverter : CompositeConverter
 	/// </summary>
 	public override object getComponentObject(object o, int i)
 	{
-		global::org.gartenix.asndt.renravex.type.Component value = (global::org.gartenix.asndt.renravex.type.Component)o;
+		Component value = (Component)o;
 		switch (i)
 		{
 			case 0:
@@ -36,7 +35,7 @@ class ComponentConverter : CompositeConverter
 				return value.EncodedDefault;
 			default:
 				return null;
-		} //switch
+		}
 	}
 
 	/// <summary>
@@ -45,22 +44,21 @@ class ComponentConverter : CompositeConverter
 	/// </summary>
 	public override void setComponentObject(object o, int i, object v)
 	{
-		global::org.gartenix.asndt.renravex.type.Component value = (global::org.gartenix.asndt.renravex.type.Component)o;
+		Component value = (Component)o;
 		switch (i)
 		{
 			case 0:
 				value.SetName((string)v);
 				break;
 			case 1:
-				value.SetAsnType((global::org.gartenix.asndt.renravex.type.AsnType)v);
+				value.SetAsnType((AsnType)v);
 				break;
 			case 2:
-				value.SetOptional((global::System.Boolean)v);
+				value.SetOptional((bool)v);
 				break;
 			case 3:
-				byte[] f = (byte[])v;
-				value.EncodedDefault = f;
+				value.EncodedDefault = (byte[])v;
 				break;
-		} //switch
+		}
 	}
 }
