@@ -16,19 +16,18 @@ namespace TableConstraintOpenTypeConverters
 
 		public override object createObject()
 		{
-			TableConstraintOpenType obj = new TableConstraintOpenType();
-			return obj;
+			return new TableConstraintOpenType();
 		}
 
 		public override object getComponentObject(object o, int index)
 		{
-			TableConstraintOpenType rtto = (TableConstraintOpenType) o;
+			TableConstraintOpenType openType = (TableConstraintOpenType) o;
 			switch (index)
 			{
 				case 0:
-					return rtto.ObjectType;
+					return openType.ObjectType;
 				case 1:
-					org.gartenix.asndt.renravex.type.FieldIndexer[] array = rtto.Indexers;
+					org.gartenix.asndt.renravex.type.FieldIndexer[] array = openType.Indexers;
 					// A fresh list is built each time, so changing it does not alter the stored
 					// array; Indexers must not be null here.
 					var list = new System.Collections.Generic.List<org.gartenix.asndt.renravex.type.FieldIndexer>(array.Length);
@@ -43,15 +42,15 @@ namespace TableConstraintOpenTypeConverters
 
 		public override void setComponentObject(object o, int index, object obj)
 		{
-			TableConstraintOpenType rtto = (TableConstraintOpenType) o;
+			TableConstraintOpenType openType = (TableConstraintOpenType) o;
 			switch (index)
 			{
 				case 0:
-					rtto.ObjectType = (org.gartenix.asndt.renravex.type.AsnType) obj;
+					openType.ObjectType = (org.gartenix.asndt.renravex.type.AsnType) obj;
 					break;
 				case 1:
 					var list = (System.Collections.Generic.List<org.gartenix.asndt.renravex.type.FieldIndexer>) obj;
-					rtto.Indexers = list.ToArray();
+					openType.Indexers = list.ToArray();
 					break;
 			}
 		}

@@ -32,11 +32,10 @@ namespace TaggedTypeConverters
 				case 0:
 					// Set through the Tag property, not the field, so tagClass and tagNumber are
 					// recomputed.
-					int t = (int) obj;
-					(taggedType).Tag = t;
+					taggedType.Tag = (int) obj;
 					break;
 				case 1:
-					(taggedType).UnderlyingType = (org.gartenix.asndt.renravex.type.AsnType) obj;
+					taggedType.UnderlyingType = (org.gartenix.asndt.renravex.type.AsnType) obj;
 					break;
 			}
 		}

@@ -15,26 +15,25 @@ namespace TypeConstraintOpenTypeConverters
 
 		public override object createObject()
 		{
-			TypeConstraintOpenType obj = new TypeConstraintOpenType();
-			return obj;
+			return new TypeConstraintOpenType();
 		}
 
 		public override object getComponentObject(object o, int index)
 		{
-			TypeConstraintOpenType rtto = (TypeConstraintOpenType) o;
+			TypeConstraintOpenType openType = (TypeConstraintOpenType) o;
 			if (index == 0)
 			{
-				return rtto.ActualType;
+				return openType.ActualType;
 			}
 			return null;
 		}
 
 		public override void setComponentObject(object o, int index, object obj)
 		{
-			TypeConstraintOpenType rtto = (TypeConstraintOpenType) o;
+			TypeConstraintOpenType openType = (TypeConstraintOpenType) o;
 			if (index == 0)
 			{
-				rtto.ActualType = (org.gartenix.asndt.renravex.type.AsnType) obj;
+				openType.ActualType = (org.gartenix.asndt.renravex.type.AsnType) obj;
 			}
 		}
 	}
