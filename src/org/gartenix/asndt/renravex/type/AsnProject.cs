@@ -457,7 +457,7 @@ public class AsnProject {
 		for (int i = 0; i < module.values.Count; i++) {
 			ValueEntry ve = module.values[i];
 			ve.type = this.linkTypeHierarchy(ve.type, dejavu, fullLinkage);
-			ve.value = this.linkValuetHierarchy(ve.value, dejavu, fullLinkage);
+			ve.value = this.linkValueHierarchy(ve.value, dejavu, fullLinkage);
 		}
 	}
 
@@ -541,7 +541,7 @@ public class AsnProject {
 		return type;
 	}
 
-	private object linkValuetHierarchy(object value, Dictionary<object, object> dejavu, bool fullLinkage) {
+	private object linkValueHierarchy(object value, Dictionary<object, object> dejavu, bool fullLinkage) {
 		if (value is AsnType) {
 			return this.linkTypeHierarchy((AsnType)value, dejavu, fullLinkage);
 		}
@@ -549,20 +549,20 @@ public class AsnProject {
 			CompositeValue cv = (CompositeValue)value;
 			for (int i = 0; i < cv.values.Length; i++) {
 				object item = cv.get(i);
-				cv.set(i, this.linkValuetHierarchy(item, dejavu, fullLinkage));
+				cv.set(i, this.linkValueHierarchy(item, dejavu, fullLinkage));
 			}
 			return cv;
 		}
 		if (value is ChoiceValue) {
 			ChoiceValue cv = (ChoiceValue)value;
-			cv.value = this.linkValuetHierarchy(cv.value, dejavu, fullLinkage);
+			cv.value = this.linkValueHierarchy(cv.value, dejavu, fullLinkage);
 			return cv;
 		}
 		if (value is List<object>) {
 			List<object> cv = (List<object>)value;
 			for (int i = 0; i < cv.Count; i++) {
 				object item = cv[i];
-				cv[i] = this.linkValuetHierarchy(item, dejavu, fullLinkage);
+				cv[i] = this.linkValueHierarchy(item, dejavu, fullLinkage);
 			}
 			return cv;
 		}
