@@ -27,13 +27,13 @@ namespace org.gartenix.asndt.renravex.type
 
             if (IsFixed(type) && !type.Extensible)
             {
-                _.putBytes(bytes);
+                this.buffer.putBytes(bytes);
                 return;
             }
 
             encodeLength(bytes.Length + 1);
-            _.putByte(unusedBits);
-            _.putBytes(bytes);
+            this.buffer.putByte(unusedBits);
+            this.buffer.putBytes(bytes);
         }
 
         internal override Object decode(BitStringType type, BitStringConverter converter)
@@ -42,17 +42,17 @@ namespace org.gartenix.asndt.renravex.type
             {
                 int bits = type.Lmin;
                 byte[] content = new byte[(bits + 7) / 8];
-                _.getBytes(content);
+                this.buffer.getBytes(content);
                 int mod = bits % 8;
                 byte unusedBits = (byte)(mod == 0 ? 0 : 8 - mod);
                 return converter.createObject(content, unusedBits);
             }
 
             int length = decodeLength();
-            byte unusedBits1 = _.getByte();
+            byte segmentUnusedBits = this.buffer.getByte();
             byte[] bytes = new byte[length - 1];
-            _.getBytes(bytes);
-            return converter.createObject(bytes, unusedBits1);
+            this.buffer.getBytes(bytes);
+            return converter.createObject(bytes, segmentUnusedBits);
         }
 
         //////////////////////// Boolean
@@ -61,12 +61,12 @@ namespace org.gartenix.asndt.renravex.type
         {
             // TRUE is written as 0xFF and FALSE as 0x00; any nonzero octet
             // decodes as TRUE.
-            _.putByte(converter.toValue(value) ? (byte)0xff : (byte)0);
+            this.buffer.putByte(converter.toValue(value) ? (byte)0xff : (byte)0);
         }
 
         internal override Object decode(BooleanType type, BooleanConverter converter)
         {
-            return converter.toObject(_.getByte() != 0);
+            return converter.toObject(this.buffer.getByte() != 0);
         }
 
         //////////////////////// CharacterStringType
@@ -75,13 +75,13 @@ namespace org.gartenix.asndt.renravex.type
         {
             byte[] bytes = type.str2bytes(converter.toValue(value));
             encodeLength(bytes.Length);
-            _.putBytes(bytes);
+            this.buffer.putBytes(bytes);
         }
 
         internal override Object decode(CharacterStringType type, StringConverter converter)
         {
             byte[] bytes = new byte[decodeLength()];
-            _.getBytes(bytes);
+            this.buffer.getBytes(bytes);
             return converter.toObject(type.bytes2str(bytes));
         }
 
@@ -130,13 +130,13 @@ namespace org.gartenix.asndt.renravex.type
             {
                 encodeLength(bytes.Length);
             }
-            _.putBytes(bytes);
+            this.buffer.putBytes(bytes);
         }
 
         internal override Object decode(KnownMultiplierString type, StringConverter converter)
         {
             byte[] bytes = new byte[IsFixed(type) && !type.Extensible ? FixedKnownMultiplierOctetLength(type) : decodeLength()];
-            _.getBytes(bytes);
+            this.buffer.getBytes(bytes);
             return converter.toObject(type.bytes2str(bytes));
         }
 
@@ -285,7 +285,7 @@ namespace org.gartenix.asndt.renravex.type
             {
                 byte[] encoded = toRawdata(alternative, alternativeType, alternativeConverter);
                 encodeLength(encoded.Length);
-                _.putBytes(encoded);
+                this.buffer.putBytes(encoded);
             }
             else
             {
@@ -333,7 +333,7 @@ namespace org.gartenix.asndt.renravex.type
                         int index = type.RootAlternatives.Length + i;
                         AsnConverter alternativeConverter = converter.getAlternativeConverter(index);
                         byte[] encoded = new byte[decodeLength()];
-                        _.getBytes(encoded);
+                        this.buffer.getBytes(encoded);
 
                         stack.stepin(alternative.name);
                         Object decoded = fromRawdata(encoded, alternative.type, alternativeConverter);
@@ -352,7 +352,7 @@ namespace org.gartenix.asndt.renravex.type
                 if (type.Extensible)
                 {
                     byte[] unknownTagContent = new byte[decodeLength()];
-                    _.getBytes(unknownTagContent);
+                    this.buffer.getBytes(unknownTagContent);
                 }
                 else
                 {
@@ -451,7 +451,7 @@ namespace org.gartenix.asndt.renravex.type
                         {
                             // Unknown extension additions are skipped by their length.
                             byte[] unknownAdditions = new byte[decodeLength()];
-                            _.getBytes(unknownAdditions);
+                            this.buffer.getBytes(unknownAdditions);
                         }
                     }
                 }
@@ -489,13 +489,13 @@ namespace org.gartenix.asndt.renravex.type
         {
             // versioned composite extensions are OPEN TYPEs; encode
             // the complete extension as a nested OER octet string.
-            AsnBuffer buffer = AsnBuffer.Allocate(BufferOptions.BUF_SIZE, 8).AutoExpand(BufferOptions.BUF_INC);
+            AsnBuffer buffer = AsnBuffer.Allocate(BufferOptions.BUF_SIZE, OCTET_ENCODING_RULES).AutoExpand(BufferOptions.BUF_INC);
             OerCodec nested = new OerCodec(buffer, stack);
             extensionAddition.encode(composite, nested, type, converter);
             buffer.Flip();
             byte[] content = buffer.Array();
             encodeLength(content.Length);
-            _.putBytes(content);
+            this.buffer.putBytes(content);
         }
 
         internal override void encode(Object composite, ExtensionAdditionType extensionAddition, CompositeType type, CompositeConverter converter)
@@ -524,7 +524,7 @@ namespace org.gartenix.asndt.renravex.type
             // this called only for SEQUENCE or SET
             bool[] componentPresent = extensionAddition.buildBitmap(composite, converter);
 
-            _.putBytes(bitmap2bitstring(componentPresent));
+            this.buffer.putBytes(bitmap2bitstring(componentPresent));
 
             int j = 0;
             foreach (ExtensionAdditionType eat in extensionAddition.ExtensionAdditionTypes)
@@ -543,7 +543,7 @@ namespace org.gartenix.asndt.renravex.type
         internal override void decode(Object composite, ExtensionAddition extensionAddition, CompositeType type, CompositeConverter converter)
         {
             byte[] encoded = new byte[decodeLength()];
-            _.getBytes(encoded);
+            this.buffer.getBytes(encoded);
             OerCodec nested = new OerCodec(AsnBuffer.Wrap(encoded, 8), stack);
             extensionAddition.decode(composite, nested, type, converter);
         }
@@ -564,7 +564,7 @@ namespace org.gartenix.asndt.renravex.type
         internal override void decode(Object composite, ExtensionAdditionGroup extensionAddition, CompositeType type, CompositeConverter converter)
         {
             byte[] bitstring = new byte[(extensionAddition.bitmapSize + 7) / 8];
-            _.getBytes(bitstring);
+            this.buffer.getBytes(bitstring);
 
             bool[] componentPresent = bitstring2bitmap(bitstring, extensionAddition.bitmapSize);
 
@@ -592,39 +592,39 @@ namespace org.gartenix.asndt.renravex.type
             if (number >= 0 && number < 128)
             {
                 // Values in the range 0..127 use a one-octet form.
-                _.putByte((byte)number);
+                this.buffer.putByte((byte)number);
             }
             else if (number >= -128 && number <= 127)
             {
-                _.putByte(0x81);
-                _.putByte((byte)number);
+                this.buffer.putByte(0x81);
+                this.buffer.putByte((byte)number);
             }
             else if (number >= -32768 && number <= 32767)
             {
-                _.putByte(0x82);
-                _.putByte((byte)((number >> 8) & 0xff));
-                _.putByte((byte)(number & 0xff));
+                this.buffer.putByte(0x82);
+                this.buffer.putByte((byte)((number >> 8) & 0xff));
+                this.buffer.putByte((byte)(number & 0xff));
             }
             else if (number >= -8388608 && number <= 8388607)
             {
-                _.putByte(0x83);
-                _.putByte((byte)((number >> 16) & 0xff));
-                _.putByte((byte)((number >> 8) & 0xff));
-                _.putByte((byte)(number & 0xff));
+                this.buffer.putByte(0x83);
+                this.buffer.putByte((byte)((number >> 16) & 0xff));
+                this.buffer.putByte((byte)((number >> 8) & 0xff));
+                this.buffer.putByte((byte)(number & 0xff));
             }
             else
             {
-                _.putByte(0x84);
-                _.putByte((byte)((number >> 24) & 0xff));
-                _.putByte((byte)((number >> 16) & 0xff));
-                _.putByte((byte)((number >> 8) & 0xff));
-                _.putByte((byte)(number & 0xff));
+                this.buffer.putByte(0x84);
+                this.buffer.putByte((byte)((number >> 24) & 0xff));
+                this.buffer.putByte((byte)((number >> 16) & 0xff));
+                this.buffer.putByte((byte)((number >> 8) & 0xff));
+                this.buffer.putByte((byte)(number & 0xff));
             }
         }
 
         internal override Object decode(EnumeratedType type, EnumeratedConverter converter)
         {
-            byte first = _.getByte();
+            byte first = this.buffer.getByte();
             int number;
             if ((first & 0x80) == 0)
             {
@@ -635,10 +635,10 @@ namespace org.gartenix.asndt.renravex.type
                 int length = first & 0x7f;
                 // OER integers are signed twos-complement values. The first
                 // content octet must be sign-extended before shifting.
-                number = (sbyte)_.getByte();
+                number = (sbyte)this.buffer.getByte();
                 for (int i = 1; i < length; i++)
                 {
-                    number = (number << 8) | (_.getByte() & 0xff); // 8-bit numbers
+                    number = (number << 8) | (this.buffer.getByte() & 0xff); // 8-bit numbers
                 }
             }
 
@@ -651,13 +651,13 @@ namespace org.gartenix.asndt.renravex.type
         {
             byte[] bytes = Encoding.ASCII.GetBytes(type.encodeGeneralizedTime(converter.toValue(value)));
             encodeLength(bytes.Length);
-            _.putBytes(bytes);
+            this.buffer.putBytes(bytes);
         }
 
         internal override Object decode(GeneralizedTimeType type, DateConverter converter)
         {
             byte[] bytes = new byte[decodeLength()];
-            _.getBytes(bytes);
+            this.buffer.getBytes(bytes);
             return converter.toObject(type.decodeGeneralizedTime(Encoding.ASCII.GetString(bytes).Trim()));
         }
 
@@ -665,12 +665,12 @@ namespace org.gartenix.asndt.renravex.type
 
         internal override void encode(Object value, IntegerType type, ZahlenConverter converter)
         {
-            converter.Convert(value, _, type, this);
+            converter.Convert(value, this.buffer, type, this);
         }
 
         internal override Object decode(IntegerType type, ZahlenConverter converter)
         {
-            return converter.Convert(_, type, this);
+            return converter.Convert(this.buffer, type, this);
         }
 
         internal override void encode(Object value, IntegerType type, IntegerConverter converter)
@@ -683,7 +683,7 @@ namespace org.gartenix.asndt.renravex.type
             {
                 encodeLength(content.Length);
             }
-            _.putBytes(content);
+            this.buffer.putBytes(content);
         }
 
         internal override Object decode(IntegerType type, IntegerConverter converter)
@@ -701,7 +701,7 @@ namespace org.gartenix.asndt.renravex.type
             {
                 encodeLength(content.Length);
             }
-            _.putBytes(content);
+            this.buffer.putBytes(content);
         }
 
         internal override Object decode(IntegerType type, LongConverter converter)
@@ -716,18 +716,18 @@ namespace org.gartenix.asndt.renravex.type
             if (fixedLength < 0)
             {
                 encodeLength(bytes.Length);
-                _.putBytes(bytes);
+                this.buffer.putBytes(bytes);
                 return;
             }
 
-            _.putBytes(integer2fixedBytes(bytes, fixedLength));
+            this.buffer.putBytes(integer2fixedBytes(bytes, fixedLength));
         }
 
         internal override Object decode(IntegerType type, BigIntegerConverter converter)
         {
             int length = type._len < 0 ? decodeLength() : type._len;
             byte[] bytes = new byte[length];
-            _.getBytes(bytes);
+            this.buffer.getBytes(bytes);
             bool unsigned = type.Bmin != null && type.Bmin.Value.Sign >= 0;
             return converter.ToObject(BigIntegerFromBigEndian(bytes, unsigned));
         }
@@ -814,7 +814,7 @@ namespace org.gartenix.asndt.renravex.type
 
             foreach (byte[] encodedComponent in encodedComponents)
             {
-                _.putBytes(encodedComponent);
+                this.buffer.putBytes(encodedComponent);
             }
 
             stack.pop();
@@ -822,7 +822,7 @@ namespace org.gartenix.asndt.renravex.type
 
         private byte[] encodeSetOfComponent(Object componentObject, AsnType componentType, AsnConverter componentConverter)
         {
-            AsnBuffer buffer = AsnBuffer.Allocate(BufferOptions.BUF_SIZE, 8).AutoExpand(BufferOptions.BUF_INC);
+            AsnBuffer buffer = AsnBuffer.Allocate(BufferOptions.BUF_SIZE, OCTET_ENCODING_RULES).AutoExpand(BufferOptions.BUF_INC);
             OerCodec localizedCodec = new OerCodec(buffer, stack);
             componentType.Encode(componentObject, localizedCodec, componentConverter);
             buffer.Flip();
@@ -867,7 +867,7 @@ namespace org.gartenix.asndt.renravex.type
         {
             byte[] bytes = type.encodeOid(converter.toValue(value));
             encodeLength(bytes.Length);
-            _.putBytes(bytes);
+            this.buffer.putBytes(bytes);
         }
 
         internal override Object decode(ObjectIdentifierType type, OIDConverter converter)
@@ -885,13 +885,13 @@ namespace org.gartenix.asndt.renravex.type
             {
                 encodeLength(bytes.Length);
             }
-            _.putBytes(bytes);
+            this.buffer.putBytes(bytes);
         }
 
         internal override Object decode(OctetStringType type, OctetStringConverter converter)
         {
             byte[] bytes = new byte[IsFixed(type) && !type.Extensible ? type.Lmin : decodeLength()];
-            _.getBytes(bytes);
+            this.buffer.getBytes(bytes);
 
             return converter.toObject(bytes);
         }
@@ -924,7 +924,7 @@ namespace org.gartenix.asndt.renravex.type
 
             byte[] bytes = type.float2bytes(v);
             encodeLength(bytes.Length);
-            _.putBytes(bytes);
+            this.buffer.putBytes(bytes);
         }
 
         internal override Object decode(RealType type, FloatConverter converter)
@@ -957,7 +957,7 @@ namespace org.gartenix.asndt.renravex.type
 
             byte[] bytes = type.double2bytes(v);
             encodeLength(bytes.Length);
-            _.putBytes(bytes);
+            this.buffer.putBytes(bytes);
         }
 
         internal override Object decode(RealType type, DoubleConverter converter)
@@ -992,7 +992,7 @@ namespace org.gartenix.asndt.renravex.type
         {
             byte[] bytes = type.encodeRelativeOid(converter.toValue(value));
             encodeLength(bytes.Length);
-            _.putBytes(bytes);
+            this.buffer.putBytes(bytes);
         }
 
         internal override Object decode(RelativeOidType type, OIDConverter converter)
@@ -1002,15 +1002,15 @@ namespace org.gartenix.asndt.renravex.type
             int j = 0;
             // RELATIVE-OID uses the same base-128 integer content as OBJECT
             // IDENTIFIER, but without the combined first two arcs.
-            int temp = 0;
+            int arc = 0;
             for (int i = 0; i < length; i++)
             {
-                byte b = _.getByte();
-                temp = (temp << 7) + (b & 0x7f);
+                byte b = this.buffer.getByte();
+                arc = (arc << 7) + (b & 0x7f);
                 if ((b & 0x80) == 0)
                 {
-                    value[j++] = temp;
-                    temp = 0;
+                    value[j++] = arc;
+                    arc = 0;
                 }
             }
             Array.Copy(value, 0, value = new int[j], 0, j);
@@ -1027,13 +1027,13 @@ namespace org.gartenix.asndt.renravex.type
                 throw new NoSuchInformationObjectException();
             byte[] content = toRawdata(value, rat.ActualType, rat.ActualConverter);
             encodeLength(content.Length);
-            _.putBytes(content);
+            this.buffer.putBytes(content);
         }
 
         internal override Object decode(TableConstraintOpenType type, OpenValueConverter converter)
         {
             byte[] content = new byte[decodeLength()];
-            _.getBytes(content);
+            this.buffer.getBytes(content);
             ResolvedActualType rat = type.resolveActualType(stack, converter);
             if (rat != null)
                 return fromRawdata(content, rat.ActualType, rat.ActualConverter);
@@ -1075,27 +1075,27 @@ namespace org.gartenix.asndt.renravex.type
 
         internal override void encode(Object value, TypeConstraintOpenType type, OpenValueConverter converter)
         {
-            AsnConverter acv = (converter.actualConverters != null && converter.actualConverters.Length > 0) ? converter.actualConverters[0] : null;
+            AsnConverter actualConverter = (converter.actualConverters != null && converter.actualConverters.Length > 0) ? converter.actualConverters[0] : null;
 
-            if (acv == null)
+            if (actualConverter == null)
                 throw new AsnRuntimeException("Empty open type constraint");
 
             // OPEN TYPEs are stored as OER octet strings: encode the member first, then wrap.
-            byte[] content = toRawdata(value, type.ActualType, acv);
+            byte[] content = toRawdata(value, type.ActualType, actualConverter);
             encodeLength(content.Length);
-            _.putBytes(content);
+            this.buffer.putBytes(content);
         }
 
         internal override Object decode(TypeConstraintOpenType type, OpenValueConverter converter)
         {
-            AsnConverter acv = (converter.actualConverters != null && converter.actualConverters.Length > 0) ? converter.actualConverters[0] : null;
+            AsnConverter actualConverter = (converter.actualConverters != null && converter.actualConverters.Length > 0) ? converter.actualConverters[0] : null;
 
             // Read the complete OPEN TYPE wrapper, then decode the member bytes inside.
             byte[] content = new byte[decodeLength()];
-            _.getBytes(content);
+            this.buffer.getBytes(content);
 
-            if (acv != null)
-                return fromRawdata(content, type.ActualType, acv);
+            if (actualConverter != null)
+                return fromRawdata(content, type.ActualType, actualConverter);
             else
                 return content;
         }
@@ -1106,13 +1106,13 @@ namespace org.gartenix.asndt.renravex.type
         {
             byte[] bytes = Encoding.ASCII.GetBytes(type.encodeUTCTime(converter.toValue(value)));
             encodeLength(bytes.Length);
-            _.putBytes(bytes);
+            this.buffer.putBytes(bytes);
         }
 
         internal override Object decode(UTCTimeType type, DateConverter converter)
         {
             byte[] bytes = new byte[decodeLength()];
-            _.getBytes(bytes);
+            this.buffer.getBytes(bytes);
             return converter.toObject(type.decodeUTCTime(Encoding.ASCII.GetString(bytes).Trim()));
         }
 
@@ -1211,10 +1211,10 @@ namespace org.gartenix.asndt.renravex.type
 
             // INTEGERs with a non-negative lower bound use unsigned content;
             // all others are sign-extended from the first octet.
-            long value = (type.Bmin != null && type._bmin >= 0) ? (_.getByte() & 0xffL) : (sbyte)_.getByte();
+            long value = (type.Bmin != null && type._bmin >= 0) ? (this.buffer.getByte() & 0xffL) : (sbyte)this.buffer.getByte();
             for (int i = 1; i < length; i++)
             {
-                value = (value << 8) + (_.getByte() & 0xffL);
+                value = (value << 8) + (this.buffer.getByte() & 0xffL);
             }
             return value;
         }
@@ -1267,18 +1267,18 @@ namespace org.gartenix.asndt.renravex.type
         private void encodeBinary32(float value)
         {
             int bits = IntegerUtils.SingleToInt32Bits(value);
-            _.putByte((byte)((bits >> 24) & 0xff));
-            _.putByte((byte)((bits >> 16) & 0xff));
-            _.putByte((byte)((bits >> 8) & 0xff));
-            _.putByte((byte)(bits & 0xff));
+            this.buffer.putByte((byte)((bits >> 24) & 0xff));
+            this.buffer.putByte((byte)((bits >> 16) & 0xff));
+            this.buffer.putByte((byte)((bits >> 8) & 0xff));
+            this.buffer.putByte((byte)(bits & 0xff));
         }
 
         private float decodeBinary32()
         {
-            int bits = ((_.getByte() & 0xff) << 24) |
-                ((_.getByte() & 0xff) << 16) |
-                ((_.getByte() & 0xff) << 8) |
-                (_.getByte() & 0xff);
+            int bits = ((this.buffer.getByte() & 0xff) << 24) |
+                ((this.buffer.getByte() & 0xff) << 16) |
+                ((this.buffer.getByte() & 0xff) << 8) |
+                (this.buffer.getByte() & 0xff);
             return IntegerUtils.Int32BitsToSingle(bits);
         }
 
@@ -1287,7 +1287,7 @@ namespace org.gartenix.asndt.renravex.type
             long bits = BitConverter.DoubleToInt64Bits(value);
             for (int i = 56; i >= 0; i -= 8)
             {
-                _.putByte((byte)((bits >> i) & 0xff));
+                this.buffer.putByte((byte)((bits >> i) & 0xff));
             }
         }
 
@@ -1296,7 +1296,7 @@ namespace org.gartenix.asndt.renravex.type
             long bits = 0;
             for (int i = 0; i < 8; i++)
             {
-                bits = (bits << 8) | (_.getByte() & 0xff);
+                bits = (bits << 8) | (this.buffer.getByte() & 0xff);
             }
             return BitConverter.Int64BitsToDouble(bits);
         }
@@ -1308,7 +1308,7 @@ namespace org.gartenix.asndt.renravex.type
                 return 0;
             }
 
-            byte first = _.getByte();
+            byte first = this.buffer.getByte();
             if (length == 1)
             {
                 if (first == 0x40)
@@ -1332,7 +1332,7 @@ namespace org.gartenix.asndt.renravex.type
             if ((first & 0x80) == 0)
             {
                 byte[] chars = new byte[length - 1];
-                _.getBytes(chars);
+                this.buffer.getBytes(chars);
                 return float.Parse(Encoding.ASCII.GetString(chars).Trim(), System.Globalization.CultureInfo.InvariantCulture);
             }
 
@@ -1346,7 +1346,7 @@ namespace org.gartenix.asndt.renravex.type
                 return 0;
             }
 
-            byte first = _.getByte();
+            byte first = this.buffer.getByte();
             if (length == 1)
             {
                 if (first == 0x40)
@@ -1370,7 +1370,7 @@ namespace org.gartenix.asndt.renravex.type
             if ((first & 0x80) == 0)
             {
                 byte[] chars = new byte[length - 1];
-                _.getBytes(chars);
+                this.buffer.getBytes(chars);
                 return double.Parse(Encoding.ASCII.GetString(chars).Trim(), System.Globalization.CultureInfo.InvariantCulture);
             }
 
@@ -1388,7 +1388,7 @@ namespace org.gartenix.asndt.renravex.type
             int mantissaOctets;
             if (exponentFormat == 3)
             {
-                exponentOctets = _.getByte() & 0xff;
+                exponentOctets = this.buffer.getByte() & 0xff;
                 mantissaOctets = length - exponentOctets - 2;
             }
             else
@@ -1412,7 +1412,7 @@ namespace org.gartenix.asndt.renravex.type
             }
 
             byte[] mantissaBytes = new byte[mantissaOctets];
-            _.getBytes(mantissaBytes);
+            this.buffer.getBytes(mantissaBytes);
             ulong mantissa = IntegerUtils.bytes2unsignedlong(mantissaBytes);
             mantissa <<= scaleFactor;
 
@@ -1426,10 +1426,10 @@ namespace org.gartenix.asndt.renravex.type
                 return 0;
             }
 
-            int value = (sbyte)_.getByte();
+            int value = (sbyte)this.buffer.getByte();
             for (int i = 1; i < length; i++)
             {
-                value = (value << 8) + (_.getByte() & 0xff);
+                value = (value << 8) + (this.buffer.getByte() & 0xff);
             }
             return value;
         }
@@ -1443,7 +1443,7 @@ namespace org.gartenix.asndt.renravex.type
             int temp = 0;
             for (int i = 0; i < length; i++)
             {
-                byte b = _.getByte();
+                byte b = this.buffer.getByte();
                 temp = (temp << 7) + (b & 0x7f);
                 if ((b & 0x80) == 0)
                 {
@@ -1481,8 +1481,8 @@ namespace org.gartenix.asndt.renravex.type
         private byte[] toRawdata(Object value, AsnType type, AsnConverter converter)
         {
             AsnBuffer buffer = AsnBuffer.Allocate(BufferOptions.BUF_SIZE,
-                    _.encodingRules()).AutoExpand(BufferOptions.BUF_INC);
-            buffer.Offset = _.Position;
+                    this.buffer.encodingRules()).AutoExpand(BufferOptions.BUF_INC);
+            buffer.Offset = this.buffer.Position;
             OerCodec tmpCodec = new OerCodec(buffer, stack);
             type.Encode(value, tmpCodec, converter);
             buffer.Flip();
@@ -1491,8 +1491,8 @@ namespace org.gartenix.asndt.renravex.type
 
         private Object fromRawdata(byte[] bytes, AsnType type, AsnConverter converter)
         {
-            AsnBuffer buffer = AsnBuffer.Wrap(bytes, _.encodingRules());
-            buffer.Offset = _.Position;
+            AsnBuffer buffer = AsnBuffer.Wrap(bytes, this.buffer.encodingRules());
+            buffer.Offset = this.buffer.Position;
             OerCodec tmpCodec = new OerCodec(buffer, stack);
             return type.Decode(tmpCodec, converter);
         }
@@ -1504,25 +1504,25 @@ namespace org.gartenix.asndt.renravex.type
             int number = p[2];
             if (number < TAG_NUMBER_MASK)
             {
-                _.putByte((byte)(clazz | number));
+                this.buffer.putByte((byte)(clazz | number));
             }
             else
             { // OER high-tag-number form: continuation octets carry seven tag bits each.
-                _.putByte((byte)(clazz | TAG_NUMBER_MASK));
+                this.buffer.putByte((byte)(clazz | TAG_NUMBER_MASK));
                 if (number < 128)
                 {
-                    _.putByte((byte)number);
+                    this.buffer.putByte((byte)number);
                 }
                 else if (number < 16384)
                 {
-                    _.putByte((byte)(((number >> 7) & 127) | 128));
-                    _.putByte((byte)(number & 127));
+                    this.buffer.putByte((byte)(((number >> 7) & 127) | 128));
+                    this.buffer.putByte((byte)(number & 127));
                 }
                 else
                 {
-                    _.putByte((byte)(((number >> 14) & 127) | 128));
-                    _.putByte((byte)(((number >> 7) & 127) | 128));
-                    _.putByte((byte)(number & 127));
+                    this.buffer.putByte((byte)(((number >> 14) & 127) | 128));
+                    this.buffer.putByte((byte)(((number >> 7) & 127) | 128));
+                    this.buffer.putByte((byte)(number & 127));
                 }
             }
         }
@@ -1530,7 +1530,7 @@ namespace org.gartenix.asndt.renravex.type
         private int decodeTag()
         {
             // Recombine the OER identifier back into the packed tag code.
-            byte b = _.getByte();
+            byte b = this.buffer.getByte();
             int clazz = b & (3 << 6);
             int number = b & TAG_NUMBER_MASK;
             if (number == TAG_NUMBER_MASK)
@@ -1538,7 +1538,7 @@ namespace org.gartenix.asndt.renravex.type
                 number = 0;
                 do
                 {
-                    b = _.getByte();
+                    b = this.buffer.getByte();
                     number = (number << 7) + (b & 0x7f);
                 } while ((b & 0x80) != 0);
             }
@@ -1551,26 +1551,26 @@ namespace org.gartenix.asndt.renravex.type
             // Use the OER short length form for 0..127; longer values are octet lengths.
             if (length <= 127)
             {
-                _.putByte((byte)length);
+                this.buffer.putByte((byte)length);
             }
             else
             {
                 int numOfOcts = IntegerUtils.numOfOcts((uint)length);
-                _.putByte((byte)(128 + numOfOcts));
+                this.buffer.putByte((byte)(128 + numOfOcts));
                 byte[] bytes = new byte[numOfOcts];
                 for (int i = 0; i < numOfOcts; i++)
                 {
                     bytes[i] = (byte)(length & 0xff);
                     length = length >> 8;
                 }
-                _.rputBytes(bytes, numOfOcts);
+                this.buffer.rputBytes(bytes, numOfOcts);
             }
         }
 
         private int decodeLength()
         {
             int length = 0;
-            byte b = _.getByte();
+            byte b = this.buffer.getByte();
             if ((b & 0x80) == 0)
             {
                 return b;
@@ -1579,7 +1579,7 @@ namespace org.gartenix.asndt.renravex.type
             int num = b & 0x7f;
             for (int i = 0; i < num; i++)
             {
-                b = _.getByte();
+                b = this.buffer.getByte();
                 length = (length << 8) | (b & 0xff);
             }
             return length;
@@ -1589,7 +1589,7 @@ namespace org.gartenix.asndt.renravex.type
         {
             byte[] bytes = IntegerUtils.unsignedint2bytes((uint)size);
             encodeLength(bytes.Length);
-            _.putBytes(bytes);
+            this.buffer.putBytes(bytes);
         }
 
         private int decodeQuantity()
@@ -1598,7 +1598,7 @@ namespace org.gartenix.asndt.renravex.type
             int @value = 0;
             for (int i = 0; i < length; i++)
             {
-                @value = (@value << 8) | (_.getByte() & 0xff);
+                @value = (@value << 8) | (this.buffer.getByte() & 0xff);
             }
             return @value;
         }
@@ -1617,7 +1617,7 @@ namespace org.gartenix.asndt.renravex.type
                 componentPresent = newPresent;
             }
 
-            _.putBytes(bitmap2bitstring(componentPresent));
+            this.buffer.putBytes(bitmap2bitstring(componentPresent));
 
             return componentPresent;
         }
@@ -1627,7 +1627,7 @@ namespace org.gartenix.asndt.renravex.type
             int first = type.Extensible ? type.bitmapSize + 1 : type.bitmapSize;
 
             byte[] bitstring = new byte[(first + 7) / 8]; // Size in bits
-            _.getBytes(bitstring);
+            this.buffer.getBytes(bitstring);
 
             return bitstring2bitmap(bitstring, first);
         }
@@ -1641,17 +1641,17 @@ namespace org.gartenix.asndt.renravex.type
             int unusedBits = fill == 0 ? 0 : 8 - fill;
 
             encodeLength(encoded.Length + 1);
-            _.putByte((byte)unusedBits);
-            _.putBytes(encoded);
+            this.buffer.putByte((byte)unusedBits);
+            this.buffer.putBytes(encoded);
         }
 
         private bool[] decodeExtensionBitmap()
         {
             int length = decodeLength();
-            int unusedBits = _.getByte() & 0xff;
+            int unusedBits = this.buffer.getByte() & 0xff;
 
             byte[] value = new byte[length - 1];
-            _.getBytes(value);
+            this.buffer.getBytes(value);
 
             int bits = ((length - 1) << 3) - unusedBits;
             return bitstring2bitmap(value, bits);
