@@ -394,9 +394,9 @@ namespace org.gartenix.asndt.renravex.type
 			{
 				return TWO_POW_16;
 			}
-			else if (tag >= 49152)
+			else if (tag >= 3 * TWO_POW_14)
 			{
-				return 49152;
+				return 3 * TWO_POW_14;
 			}
 			else if (tag >= TWO_POW_15)
 			{
