@@ -385,28 +385,28 @@ namespace org.gartenix.asndt.renravex.type
 			return tag;
 		}
 
-		internal static int RoundDownToBlock(int tag)
+		internal static int RoundDownToBlock(int length)
 		{
 			// Values at or above 16384 snap down to the nearest of the fixed thresholds 16384,
 			// 32768, 49152 or 65536; anything at or above 65536 becomes 65536, and smaller values
 			// come back unchanged.
-			if (tag >= TWO_POW_16)
+			if (length >= TWO_POW_16)
 			{
 				return TWO_POW_16;
 			}
-			else if (tag >= 3 * TWO_POW_14)
+			else if (length >= 3 * TWO_POW_14)
 			{
 				return 3 * TWO_POW_14;
 			}
-			else if (tag >= TWO_POW_15)
+			else if (length >= TWO_POW_15)
 			{
 				return TWO_POW_15;
 			}
-			else if (tag >= TWO_POW_14)
+			else if (length >= TWO_POW_14)
 			{
 				return TWO_POW_14;
 			}
-			return tag;
+			return length;
 		}
 
 		private static AsnType BuildType()
