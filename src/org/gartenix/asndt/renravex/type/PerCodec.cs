@@ -2326,23 +2326,7 @@ namespace org.gartenix.asndt.renravex.type
 
 		protected int getMaxFragmentSize(int size)
 		{
-			if (size >= TWO_POW_16)
-			{
-				return TWO_POW_16;
-			}
-			if (size >= 3 * TWO_POW_14)
-			{
-				return 3 * TWO_POW_14;
-			}
-			if (size >= TWO_POW_15)
-			{
-				return TWO_POW_15;
-			}
-			if (size >= TWO_POW_14)
-			{
-				return TWO_POW_14;
-			}
-			return size;
+			return AsnType.RoundDownToBlock(size);
 		}
 		private void WriteRootPresenceBitmap(CompositeType type, ref bool[] bitmap)
 		{
